@@ -1578,9 +1578,8 @@ public class LandClass : IExtensionApplication
                     {
                         foreach (Product product in foundProducts)
                         {
-                            // Products whose name contains "GS" are skipped, and duplicates are
-                            // dropped. Product equality is whatever Product defines, so the
-                            // duplicate check may compare references only.
+                            // Products whose name contains "GS" are skipped, and duplicates
+                            // (same name and version) are dropped.
                             if (!product.ProductName.ToUpper().Contains("GS") && !products.Contains(product))
                             {
                                 products.Add(product);
@@ -1602,9 +1601,7 @@ public class LandClass : IExtensionApplication
                         {
                             products.RemoveAll(p => p.ProductName.ToUpper().Contains("STUDENT"));
                         }
-                        // The remaining products are tried by ascending ExpirationDate. This
-                        // orders by whatever type Product exposes for that value. If it is a
-                        // string, the order is lexical and not chronological.
+                        // The remaining products are tried by ascending ExpirationDate.
                         List<Product> sortedProducts = products.OrderBy(p => p.ExpirationDate).ToList();
                         if (demoProducts != null && demoProducts.Count > 0)
                         {
@@ -1979,6 +1976,7 @@ public class LandClass : IExtensionApplication
         /// Land4 menu is loaded, it also unloads the menu and clears the licensed state. The held
         /// RLM license is not returned here.
         /// </summary>
+        [CommandMethod("UNLOADLIC")]
         public void UnloadLic()
         {
             // Delete the license file and unload Land4
@@ -2041,6 +2039,7 @@ public class LandClass : IExtensionApplication
         /// Shows the handle, customer, expiry date and days left, but only while a license is held
         /// and valid.
         /// </summary>
+        [CommandMethod("LICDATA")]
         public void LicData()
         {
             // Show current license information

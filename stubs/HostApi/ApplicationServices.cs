@@ -1,0 +1,210 @@
+// Stand-in for the CAD host's Autodesk.AutoCAD.ApplicationServices namespace: the application
+// with its system variable table, the document manager with its events, and documents with their
+// command events. The Open/Close/RunCommand/Quit members are the host's own side, called by
+// stubs/HostRunner; the plug-ins call the rest.
+using System;
+using System.Collections.Generic;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+    public delegate void DocumentLockModeChangedEventHandler(object sender, DocumentLockModeChangedEventArgs e);
+    public delegate void CommandEventHandler(object sender, CommandEventArgs e);
+    public delegate void BeginQuitEventHandler(object sender, BeginQuitEventArgs e);
+
+    public enum DocumentLockMode { NotLocked = 0, Write = 1, ProtectedAutoWrite = 2, Read = 4, AutoWrite = 8, ExclusiveWrite = 16 }
+
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        public DocumentCollectionEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentLockModeChangedEventArgs : EventArgs
+    {
+        public DocumentLockModeChangedEventArgs(Document document, string globalCommandName, DocumentLockMode currentMode)
+        {
+            Document = document;
+            GlobalCommandName = globalCommandName;
+            CurrentMode = currentMode;
+        }
+        public Document Document { get; }
+        public string GlobalCommandName { get; }
+        public DocumentLockMode CurrentMode { get; }
+    }
+
+    public class CommandEventArgs : EventArgs
+    {
+        public CommandEventArgs(string globalCommandName) { GlobalCommandName = globalCommandName; }
+        public string GlobalCommandName { get; }
+    }
+
+    public class BeginQuitEventArgs : EventArgs { }
+
+    public sealed class DocumentLock : IDisposable
+    {
+        public void Dispose() { }
+    }
+
+    public class Document
+    {
+        internal Document(string name, string filename)
+        {
+            Name = name;
+            Database = new Database { Filename = filename };
+        }
+
+        public string Name { get; }
+        public Database Database { get; }
+        public Editor Editor { get; } = new Editor();
+        public string CommandInProgress { get; private set; } = "";
+
+        public event CommandEventHandler CommandWillStart;
+        public event CommandEventHandler CommandEnded;
+        public event CommandEventHandler CommandCancelled;
+        public event CommandEventHandler CommandFailed;
+
+        public DocumentLock LockDocument() => new DocumentLock();
+
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            Console.WriteLine("[SendStringToExecute] " + command);
+        }
+
+        // Host side: runs one command the way the host does, with the lock-mode events around it
+        // and the command events. A cancelled command raises CommandCancelled instead of running.
+        public void RunCommand(string globalName, Action body, bool cancel)
+        {
+            DocumentCollection manager = Core.Application.DocumentManager;
+            manager.OnLockModeChanged(this, "#" + globalName, DocumentLockMode.ProtectedAutoWrite);
+            CommandInProgress = globalName;
+            CommandWillStart?.Invoke(this, new CommandEventArgs(globalName));
+            if (cancel)
+            {
+                CommandCancelled?.Invoke(this, new CommandEventArgs(globalName));
+            }
+            else
+            {
+                try
+                {
+                    body?.Invoke();
+                }
+                catch (System.Exception)
+                {
+                    CommandFailed?.Invoke(this, new CommandEventArgs(globalName));
+                    CommandInProgress = "";
+                    throw;
+                }
+                CommandEnded?.Invoke(this, new CommandEventArgs(globalName));
+            }
+            CommandInProgress = "";
+            manager.OnLockModeChanged(this, "#" + globalName, DocumentLockMode.NotLocked);
+        }
+    }
+
+    public class DocumentCollection
+    {
+        private readonly List<Document> documents = new List<Document>();
+
+        public event DocumentCollectionEventHandler DocumentCreated;
+        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+        public event DocumentLockModeChangedEventHandler DocumentLockModeChanged;
+
+        public Document MdiActiveDocument { get; private set; }
+        public Document CurrentDocument => MdiActiveDocument;
+        public int Count => documents.Count;
+
+        // Host side: opens a drawing (a new one has no file name yet) and makes it active.
+        public Document Open(string name, string filename)
+        {
+            var document = new Document(name, filename);
+            documents.Add(document);
+            MdiActiveDocument = document;
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
+            return document;
+        }
+
+        // Host side: closes the active drawing; the last one opened before it becomes active.
+        public void CloseActive()
+        {
+            Document document = MdiActiveDocument;
+            if (document == null) return;
+            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(document));
+            documents.Remove(document);
+            MdiActiveDocument = documents.Count > 0 ? documents[documents.Count - 1] : null;
+        }
+
+        internal void OnLockModeChanged(Document document, string globalCommandName, DocumentLockMode mode)
+        {
+            DocumentLockModeChanged?.Invoke(this, new DocumentLockModeChangedEventArgs(document, globalCommandName, mode));
+        }
+    }
+
+    public class FilePreferences
+    {
+        public string SupportPath { get; set; } = "support";
+    }
+
+    public class Preferences
+    {
+        public FilePreferences Files { get; } = new FilePreferences();
+    }
+
+    public static class Application
+    {
+        public static object Preferences { get; } = new Preferences();
+
+        public static void ReloadAllMenus()
+        {
+            Console.WriteLine("[ReloadAllMenus]");
+        }
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    public static class Application
+    {
+        // The host's system variable table: a value set takes the type of the variable it replaces.
+        private static readonly Dictionary<string, object> systemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["ACADVER"] = "24.3s",
+            ["MENUNAME"] = "main",
+            ["TRUSTEDPATHS"] = "",
+            ["CMDECHO"] = (short)1,
+            ["FILEDIA"] = (short)1,
+            ["MENUBAR"] = (short)0,
+        };
+
+        public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
+
+        public static event BeginQuitEventHandler BeginQuit;
+
+        public static object GetSystemVariable(string name)
+        {
+            return systemVariables.TryGetValue(name, out object value) ? value : null;
+        }
+
+        public static void SetSystemVariable(string name, object value)
+        {
+            if (systemVariables.TryGetValue(name, out object old) && old != null && value != null && old.GetType() != value.GetType())
+            {
+                value = Convert.ChangeType(value, old.GetType());
+            }
+            systemVariables[name] = value;
+        }
+
+        public static void ShowAlertDialog(string message)
+        {
+            Console.WriteLine("[Alert] " + message);
+        }
+
+        // Host side: the start of quitting the host.
+        public static void Quit()
+        {
+            BeginQuit?.Invoke(null, new BeginQuitEventArgs());
+        }
+    }
+}

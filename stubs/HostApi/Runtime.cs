@@ -1,0 +1,62 @@
+// Stand-in for the CAD host's Autodesk.AutoCAD.Runtime namespace: the loader attributes,
+// IExtensionApplication and the host's exception type.
+using System;
+
+namespace Autodesk.AutoCAD.Runtime
+{
+    public interface IExtensionApplication
+    {
+        void Initialize();
+        void Terminate();
+    }
+
+    [Flags]
+    public enum CommandFlags
+    {
+        Modal = 0,
+        Transparent = 1,
+        NoOem = 2,
+        NoUndoMarker = 4,
+        NoBlockEditor = 8,
+        NoActionRecording = 16,
+        Session = 32,
+    }
+
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class CommandMethodAttribute : Attribute
+    {
+        public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { Flags = flags; }
+        public string GlobalName { get; }
+        public CommandFlags Flags { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class LispFunctionAttribute : Attribute
+    {
+        public LispFunctionAttribute(string globalName) { GlobalName = globalName; }
+        public string GlobalName { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class ExtensionApplicationAttribute : Attribute
+    {
+        public ExtensionApplicationAttribute(Type type) { Type = type; }
+        public Type Type { get; }
+    }
+
+    public enum LispDataType
+    {
+        None = 5000,
+        Double = 5001,
+        Int16 = 5003,
+        Text = 5005,
+        Int32 = 5010,
+    }
+
+    public class Exception : System.Exception
+    {
+        public Exception() { }
+        public Exception(string message) : base(message) { }
+    }
+}
