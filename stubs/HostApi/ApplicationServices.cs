@@ -43,6 +43,41 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class BeginQuitEventArgs : EventArgs { }
 
+    public class ProfileEventArgs : EventArgs
+    {
+        public ProfileEventArgs(string profileName) { ProfileName = profileName; }
+        public string ProfileName { get; }
+    }
+
+    public delegate void ProfileEventHandler(object sender, ProfileEventArgs e);
+
+    public class UserConfigurationManager
+    {
+        public event ProfileEventHandler CurrentProfileChanged;
+    }
+
+    public delegate void InfoToolbarMoveDelegate();
+    public delegate void InfoToolbarResizeTo(int width);
+
+    // The host's side of the info center toolbar.
+    public class InfoCenter
+    {
+        public int mInitWidth;
+        public object Host;
+        public InfoToolbarMoveDelegate m_pToolbarMoveDelegate;
+        public InfoToolbarResizeTo m_pToolbarResizeDelegate;
+        public bool KeepFocus { get; set; }
+        public string SubAwareClientInfo { get; set; } = "";
+        public string UPIXMLData { get; set; } = "";
+        public void InfoToolbarSizeChanged(bool expanded) { }
+        public void LaunchSubAwareModule(short resReqId, string courseId, string moduleId) { }
+    }
+
+    public class Window
+    {
+        public IntPtr Handle { get; set; }
+    }
+
     public sealed class DocumentLock : IDisposable
     {
         public void Dispose() { }
@@ -110,6 +145,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public event DocumentCollectionEventHandler DocumentCreated;
         public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+        public event DocumentCollectionEventHandler DocumentActivated;
         public event DocumentLockModeChangedEventHandler DocumentLockModeChanged;
 
         public Document MdiActiveDocument { get; private set; }
@@ -122,6 +158,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var document = new Document(name, filename);
             documents.Add(document);
             MdiActiveDocument = document;
+            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(document));
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
             return document;
         }
@@ -155,6 +192,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static class Application
     {
         public static object Preferences { get; } = new Preferences();
+        public static InfoCenter InfoCenter { get; } = new InfoCenter();
+
+        public static void PostSearchQuery(string query) { }
+        public static void InvokeHelp(string file, string topic) { }
+        public static void CommitModalWindow(bool ok) { }
 
         public static void ReloadAllMenus()
         {
@@ -181,6 +223,12 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 
         public static event BeginQuitEventHandler BeginQuit;
+        public static event EventHandler Idle;
+
+        public static bool IsInPlaceServer => false;
+        public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
+        public static Version Version { get; } = new Version(24, 3);
+        public static Window MainWindow { get; } = new Window();
 
         public static object GetSystemVariable(string name)
         {

@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
         /// </summary>
         public static void LoadInfoCenter()
         {
-            if (!NeedInfoCenterOn() || Core.Application.IsInPlaceServer)
+            if (!NeedInfoCenterOn() || Autodesk.AutoCAD.ApplicationServices.Core.Application.IsInPlaceServer)
             {
                 return;
             }

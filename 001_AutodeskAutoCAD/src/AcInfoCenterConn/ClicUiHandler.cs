@@ -72,9 +72,6 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
             {
                 return;
             }
-            // A separator is appended each time the drop-down opens while entries exist, even when
-            // every entry is already present.
-            webBtn.Items.Add(new RibbonSeparator());
 
             bool hasSignOutAndQuit = false;
             // UIDs already in the drop-down are skipped, compared case-insensitively, so reopening
@@ -85,6 +82,9 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
                 if (!String.IsNullOrEmpty(existingItem.UID))
                     existingUids.Add(existingItem.UID);
             }
+            // A separator goes before the entries only when some entry is not there yet.
+            if (menuitems.Exists(item => !existingUids.Contains(item.UID)))
+                webBtn.Items.Add(new RibbonSeparator());
             
             foreach (var item in menuitems)
             {

@@ -1,0 +1,140 @@
+// Stand-in for the CAD host's wrappers of native services in Autodesk.AutoCAD.Internal and
+// .Internal.Windows: sign-in, usage logging, downloads, the startup UI callback and the CLIC UI.
+// Plain: nothing is signed in, nothing downloads, events can be raised.
+using System;
+
+namespace Autodesk.AutoCAD.Internal
+{
+    public delegate void UiCallback();
+
+    public static class Utils
+    {
+        public static bool IsTrialUser { get; set; }
+        public static IntPtr GetApplicationFrameHWnd() => IntPtr.Zero;
+        public static bool RegisterStartupUiCallback(double delaySeconds, UiCallback callback, int intervalMilliseconds) => false;
+        public static void SetHelpContext(string context, string topic) { }
+        public static void SetFocusToDwgView() { }
+    }
+
+    public static class WSUtils
+    {
+        public enum Server { ServerTypeProduction, ServerTypeStaging, ServerTypeUAT }
+
+        public static bool IsLoggedIn() => false;
+        public static bool Login() => false;
+        public static string GetO2tk(string scope) => "";
+        public static Server GetServer() => Server.ServerTypeProduction;
+    }
+
+    public class CipUtils
+    {
+        private static readonly CipUtils instance = new CipUtils();
+        public static CipUtils Instance() => instance;
+        public void LogIcQuery(string query, int paletteIndex) { }
+        public void LogIcLaunch(string type, string group, string category, string title, string url) { }
+        public void SetUaLaunchType(string type) { }
+    }
+
+    public static class AcWorkItemUtils
+    {
+        public static string getProductName() => DatabaseServices.HostApplicationServices.Current.Product;
+    }
+
+    public delegate void MLibTimerCallback();
+
+    public static class MLibDownloadUtils
+    {
+        public static void RegisterTimerCallback(MLibTimerCallback callback) { }
+        public static void DownloadServiceStartUp() { }
+        public static void DownloadServicEndUp() { }
+        public static void CancelDownloadJob() { }
+        public static void BeginToExtract() { }
+        public static void ShowErrorTaskDialog() { }
+        public static double DownloadTotalSize() => 0;
+        public static double DownloadCurrentSize() => 0;
+        public static bool IsMLibDownloading() => false;
+        public static bool IsMLibDownloadComplete() => false;
+        public static bool IsMLibExtracting() => false;
+        public static bool IsMLibReadyToInstall() => false;
+        public static bool IsMLibError() => false;
+        public static bool IsMLibCancelled() => false;
+    }
+
+    public static class AppLoaderDownloadUtils
+    {
+        public static void CancelDownloadJob(uint token) { }
+    }
+}
+
+namespace Autodesk.AutoCAD.Internal.Subscription
+{
+    public class ProductProfile
+    {
+        public string UserDataFilePath { get; set; }
+        public string ProductHKCUPath { get; set; }
+        public string ProductHKLMPath { get; set; }
+        public string Locale { get; set; }
+        public string SerialNumber { get; set; }
+        public string ProductPath { get; set; }
+        public string ProductMsiGuid { get; set; }
+        public string ProductNameVersion { get; set; }
+        public string ProductName { get; set; }
+        public string ProductLine { get; set; }
+        public string Release { get; set; }
+    }
+}
+
+namespace Autodesk.AutoCAD.Internal.Windows
+{
+    public class ClicMenuUi
+    {
+        public string Text { get; set; }
+        public bool Enabled { get; set; }
+        public byte[] Action { get; set; }
+    }
+
+    public class ClicFixedUi
+    {
+        public ClicMenuUi[] MenuItems { get; set; } = new ClicMenuUi[0];
+    }
+
+    public class ClicColors
+    {
+        public byte[] BackgroundColor { get; set; } = new byte[4];
+        public byte[] BorderColor { get; set; } = new byte[4];
+        public byte[] FontColor { get; set; } = new byte[4];
+    }
+
+    public class ClicStyle
+    {
+        public ClicColors Normal { get; set; } = new ClicColors();
+        public ClicColors Hover { get; set; } = new ClicColors();
+        public string FontFamily { get; set; } = "Segoe UI";
+        public double FontSize { get; set; } = 12;
+        public bool FontBold { get; set; }
+        public bool FontItalic { get; set; }
+    }
+
+    public class ClicTemporalUi
+    {
+        public byte[] Action { get; set; }
+        public string Text { get; set; }
+        public string Badge { get; set; }
+        public bool Display { get; set; }
+        public ClicStyle Style { get; set; } = new ClicStyle();
+    }
+
+    public class ClicUiEventArgs : EventArgs
+    {
+        public ClicFixedUi FixedUi { get; set; } = new ClicFixedUi();
+        public ClicTemporalUi TemporalUi { get; set; } = new ClicTemporalUi();
+    }
+
+    public class ClicUi
+    {
+        private static readonly ClicUi instance = new ClicUi();
+        public static ClicUi Instance() => instance;
+        public event EventHandler<ClicUiEventArgs> ClicUiDisplay;
+        public void SendUiAction(byte[] action, int x, int y, int width, int height) { }
+    }
+}

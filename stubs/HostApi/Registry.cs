@@ -1,0 +1,85 @@
+// Stand-in for the CAD host's registry wrapper, Autodesk.AutoCAD.Runtime.Registry: an in-memory
+// tree of keys and values, empty at start.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.AutoCAD.Runtime
+{
+    public sealed class RegistryKey : IDisposable
+    {
+        private readonly Dictionary<string, RegistryKey> subKeys = new Dictionary<string, RegistryKey>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public RegistryKey OpenSubKey(string name) => OpenSubKey(name, false);
+
+        public RegistryKey OpenSubKey(string name, bool writable)
+        {
+            RegistryKey key = this;
+            foreach (string part in name.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (!key.subKeys.TryGetValue(part, out key)) return null;
+            }
+            return key;
+        }
+
+        public RegistryKey CreateSubKey(string name)
+        {
+            RegistryKey key = this;
+            foreach (string part in name.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (!key.subKeys.TryGetValue(part, out RegistryKey next)) key.subKeys[part] = next = new RegistryKey();
+                key = next;
+            }
+            return key;
+        }
+
+        public object GetValue(string name) => GetValue(name, null);
+        public object GetValue(string name, object defaultValue) => values.TryGetValue(name ?? "", out object value) ? value : defaultValue;
+        public void SetValue(string name, object value) => values[name ?? ""] = value;
+        public void Close() { }
+        public void Dispose() { }
+    }
+
+    public static class Registry
+    {
+        public static RegistryKey CurrentUser { get; } = new RegistryKey();
+        public static RegistryKey LocalMachine { get; } = new RegistryKey();
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class JavaScriptCallbackAttribute : Attribute
+    {
+        public JavaScriptCallbackAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    public static class SystemObjects
+    {
+        public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
+    }
+
+    public class DynamicLinker
+    {
+        public int ProductLcid { get; set; } = 1033;
+    }
+
+    public static class Utilities
+    {
+        // Reads a value of the product's registry key, or of its redirection when one is set.
+        public static string GetRedirectedRegistryValue(string subKey, string name)
+        {
+            string root = DatabaseServices.HostApplicationServices.Current.MachineRegistryProductRootKey;
+            return Registry.LocalMachine.OpenSubKey(root + "\\" + subKey)?.GetValue(name) as string ?? "";
+        }
+    }
+}
+
+namespace Autodesk.AutoCAD.Diagnostics
+{
+    // The host's trace events.
+    public static class PERF_PROVIDER_AUTOCAD
+    {
+        public static uint EventWriteStartLoadInfoCenterEvent() => 0;
+        public static uint EventWriteEndLoadInfoCenterEvent() => 0;
+    }
+}
