@@ -22,6 +22,7 @@ namespace Tests
         [Fact]
         public void Start_with_licence_file_is_refused_and_shows_the_error_dialog()
         {
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create);
             using (var host = new HostSession(Licence).Answer(DialogResult.OK).Start())
             {
                 Assert.Contains("Probably network error", Assert.Single(host.Dialogs));
