@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal ObjectId(DBObject target) { Target = target; }
         internal DBObject Target { get; }
-        public bool IsNull => Target == null;
     }
 
     public class DBObject : IDisposable
@@ -55,7 +54,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ResultBuffer(params TypedValue[] values) { this.values.AddRange(values); }
         public void Add(TypedValue value) => values.Add(value);
-        public TypedValue[] AsArray() => values.ToArray();
         public void Dispose() { }
         public IEnumerator<TypedValue> GetEnumerator() => values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

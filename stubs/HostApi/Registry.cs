@@ -1,5 +1,5 @@
 // Stand-in for the CAD host's registry wrapper, Autodesk.AutoCAD.Runtime.Registry: an in-memory
-// tree of keys and values, empty at start.
+// tree of keys and values, empty here.
 using System;
 using System.Collections.Generic;
 
@@ -22,20 +22,8 @@ namespace Autodesk.AutoCAD.Runtime
             return key;
         }
 
-        public RegistryKey CreateSubKey(string name)
-        {
-            RegistryKey key = this;
-            foreach (string part in name.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                if (!key.subKeys.TryGetValue(part, out RegistryKey next)) key.subKeys[part] = next = new RegistryKey();
-                key = next;
-            }
-            return key;
-        }
-
         public object GetValue(string name) => GetValue(name, null);
         public object GetValue(string name, object defaultValue) => values.TryGetValue(name ?? "", out object value) ? value : defaultValue;
-        public void SetValue(string name, object value) => values[name ?? ""] = value;
         public void Close() { }
         public void Dispose() { }
     }

@@ -19,7 +19,6 @@ namespace Autodesk.AutoCAD.Runtime
         NoUndoMarker = 4,
         NoBlockEditor = 8,
         NoActionRecording = 16,
-        Session = 32,
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -47,9 +46,6 @@ namespace Autodesk.AutoCAD.Runtime
 
     public enum LispDataType
     {
-        None = 5000,
-        Double = 5001,
-        Int16 = 5003,
         Text = 5005,
         Int32 = 5010,
     }
