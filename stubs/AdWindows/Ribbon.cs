@@ -19,13 +19,11 @@ namespace Autodesk.Windows
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;
         public object ToolTip { get; set; }
-        public object Tag { get; set; }
     }
 
     public class RibbonCommandItem : RibbonItem
     {
         public ICommand CommandHandler { get; set; }
-        public object CommandParameter { get; set; }
     }
 
     public class RibbonButton : RibbonCommandItem
