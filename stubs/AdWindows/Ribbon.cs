@@ -19,15 +19,85 @@ namespace Autodesk.Windows
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;
         public object ToolTip { get; set; }
+        public object SourceObject { get; set; }
     }
 
-    public class RibbonCommandItem : RibbonItem
+    public class RibbonCommandItem : RibbonItem, ICloneable
     {
         public ICommand CommandHandler { get; set; }
+        public object Clone() => MemberwiseClone();
     }
+
+    public class RibbonCommandItemCollection : ObservableCollection<RibbonCommandItem>
+    {
+    }
+
+    public enum RibbonItemSize { Standard, Large }
 
     public class RibbonButton : RibbonCommandItem
     {
+        public bool ShowText { get; set; } = true;
+        public System.Windows.Controls.Orientation Orientation { get; set; }
+        public RibbonItemSize Size { get; set; }
+    }
+
+    public class RibbonPanelBreak : RibbonItem { }
+
+    public class RibbonRowBreak : RibbonItem { }
+
+    public class RibbonRowPanel : RibbonItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+
+        public void CopyFrom(RibbonRowPanel source)
+        {
+            Id = source.Id;
+            SourceObject = source.SourceObject;
+            Items.Clear();
+            Items.CopyFrom(source.Items);
+        }
+    }
+
+    public class RibbonPanelSource
+    {
+        public string Id { get; set; }
+        public object SourceObject { get; set; }
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+
+        public void CopyFrom(RibbonPanelSource source)
+        {
+            Id = source.Id;
+            Items.Clear();
+            Items.CopyFrom(source.Items);
+        }
+    }
+
+    public class RibbonPanel
+    {
+        public bool IsVisible { get; set; } = true;
+        public string UID { get; set; }
+        public RibbonPanelSource Source { get; set; }
+    }
+
+    public class RibbonTab
+    {
+        public string Id { get; set; }
+        public bool IsContextualTab { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public bool IsActive { get; set; }
+        public ObservableCollection<RibbonPanel> Panels { get; } = new ObservableCollection<RibbonPanel>();
+    }
+
+    [Flags]
+    public enum RibbonLockModes { None = 0, FloatingPanels = 1, DockedPanels = 2 }
+
+    public class RibbonControl : Control
+    {
+        public ObservableCollection<RibbonTab> Tabs { get; } = new ObservableCollection<RibbonTab>();
+        public bool ShowPanelTitleInHorizontalRibbon { get; set; } = true;
+        public bool ShowPanelTitleInVerticalRibbon { get; set; } = true;
+        public Autodesk.Internal.Windows.RibbonAutoHideMode AutoHideMode { get; set; }
+        public RibbonLockModes LockMode { get; set; }
     }
 
     public class RibbonMenuItem : RibbonButton
@@ -57,6 +127,7 @@ namespace Autodesk.Windows
 
     public static class ComponentManager
     {
+        public static RibbonControl Ribbon { get; set; }
         public static PaletteMgr InfoCenterPaletteManager { get; } = new PaletteMgr();
         public static InfoToolbar InfoCenterToolBar { get; private set; }
         public static object InfoCenterToolBarHost { get; private set; }

@@ -54,7 +54,19 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class UserConfigurationManager
     {
         public event ProfileEventHandler CurrentProfileChanged;
+        public event ProfileEventHandler CurrentProfileReset;
     }
+#if NETCOREAPP
+
+    public class PreTranslateMessageEventArgs : EventArgs
+    {
+        public PreTranslateMessageEventArgs(System.Windows.Interop.MSG message) { Message = message; }
+        public System.Windows.Interop.MSG Message { get; }
+        public bool Handled { get; set; }
+    }
+
+    public delegate void PreTranslateMessageEventHandler(object sender, PreTranslateMessageEventArgs e);
+#endif
 
     public delegate void InfoToolbarMoveDelegate();
     public delegate void InfoToolbarResizeTo(int width);
@@ -196,6 +208,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public static void PostSearchQuery(string query) { }
         public static void InvokeHelp(string file, string topic) { }
+        public static bool InvokeHelpForExternal(string topic) => false;
+        public static Windows.Data.DataBindings UIBindings { get; } = new Windows.Data.DataBindings();
         public static void CommitModalWindow(bool ok) { }
 
         public static void ReloadAllMenus()
@@ -214,6 +228,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             ["ACADVER"] = "24.3s",
             ["MENUNAME"] = "main",
+            ["CPROFILE"] = "<<Unnamed Profile>>",
+            ["ROAMABLEROOTPREFIX"] = System.IO.Path.GetTempPath(),
             ["TRUSTEDPATHS"] = "",
             ["CMDECHO"] = (short)1,
             ["FILEDIA"] = (short)1,
@@ -224,6 +240,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static event BeginQuitEventHandler BeginQuit;
         public static event EventHandler Idle;
+#if NETCOREAPP
+        public static event PreTranslateMessageEventHandler PreTranslateMessage;
+#endif
 
         public static bool IsInPlaceServer => false;
         public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
@@ -243,6 +262,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             }
             systemVariables[name] = value;
         }
+
+        // The host's DIESEL evaluator; the stand-in has none and gives the text back as it is.
+        public static string EvaluateDiesel(string expression) => expression;
 
         public static void ShowAlertDialog(string message)
         {

@@ -6,6 +6,12 @@ using System.Collections.Generic;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
+    public enum LineWeight
+    {
+        ByLayer = -1, ByBlock = -2, ByLineWeightDefault = -3,
+        LineWeight000 = 0, LineWeight025 = 25, LineWeight050 = 50, LineWeight100 = 100, LineWeight200 = 200,
+    }
+
     public enum OpenMode { ForRead, ForWrite, ForNotify }
 
     public struct ObjectId

@@ -14,6 +14,49 @@ namespace Autodesk.AutoCAD.Internal
         public static bool RegisterStartupUiCallback(double delaySeconds, UiCallback callback, int intervalMilliseconds) => false;
         public static void SetHelpContext(string context, string topic) { }
         public static void SetFocusToDwgView() { }
+        public static void NotifyStatusBarServiceReady() { }
+    }
+
+    public static class SubSetting
+    {
+        public static bool IsCommandEnabled(string command) => true;
+    }
+
+    // The live-preview contracts the host's preview engine reads, and where a provider is handed
+    // to it.
+    public interface ILivePreviewRule
+    {
+        bool IsPreviewAble { get; }
+    }
+
+    public interface IPreviewContext { }
+
+    public enum PreviewControlType { RichPreview, SimplePreview, NoPreview }
+
+    public interface ILivePreviewControl
+    {
+        string Rule { get; }
+        short PreviewDelay { get; }
+    }
+
+    public interface ILivePreviewAble
+    {
+        object PreviewTarget { get; }
+        object PreviewValue { get; }
+        ILivePreviewRule PreviewRule { get; }
+        short PreviewDelay { get; }
+    }
+
+    public interface IPreviewContextProvider
+    {
+        ILivePreviewRule GetPreviewRule(string name);
+        ILivePreviewControl GetPreviewControl(string name);
+    }
+
+    public static class LivePreviewUtil
+    {
+        public static IPreviewContextProvider PreviewContextProvider { get; private set; }
+        public static void SetPreviewContextProvider(IPreviewContextProvider provider) { PreviewContextProvider = provider; }
     }
 
     public static class WSUtils
@@ -33,6 +76,7 @@ namespace Autodesk.AutoCAD.Internal
         public void LogIcQuery(string query, int paletteIndex) { }
         public void LogIcLaunch(string type, string group, string category, string title, string url) { }
         public void SetUaLaunchType(string type) { }
+        public bool IsOperational() => false;
     }
 
     public static class AcWorkItemUtils

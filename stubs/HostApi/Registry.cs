@@ -1,5 +1,5 @@
 // Stand-in for the CAD host's registry wrapper, Autodesk.AutoCAD.Runtime.Registry: an in-memory
-// tree of keys and values, empty here.
+// tree of keys and values, empty at start.
 using System;
 using System.Collections.Generic;
 
@@ -22,6 +22,18 @@ namespace Autodesk.AutoCAD.Runtime
             return key;
         }
 
+        public RegistryKey CreateSubKey(string name)
+        {
+            RegistryKey key = this;
+            foreach (string part in name.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (!key.subKeys.TryGetValue(part, out RegistryKey sub)) key.subKeys[part] = sub = new RegistryKey();
+                key = sub;
+            }
+            return key;
+        }
+
+        public void SetValue(string name, object value) => values[name ?? ""] = value;
         public object GetValue(string name) => GetValue(name, null);
         public object GetValue(string name, object defaultValue) => values.TryGetValue(name ?? "", out object value) ? value : defaultValue;
         public void Close() { }

@@ -55,4 +55,25 @@ namespace Autodesk.AutoCAD.Runtime
         public Exception() { }
         public Exception(string message) : base(message) { }
     }
+
+    public enum DistanceUnitFormat { Current = 0, Scientific, Decimal, Engineering, Architectural, Fractional }
+
+    public enum AngularUnitFormat { Current = 0, Degrees, DegreesMinutesSeconds, Gradians, Radians, Surveyor }
+
+    // The host formats by its unit settings; the stand-in writes plain decimals.
+    public static class Converter
+    {
+        public static string DistanceToString(double value, DistanceUnitFormat format, int precision)
+            => value.ToString("F" + Math.Max(0, precision), System.Globalization.CultureInfo.InvariantCulture);
+
+        public static string AngleToString(double value, AngularUnitFormat format, int precision)
+            => (value * 180 / Math.PI).ToString("F" + Math.Max(0, precision), System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
+    public sealed class CommandClassAttribute : Attribute
+    {
+        public CommandClassAttribute(Type type) { Type = type; }
+        public Type Type { get; }
+    }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Threading;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ViewModel.DocumentSwitch;
 using Autodesk.AutoCAD.ViewModel.LayoutSwitch;
 using LayoutTabCtrl;
@@ -15,6 +17,71 @@ public sealed class LayoutContextMenu
 
     readonly Func<LayoutTabCtrl.Menu, bool> _handler;
     bool _execute;
+    Document _doc;
+
+    /// <summary>
+    /// The entries as the caller's handler sees them; CANCEL is the menu dismissed without a
+    /// choice.
+    /// </summary>
+    public enum Command
+    {
+        CANCEL,
+        NEWLAYOUT,
+        FROMTEMPLATE,
+        DELETE,
+        RENAME,
+        MOVECOPY,
+        PAGESETUP,
+        PLOT,
+        UPDATETHUMBNAIL,
+    }
+
+    /// <summary>
+    /// The handler gets each chosen entry first; an entry it does not take over (it returns
+    /// false) runs as the layout command of the drawing given to Invoke.
+    /// </summary>
+    public LayoutContextMenu(Func<Command, bool> handler)
+    {
+        _handler = menu => handler(menu == LayoutTabCtrl.Menu.NULL ? Command.CANCEL : (Command)Enum.Parse(typeof(Command), menu.ToString()))
+                           || RunDefault(menu);
+        _data    = LayoutMenuData.ContextMenu(_handler);
+    }
+
+    /// <summary>
+    /// Shows the menu for the layout at the index of the drawing, at the pointer, and returns once
+    /// it has closed.
+    /// </summary>
+    public void Invoke(Document doc, int index, IntPtr hwnd)
+    {
+        _doc = doc;
+        Show(index);
+        if (_popup == null || !_popup.IsOpen) return;
+
+        var frame = new DispatcherFrame();
+        EventHandler closed = (s, e) => frame.Continue = false;
+        _popup.Closed += closed;
+        Dispatcher.PushFrame(frame);
+        _popup.Closed -= closed;
+    }
+
+    bool RunDefault(LayoutTabCtrl.Menu menu)
+    {
+        string command;
+        switch (menu)
+        {
+            case LayoutTabCtrl.Menu.NEWLAYOUT:       command = "._LAYOUT _N "; break;
+            case LayoutTabCtrl.Menu.FROMTEMPLATE:    command = "._LAYOUT _T "; break;
+            case LayoutTabCtrl.Menu.DELETE:          command = "._LAYOUT _D "; break;
+            case LayoutTabCtrl.Menu.RENAME:          command = "._LAYOUT _R "; break;
+            case LayoutTabCtrl.Menu.MOVECOPY:        command = "._LAYOUT _C "; break;
+            case LayoutTabCtrl.Menu.PAGESETUP:       command = "._PAGESETUP "; break;
+            case LayoutTabCtrl.Menu.PLOT:            command = "._PLOT "; break;
+            case LayoutTabCtrl.Menu.UPDATETHUMBNAIL: command = "._UPDATETHUMBSNOW "; break;
+            default: return false;
+        }
+        _doc?.SendStringToExecute(command, true, false, false);
+        return true;
+    }
 
     public LayoutContextMenu(Func<LayoutTabCtrl.Menu, bool> handler)
     {

@@ -13,6 +13,12 @@ namespace Autodesk.AutoCAD.LivePreview
     public class LivePreviewBindings : DependencyObject
     {
         /// <summary>
+        /// Readonly object used to specify the LivePreview is ended. It is declared first because
+        /// the Value and Target properties below take it as their default.
+        /// </summary>
+        public static readonly object mEndPreview = new object();
+
+        /// <summary>
         /// Identifies the LivePreview.IsPreviewable attached property.
         /// </summary>
         public static readonly DependencyProperty IsPreviewableProperty = DependencyProperty.RegisterAttached("IsPreviewable", typeof(bool), typeof(LivePreviewBindings), new UIPropertyMetadata(false, IsPreviewableChangedCallback));
@@ -37,7 +43,7 @@ namespace Autodesk.AutoCAD.LivePreview
         /// <summary>
         /// Identifies the LivePreview.IsMarked attached property.
         /// </summary>
-        public static readonly DependencyProperty IsMarkedProperty = DependencyProperty.RegisterAttached("IsMarked", typeof(bool), typeof(PreviewContextManager), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsMarkedProperty = DependencyProperty.RegisterAttached("IsMarked", typeof(bool), typeof(LivePreviewBindings), new UIPropertyMetadata(false));
 
         /// <summary>
         /// Identifies the LivePreview.Rule attached property.
@@ -49,11 +55,6 @@ namespace Autodesk.AutoCAD.LivePreview
         /// Identifies the LivePreview.PreviewDelay attached property.
         /// </summary>
         public static readonly DependencyProperty PreviewDelayProperty = DependencyProperty.RegisterAttached("PreviewDelay", typeof(short), typeof(LivePreviewBindings), new UIPropertyMetadata((short)-1));
-
-        /// <summary>
-        /// Readonly object used to specify the LivePreview is ended
-        /// </summary>
-        public static readonly object mEndPreview = new object();
 
         /// <summary>
         /// Static getter for LivePreview.IsPreviewable attached property
@@ -147,24 +148,22 @@ namespace Autodesk.AutoCAD.LivePreview
         }
 
         /// <summary>
-        /// Static getter for LivePreview.IsEvaluated attached property (read-only)
+        /// Static getter for LivePreview.IsMarked attached property (read-only)
         /// Sets the target state of value being investigated for evaluation of preview context, largely consumed by the behavior
         /// </summary>
         /// <param name="obj">target dependencyobject</param>
         /// <returns>whether the given element is evaluated or not</returns>
-        public static bool IsEvaluated(DependencyObject obj)
+        public static bool GetIsMarked(DependencyObject obj)
         {
-            // IsEvaluated reads the IsMarked property; the two names refer to the same stored
-            // flag.
             return (bool)obj.GetValue(IsMarkedProperty);
         }
 
         /// <summary>
-        /// Static setter for LivePreview.IsEvaluated attached property (read-only)
+        /// Static setter for LivePreview.IsMarked attached property (read-only)
         /// </summary>
         /// <param name="obj">target dependencyobject</param>
         /// <param name="value">value to set</param>
-        public static void SetIsEvaluated(DependencyObject obj, bool value)
+        public static void SetIsMarked(DependencyObject obj, bool value)
         {
             // The flag records that the element was already looked at, so context evaluation is
             // not repeated.
@@ -224,6 +223,15 @@ namespace Autodesk.AutoCAD.LivePreview
                 // that a preview has ended.
                 return mEndPreview;
             }
+        }
+
+        /// <summary>
+        /// The preview manager listens to the events below from the first use of these
+        /// properties on.
+        /// </summary>
+        static LivePreviewBindings()
+        {
+            PreviewContextManager.Initialize();
         }
 
         #region event handlers

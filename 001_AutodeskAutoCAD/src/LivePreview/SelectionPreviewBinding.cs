@@ -39,7 +39,7 @@ namespace Autodesk.AutoCAD.LivePreview
             // TwoWay lets a control edit write back into the selection's common properties, not
             // only read them.
             Binding binding = new Binding(Path);
-            binding.Source = Application.UIBindings;
+            binding.Source = Autodesk.AutoCAD.ApplicationServices.Application.UIBindings;
             binding.Mode = BindingMode.TwoWay;
             binding.Converter = Converter;
 

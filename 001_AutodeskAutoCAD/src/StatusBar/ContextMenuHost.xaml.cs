@@ -60,7 +60,7 @@ namespace Autodesk.AutoCAD.StatusBar
         /// </summary>
         /// <param name="item"></param>
         /// <param name="point"></param>
-        internal static void TrackPopupMenu(MenuItem item, Point point)
+        internal static void TrackPopupMenu(System.Windows.Controls.MenuItem item, Point point)
         {           
             ContextMenuHost menuHost = new ContextMenuHost();
             // Callers pass pixels; the window's Left and Top are in device-independent units.

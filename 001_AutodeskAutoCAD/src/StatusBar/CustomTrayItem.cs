@@ -36,9 +36,11 @@ namespace Autodesk.AutoCAD.StatusBar
                 return true;
 
             bool useTransitions = true;
-            // The result of GoToState becomes the return value, so a state with no matching visual
-            // state is reported as unhandled.
-            return VisualStateManager.GoToState((FrameworkElement)null, state, useTransitions);
+            // The states belong to the element that shows this item. The result of GoToState
+            // becomes the return value, so a state with no matching visual state, or an item that
+            // is not shown, is reported as unhandled.
+            FrameworkElement element = StatusBarService.GetItemContainer(this);
+            return element != null && VisualStateManager.GoToState(element, state, useTransitions);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Autodesk.AutoCAD.StatusBar
 
         public static readonly DependencyProperty CheckedImageProperty =
             DependencyProperty.Register("CheckedImage", typeof(
-                System.Windows.Media.ImageSource), typeof(StatusBarItem),
+                System.Windows.Media.ImageSource), typeof(MenuItem),
                     new UIPropertyMetadata(null));
         /// <summary>
         /// Gets or sets a flag to indicate the checked state of the Statusbar Menu item

@@ -90,14 +90,14 @@ namespace Autodesk.AutoCAD.StatusBar
         {
             if (value < 0)
             {
-                value = Maximum - value;
+                value = Maximum + value;
             }
 
-            value = (value * 100) / ((Maximum == Minimum) ? 1 : (Maximum - Minimum));
+            value = ((value - Minimum) * 100) / ((Maximum == Minimum) ? 1 : (Maximum - Minimum));
 
             if (mProgressBar != null)
             {
-                mProgressBar.Value = Value;
+                mProgressBar.Value = value;
             }
 
             if (mLiveProgressBar != null)

@@ -41,14 +41,15 @@ namespace Autodesk.AutoCAD.StatusBar
             // answers it.
             if (e.Handled)
                 return;
-			// Tray items and ordinary items live in separate ItemsControls, so the lookup must use
-			// the matching one.
-			FrameworkElement container = e.Item is TrayItem ? mTrayItems.FindContainer(e.Item) : mItems.FindContainer(e.Item);
+			// Tray items and panes live in separate ItemsControls, so the lookup must use the
+			// matching one; a pane is either an ordinary or an additional item.
+			FrameworkElement container = e.Item is TrayItem ? mTrayItems.FindContainer(e.Item) : mItems.FindContainer(e.Item) ?? mAdditionalItems.FindContainer(e.Item);
 			if (container != null && container.IsVisible)
 			{
 				Point p = container.PointToScreen(new Point(0, 0));
 				Size s = new Size(container.ActualWidth, container.ActualHeight);
 				e.Rect = new Rect(p, s);
+				e.Container = container;
 				e.Handled = true;
 			}
         }

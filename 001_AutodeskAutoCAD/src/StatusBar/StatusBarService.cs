@@ -178,6 +178,16 @@ namespace Autodesk.AutoCAD.StatusBar
             return e.Handled;
         }
 
+        /// <summary>
+        /// The element that shows the item, from the same listeners; null when none shows it.
+        /// </summary>
+        internal static FrameworkElement GetItemContainer(StatusBarItem item)
+        {
+            NeedItemRectEventArgs e = new NeedItemRectEventArgs(item);
+            NeedItemRect?.Invoke(null, e);
+            return e.Container;
+        }
+
         internal static event EventHandler<NeedItemRectEventArgs> NeedItemRect;
         #endregion
 
@@ -201,6 +211,8 @@ namespace Autodesk.AutoCAD.StatusBar
                 get;
                 private set;
             }
+
+            public FrameworkElement Container { get; set; }
         }
 
         internal class UpdateMessageEventArgs : HandledEventArgs

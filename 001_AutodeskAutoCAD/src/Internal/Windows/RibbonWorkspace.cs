@@ -82,14 +82,14 @@ namespace Autodesk.AutoCAD.Internal.Windows
 			string strId = string.Empty;
 			foreach (WSRibbonTabSourceReference wsRibbonTabReference in mWorkspaceRoot.WorkspaceTabs)
 			{
-				strId = RibbonUtil.FormatId(wsRibbonTabReference.MenuGroup, wsRibbonTabReference.TabId);
+				strId = Autodesk.AutoCAD.Ribbon.RibbonUtil.FormatId(wsRibbonTabReference.MenuGroup, wsRibbonTabReference.TabId);
 				// Only the first reference for a given id is kept; later duplicates in
 				// WorkspaceTabs never receive the live tab state.
 				if (!wsRibbonTabSourceReferenceMap.ContainsKey(strId))
 					wsRibbonTabSourceReferenceMap.Add(strId, wsRibbonTabReference);
 			}
 
-			Autodesk.AutoCAD.Ribbon.RibbonUtil.CopyRibbonControlProperties( this, mWorkspaceRoot );
+			Autodesk.AutoCAD.Ribbon.RibbonUtil.CopyRibbonControlProperties( ribbonControl, workspaceRoot );
 
 			foreach (RibbonTab rTab in ribbonControl.Tabs)
 			{
@@ -190,7 +190,7 @@ namespace Autodesk.AutoCAD.Internal.Windows
 			string menuGroup;
 			string tId;
 
-			RibbonUtil.SplitId(tabId, out menuGroup, out tId);
+			Autodesk.AutoCAD.Ribbon.RibbonUtil.SplitId(tabId, out menuGroup, out tId);
 						
 			foreach (WSRibbonTabSourceReference wsRibbonTabReference in mWorkspaceRoot.WorkspaceTabs)
 			{
