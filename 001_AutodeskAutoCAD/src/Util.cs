@@ -1,5 +1,7 @@
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Autodesk.AutoCAD
@@ -73,6 +75,53 @@ namespace Autodesk.AutoCAD
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The element of that name below the element, or null.
+        /// </summary>
+        public static DependencyObject FindChildByName(DependencyObject element, string name)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(element, i);
+                if (child is FrameworkElement fe && fe.Name == name)
+                    return child;
+                DependencyObject found = FindChildByName(child, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        public static StringCollection CreateStringCollection(params string[] strings)
+        {
+            var collection = new StringCollection();
+            collection.AddRange(strings);
+            return collection;
+        }
+
+        /// <summary>
+        /// A child dimension style, the variant of a style for one kind of dimension, is named
+        /// after its parent with "$" and a digit, e.g. "Standard$0".
+        /// </summary>
+        public static bool IsChildDimStyle(string name)
+        {
+            return name != null && name.Length > 2 && name[name.Length - 2] == '$' && char.IsDigit(name[name.Length - 1]);
+        }
+
+        public static ICommand CreateDelegateCommand(Action execute)
+        {
+            return new DelegateCommand(execute);
+        }
+
+        sealed class DelegateCommand : ICommand
+        {
+            readonly Action mExecute;
+            public DelegateCommand(Action execute) { mExecute = execute; }
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+            public bool CanExecute(object parameter) => true;
+            public void Execute(object parameter) => mExecute();
         }
 
         public static FrameworkElement FindContainer(this ItemsControl itemsControl, object item)

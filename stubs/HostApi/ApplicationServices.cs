@@ -51,6 +51,23 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public delegate void ProfileEventHandler(object sender, ProfileEventArgs e);
 
+    public class SystemVariableChangedEventArgs : EventArgs
+    {
+        public SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
+        public string Name { get; }
+        public bool Changed { get; }
+    }
+
+    public delegate void SystemVariableChangedEventHandler(object sender, SystemVariableChangedEventArgs e);
+
+    // The host's in-place text editor, while one is open.
+    public class InplaceTextEditor
+    {
+        public static InplaceTextEditor Current { get; } = new InplaceTextEditor();
+        public bool AutoListEnabled { get; set; } = true;
+        public bool NumberingEnabled { get; set; }
+    }
+
     public class UserConfigurationManager
     {
         public event ProfileEventHandler CurrentProfileChanged;
@@ -88,6 +105,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class Window
     {
         public IntPtr Handle { get; set; }
+#if NETCOREAPP
+        public System.Windows.Size DeviceIndependentSize { get; set; } = new System.Windows.Size(1280, 800);
+#endif
     }
 
     public sealed class DocumentLock : IDisposable
@@ -229,6 +249,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["ACADVER"] = "24.3s",
             ["MENUNAME"] = "main",
             ["CPROFILE"] = "<<Unnamed Profile>>",
+            ["LAYOUTTAB"] = (short)1,
+            ["SDI"] = (short)0,
+            ["FILETABTHUMBHOVER"] = (short)0,
             ["ROAMABLEROOTPREFIX"] = System.IO.Path.GetTempPath(),
             ["TRUSTEDPATHS"] = "",
             ["CMDECHO"] = (short)1,
@@ -240,6 +263,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static event BeginQuitEventHandler BeginQuit;
         public static event EventHandler Idle;
+        public static event SystemVariableChangedEventHandler SystemVariableChanged;
 #if NETCOREAPP
         public static event PreTranslateMessageEventHandler PreTranslateMessage;
 #endif
@@ -260,7 +284,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             {
                 value = Convert.ChangeType(value, old.GetType());
             }
+            bool changed = !Equals(old, value);
             systemVariables[name] = value;
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, changed));
         }
 
         // The host's DIESEL evaluator; the stand-in has none and gives the text back as it is.

@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.DatabaseServices namespace: an in-memory drawing
-// database with its named objects dictionary, transactions and extended records.
+// database with its named objects dictionary, its layouts (Model and Layout1 to start with),
+// transactions and extended records.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +19,41 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal ObjectId(DBObject target) { Target = target; }
         internal DBObject Target { get; }
+        public static ObjectId Null => new ObjectId();
+        public bool IsNull => Target == null;
+    }
+
+    public struct DBDictionaryEntry
+    {
+        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
+        public string Key { get; }
+        public ObjectId Value { get; }
+    }
+
+    public class Layout : DBObject
+    {
+        public string LayoutName { get; set; }
+        public int TabOrder { get; set; }
+        public bool TabSelected { get; set; }
+        public bool ModelType => TabOrder == 0;
+    }
+
+    // The layouts of the active drawing, by name.
+    public class LayoutManager
+    {
+        public static LayoutManager Current { get; } = new LayoutManager();
+
+        public string CurrentLayout { get; set; } = "Model";
+
+        public void RenameLayout(string oldName, string newName)
+        {
+            Database db = ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
+            if (db == null || !db.Layouts.Contains(oldName)) throw new Runtime.Exception("eKeyNotFound");
+            var layout = (Layout)db.Layouts.GetAt(oldName).Target;
+            db.Layouts.Remove(oldName);
+            layout.LayoutName = newName;
+            db.Layouts.SetAt(newName, layout);
+        }
     }
 
     public class DBObject : IDisposable
@@ -26,7 +62,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Dispose() { }
     }
 
-    public class DBDictionary : DBObject
+    public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>
     {
         private readonly Dictionary<string, DBObject> entries = new Dictionary<string, DBObject>(StringComparer.OrdinalIgnoreCase);
 
@@ -40,6 +76,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public ObjectId GetAt(string entryName) => entries[entryName].ObjectId;
+
+        public void Remove(string entryName) => entries.Remove(entryName);
+
+        public IEnumerator<DBDictionaryEntry> GetEnumerator()
+        {
+            foreach (KeyValuePair<string, DBObject> entry in entries) yield return new DBDictionaryEntry(entry.Key, entry.Value.ObjectId);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Xrecord : DBObject
@@ -68,17 +113,26 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Database
     {
         private readonly DBDictionary namedObjects = new DBDictionary();
+        internal readonly DBDictionary Layouts = new DBDictionary();
 
-        public Database() { namedObjects.ObjectId = new ObjectId(namedObjects); }
+        public Database()
+        {
+            namedObjects.ObjectId = new ObjectId(namedObjects);
+            Layouts.ObjectId = new ObjectId(Layouts);
+            Layouts.SetAt("Model", new Layout { LayoutName = "Model", TabOrder = 0, TabSelected = true });
+            Layouts.SetAt("Layout1", new Layout { LayoutName = "Layout1", TabOrder = 1 });
+        }
 
         public string Filename { get; internal set; } = "";
         public ObjectId NamedObjectsDictionaryId => namedObjects.ObjectId;
+        public ObjectId LayoutDictionaryId => Layouts.ObjectId;
         public TransactionManager TransactionManager { get; } = new TransactionManager();
     }
 
     public class TransactionManager
     {
         public Transaction StartTransaction() => new Transaction();
+        public Transaction StartOpenCloseTransaction() => new Transaction();
     }
 
     public class Transaction : IDisposable

@@ -15,6 +15,28 @@ namespace Autodesk.AutoCAD.Internal
         public static void SetHelpContext(string context, string topic) { }
         public static void SetFocusToDwgView() { }
         public static void NotifyStatusBarServiceReady() { }
+        public static void DoHelpForCommand(string command) { }
+        public static bool IsFlagOn(int flag, bool defaultValue) => defaultValue;
+    }
+
+    // The in-place text editor's automatic numbering and stacking; nothing is edited here.
+    public static class TextIPEUtils
+    {
+        public static void RestartAutoNumbering() { }
+        public static void ContinueAutoNumbering() { }
+        public static void UndoAutoNumbering() { }
+        public static void RedoAutoNumbering() { }
+        public static void Unstack() { }
+        public static bool Horizontal() => false;
+        public static bool Diagonal() => false;
+        public static void StackProperties() { }
+    }
+
+    public enum ColorThemeEnum { ColorThemeEnum_Dark, ColorThemeEnum_Light }
+
+    public static class ActiveThemeColor
+    {
+        public static ColorThemeEnum CurrentTheme { get; set; }
     }
 
     public static class SubSetting
@@ -180,5 +202,19 @@ namespace Autodesk.AutoCAD.Internal.Windows
         public static ClicUi Instance() => instance;
         public event EventHandler<ClicUiEventArgs> ClicUiDisplay;
         public void SendUiAction(byte[] action, int x, int y, int width, int height) { }
+    }
+}
+
+namespace Autodesk.AutoCAD.Internal.Reactors
+{
+    public class WorkspaceEventArgs : EventArgs { }
+
+    public delegate void WorkspaceEventHandler(object sender, WorkspaceEventArgs e);
+
+    public class CuiEventManager
+    {
+        private static readonly CuiEventManager instance = new CuiEventManager();
+        public static CuiEventManager Instance() => instance;
+        public event WorkspaceEventHandler WorkspaceRestore;
     }
 }

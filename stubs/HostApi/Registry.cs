@@ -63,8 +63,13 @@ namespace Autodesk.AutoCAD.Runtime
         public int ProductLcid { get; set; } = 1033;
     }
 
+    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Paper }
+
     public static class Utilities
     {
+        // The host's reserved names, in English or (localized) in the product's language.
+        public static string GetReservedString(ReservedStringEnumType type, bool localized) => type.ToString();
+
         // Reads a value of the product's registry key, or of its redirection when one is set.
         public static string GetRedirectedRegistryValue(string subKey, string name)
         {

@@ -24,10 +24,11 @@ namespace Autodesk.AutoCAD.UserControls
         public bool CanShowLayoutPreview
         {
             get => (bool)GetValue(CanShowLayoutPreviewProperty);
-            // This setter runs only for direct CLR assignments; it never stores the value, and
-            // bindings go through OnPropertyChanged instead.
+            // This setter runs only for direct CLR assignments; bindings go through
+            // OnPropertyChanged instead.
             set
             {
+                SetValue(CanShowLayoutPreviewProperty, value);
                 if (value == false)
                 {
                     if (mStoryTarget != null)

@@ -1,11 +1,49 @@
-// Stand-in for the CAD host's palette window, Autodesk.AutoCAD.Windows.PaletteSet: a named set
-// that keeps what is set; no window of its own.
+// Stand-in for the CAD host's palette window, Autodesk.AutoCAD.Windows.PaletteSet: a named set of
+// visuals that keeps what is set; no window of its own. Setting Size raises SizeChanged.
+using System;
+using System.Collections.Generic;
+using System.Windows.Media;
+
 namespace Autodesk.AutoCAD.Windows
 {
+    [Flags]
+    public enum DockSides { None = 0, Left = 0x1000, Right = 0x2000, Top = 0x4000, Bottom = 0x8000 }
+
+    [Flags]
+    public enum PaletteSetStyles { ShowPropertiesMenu = 0x2, ShowAutoHideButton = 0x4, ShowCloseButton = 0x8, NameEditable = 0x10, Snappable = 0x20 }
+
+    public class PaletteSetSizeEventArgs : EventArgs
+    {
+        public PaletteSetSizeEventArgs(double width, double height) { Width = width; Height = height; }
+        public double Width { get; }
+        public double Height { get; }
+    }
+
+    public delegate void PaletteSetSizeEventHandler(object sender, PaletteSetSizeEventArgs e);
+
     public class PaletteSet
     {
+        private System.Drawing.Size size;
+
         public PaletteSet(string name) { Name = name; }
+        public PaletteSet(string name, Guid toolId) : this(name) { Id = toolId; }
+
         public string Name { get; set; }
+        public Guid Id { get; }
         public bool Visible { get; set; }
+        public DockSides DockEnabled { get; set; }
+        public DockSides Dock { get; set; }
+        public PaletteSetStyles Style { get; set; }
+        public Dictionary<string, Visual> Visuals { get; } = new Dictionary<string, Visual>();
+
+        public System.Drawing.Size Size
+        {
+            get { return size; }
+            set { size = value; SizeChanged?.Invoke(this, new PaletteSetSizeEventArgs(value.Width, value.Height)); }
+        }
+
+        public event PaletteSetSizeEventHandler SizeChanged;
+
+        public void AddVisual(string name, Visual control, bool bResizeContentToPaletteSize) { Visuals[name] = control; }
     }
 }

@@ -23,10 +23,12 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
             {
                 var hintItem = new CommandSysvarHintItem(item);
                 hints.Add(hintItem);
+                // Only the first item, the best completion, is tested for an exact match.
                 if (index == 0 &&
                     HintNameComparer.Match(item.Value, Context.UserInput,
                         true) == HintMatchType.HundredPercentMatch)
                     hundredPercentMatch = hintItem;
+                index++;
             }
 
             // hundredPercentMatch stays null when no tested item matches the user input exactly.

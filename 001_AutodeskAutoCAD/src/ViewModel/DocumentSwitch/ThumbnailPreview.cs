@@ -11,6 +11,11 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
     /// Carries one requested action and the sheet name it applies to, passed to the tile's action
     /// handler.
     /// </summary>
+    /// <summary>
+    /// Carries out what a thumbnail tile asks for (publish, plot, activate or preview a layout).
+    /// </summary>
+    internal delegate void ThumbnailActionDelegate(ThumbnailActionData data);
+
     class ThumbnailActionData
     {
         public enum ActionType
@@ -150,7 +155,7 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
                     ThumbnailActionData tad = new ThumbnailActionData();
                     tad.Action = ThumbnailActionData.ActionType.PreviewActivateLayout;
                     tad.ActionTargetName = s_pending_preview.Name;
-                    s_pending_preview.PerformThumbnailAction(tad);
+                    s_pending_preview.PerformThumbnailAction?.Invoke(tad);
                     s_pending_preview = null;
                 }
             }
