@@ -12,10 +12,13 @@ namespace Autodesk.AutoCAD
     /// </summary>
     public static class Util
     {
-        public static void VerifyNullArguments(object argument)
+        public static void VerifyNullArguments(params object[] arguments)
         {
-            if (argument == null)
-                throw new ArgumentNullException(nameof(argument));
+            foreach (object argument in arguments)
+            {
+                if (argument == null)
+                    throw new ArgumentNullException(nameof(arguments));
+            }
         }
 
         /// <summary>
@@ -46,6 +49,153 @@ namespace Autodesk.AutoCAD
             return new Point(point.X / scale.X, point.Y / scale.Y);
         }
 
+        public static Size FromPixelToDIP(this Size size)
+        {
+            Vector scale = DeviceIndependentScale;
+            return new Size(size.Width / scale.X, size.Height / scale.Y);
+        }
+
+        public static Point FromDIPToPixel(this Point point)
+        {
+            Vector scale = DeviceIndependentScale;
+            return new Point(point.X * scale.X, point.Y * scale.Y);
+        }
+
+        public static Size FromDIPToPixel(this Size size)
+        {
+            Vector scale = DeviceIndependentScale;
+            return new Size(size.Width * scale.X, size.Height * scale.Y);
+        }
+
+        /// <summary>
+        /// The element's size as laid out, or as set where it has not been laid out yet.
+        /// </summary>
+        public static Size GetSize(this FrameworkElement element)
+        {
+            return element.IsLoaded ? new Size(element.ActualWidth, element.ActualHeight) : new Size(element.Width, element.Height);
+        }
+
+        /// <summary>
+        /// A native rectangle in pixels as a rectangle in device-independent units, moved by the
+        /// offsets given.
+        /// </summary>
+        public static Rect NativeRectToManagedRect(Win32.RECT rect, double offsetX, double offsetY)
+        {
+            Point topLeft = new Point(rect.Left, rect.Top).FromPixelToDIP();
+            Point bottomRight = new Point(rect.Right, rect.Bottom).FromPixelToDIP();
+            return new Rect(topLeft.X + offsetX, topLeft.Y + offsetY, bottomRight.X - topLeft.X, bottomRight.Y - topLeft.Y);
+        }
+
+        /// <summary>
+        /// The drawing area of the main window on the screen, in device-independent units; empty
+        /// when the main window has no handle.
+        /// </summary>
+        public static Rect GetCanvasRect()
+        {
+            IntPtr handle = ApplicationServices.Core.Application.MainWindow.Handle;
+            if (handle == IntPtr.Zero || !Win32.GetWindowRect(handle, out Win32.RECT rect))
+                return Rect.Empty;
+            return NativeRectToManagedRect(rect, 0.0, 0.0);
+        }
+
+        /// <summary>
+        /// What the window shows on the screen now, as a bitmap.
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapSource CaptureScreen(IntPtr handle)
+        {
+            Win32.GetWindowRect(handle, out Win32.RECT rect);
+            int width = Math.Max(1, rect.Right - rect.Left), height = Math.Max(1, rect.Bottom - rect.Top);
+            using (var bitmap = new System.Drawing.Bitmap(width, height))
+            {
+                using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+                    graphics.CopyFromScreen(rect.Left, rect.Top, 0, 0, bitmap.Size);
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr handle);
+
+        /// <summary>
+        /// The side of the drawing area that a docked window keeps to.
+        /// </summary>
+        internal static Windows.DockPosition ParseDockPosition(Windows.Direction direction)
+        {
+            if (direction.HasFlag(Windows.Direction.Top)) return Windows.DockPosition.Top;
+            if (direction.HasFlag(Windows.Direction.Bottom)) return Windows.DockPosition.Bottom;
+            if (direction.HasFlag(Windows.Direction.Left)) return Windows.DockPosition.Left;
+            if (direction.HasFlag(Windows.Direction.Right)) return Windows.DockPosition.Right;
+            return Windows.DockPosition.None;
+        }
+
+        /// <summary>
+        /// Adds a copy of the button the dictionary holds under the key to the panel, its Click
+        /// going to the handler; null when the dictionary has no button there.
+        /// </summary>
+        public static Button AddButton(ResourceDictionary resources, string key, RoutedEventHandler click, Panel panel)
+        {
+            if (!(resources[key] is Style style))
+                return null;
+            var button = new Button { Style = style };
+            button.Click += click;
+            panel.Children.Add(button);
+            return button;
+        }
+
+        public static MenuItem AddChildtoContextMenu(ContextMenu menu, string header, RoutedEventHandler click, bool isEnabled = true)
+        {
+            var item = new MenuItem { Header = header, IsEnabled = isEnabled };
+            if (click != null)
+                item.Click += click;
+            menu.Items.Add(item);
+            return item;
+        }
+
+        public static MenuItem AddChildToMenu(MenuItem menu, string header, RoutedEventHandler click)
+        {
+            var item = new MenuItem { Header = header };
+            item.Click += click;
+            menu.Items.Add(item);
+            return item;
+        }
+
+        /// <summary>
+        /// Runs the command line in the drawing, cancelling what runs there first; a usage entry
+        /// records it under its name when one is given.
+        /// </summary>
+        public static void RunCommand(ApplicationServices.Document doc, string command, string usageName, bool cancelRunning)
+        {
+            if (!string.IsNullOrEmpty(usageName))
+                CIPClickedLog(usageName);
+            doc.SendStringToExecute((cancelRunning ? "\x03\x03" : "") + command + " ", true, false, false);
+        }
+
+        /// <summary>
+        /// Records a click in the usage log (QuickViewUtil's entry).
+        /// </summary>
+        public static void CIPClickedLog(string value)
+        {
+            Windows.QuickView.QuickViewUtil.CIPClickedLog(value);
+        }
+
+        /// <summary>
+        /// Sends the command line to the drawing given, or to the active one.
+        /// </summary>
+        public static void SendStringToExecute(ApplicationServices.Document doc, string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand, bool cancelRunning)
+        {
+            doc = doc ?? ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            doc?.SendStringToExecute((cancelRunning ? "\x03\x03" : "") + command + " ", activate, wrapUpInactiveDoc, echoCommand);
+        }
+
         public static T FindVisualParent<T>(this DependencyObject element) where T : DependencyObject
         {
             for (DependencyObject parent = VisualTreeHelper.GetParent(element); parent != null; parent = VisualTreeHelper.GetParent(parent))
@@ -57,9 +207,10 @@ namespace Autodesk.AutoCAD
         }
 
         /// <summary>
-        /// The first T below the element, searched breadth first.
+        /// The first T below the element, searched breadth first; with a name, the first of that
+        /// name.
         /// </summary>
-        public static T FindVisualChild<T>(this DependencyObject element) where T : DependencyObject
+        public static T FindVisualChild<T>(this DependencyObject element, string name = null) where T : DependencyObject
         {
             var queue = new Queue<DependencyObject>();
             queue.Enqueue(element);
@@ -69,7 +220,7 @@ namespace Autodesk.AutoCAD
                 for (int i = 0; i < VisualTreeHelper.GetChildrenCount(current); i++)
                 {
                     DependencyObject child = VisualTreeHelper.GetChild(current, i);
-                    if (child is T found)
+                    if (child is T found && (name == null || (child as FrameworkElement)?.Name == name))
                         return found;
                     queue.Enqueue(child);
                 }
@@ -122,6 +273,14 @@ namespace Autodesk.AutoCAD
             public event EventHandler CanExecuteChanged { add { } remove { } }
             public bool CanExecute(object parameter) => true;
             public void Execute(object parameter) => mExecute();
+        }
+
+        /// <summary>
+        /// The adorner layer above the element, or null when nothing above it holds one.
+        /// </summary>
+        public static System.Windows.Documents.AdornerLayer CreateAdornerLayer(this FrameworkElement element)
+        {
+            return System.Windows.Documents.AdornerLayer.GetAdornerLayer(element);
         }
 
         public static FrameworkElement FindContainer(this ItemsControl itemsControl, object item)

@@ -18,5 +18,69 @@ namespace Autodesk.Internal.Windows
 
     public class RibbonCompositeItem : RibbonItem { }
 
+    // A ribbon tooltip with the help it opens on F1.
+    public class ToolTip : System.Windows.Controls.ToolTip
+    {
+        public System.Uri HelpSource { get; set; }
+        public string HelpTopic { get; set; }
+    }
+
     public class RibbonPlaceholder : RibbonItem { }
+}
+
+namespace Autodesk.Internal.Windows
+{
+    using System.Windows.Documents;
+    using System.Windows.Media;
+    using System.Windows.Shapes;
+
+    public enum AdornerPosition { CenterTopLeft, CenterTopRight, CenterBottomLeft, CenterBottomRight }
+
+    // An adorner that shows one element, centred on a corner of the adorned element.
+    public class FrameworkElementAdorner : Adorner
+    {
+        private FrameworkElement child;
+
+        public FrameworkElementAdorner(UIElement adornedElement) : base(adornedElement) { }
+
+        public AdornerPosition ChildPosition { get; set; }
+
+        public FrameworkElement Child
+        {
+            get { return child; }
+            set
+            {
+                if (child != null) RemoveVisualChild(child);
+                child = value;
+                if (child != null) AddVisualChild(child);
+            }
+        }
+
+        protected override int VisualChildrenCount => child == null ? 0 : 1;
+        protected override Visual GetVisualChild(int index) => child;
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            child?.Measure(constraint);
+            return AdornedElement.RenderSize;
+        }
+
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            if (child == null) return finalSize;
+            Size size = child.DesiredSize;
+            bool right = ChildPosition == AdornerPosition.CenterTopRight || ChildPosition == AdornerPosition.CenterBottomRight;
+            bool bottom = ChildPosition == AdornerPosition.CenterBottomLeft || ChildPosition == AdornerPosition.CenterBottomRight;
+            double x = (right ? finalSize.Width : 0) - size.Width / 2;
+            double y = (bottom ? finalSize.Height : 0) - size.Height / 2;
+            child.Arrange(new Rect(new Point(x, y), size));
+            return finalSize;
+        }
+    }
+
+    // The notification badge; its shape is a small red dot.
+    public class Badge
+    {
+        private FrameworkElement mShape = new Ellipse { Width = 10, Height = 10, Fill = Brushes.Red };
+    }
 }

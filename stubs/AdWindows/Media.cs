@@ -1,6 +1,7 @@
 // Stand-in for the CAD host's UI framework: Autodesk.Windows.Media (a bitmap that adapts to the
 // screen's scale), Autodesk.Windows.Interop (a bitmap from a native handle), Autodesk.Windows.Themes
-// (the current palette theme) and the ribbon tooltip. Plain: the bitmaps are WPF's own.
+// and .Palettes (the current palette theme and its brushes) and the ribbon tooltip. Plain: the
+// bitmaps are WPF's own, the brushes the system's.
 using System;
 using System.Windows;
 using System.Windows.Interop;
@@ -48,14 +49,45 @@ namespace Autodesk.Windows.Interop
 
 namespace Autodesk.Windows.Themes
 {
+    // The palette theme's brushes; plain: the system colours.
     public class PaletteTheme
     {
         public bool IsDark { get; set; }
+        public Brush FileTabsRowBackgroundBrush { get; set; } = SystemColors.ControlBrush;
+        public Brush FileTabsInactiveBackgroundBrush { get; set; } = SystemColors.ControlBrush;
+        public Brush FileTabsInactiveInverseBackgroundBrush { get; set; } = SystemColors.ControlBrush;
+        public Brush FileTabsInnerHighlightBrush { get; set; } = SystemColors.HighlightBrush;
+        public Brush FileTabsHighlightBrush { get; set; } = SystemColors.HighlightBrush;
+        public Brush FileTabsInverseHighlightBrush { get; set; } = SystemColors.HighlightBrush;
+        public Brush FileTabsActiveBackgroundBrush { get; set; } = SystemColors.WindowBrush;
+        public Brush FileTabsActiveInverseBackgroundBrush { get; set; } = SystemColors.WindowBrush;
+        public Brush FileTabsHorizListBoxBackgroundBrush { get; set; } = SystemColors.ControlBrush;
+        public Brush ActiveTextBrush { get; set; } = SystemColors.ControlTextBrush;
+        public Brush InactiveTextBrush { get; set; } = SystemColors.GrayTextBrush;
+        public Brush StatusBarTooltipBackgroundBrush { get; set; } = SystemColors.InfoBrush;
+        public Brush ContainerBorderBrush { get; set; } = SystemColors.ActiveBorderBrush;
+        public Brush ContainerBackgroundBrush { get; set; } = SystemColors.ControlBrush;
     }
 
     public class ThemeManager
     {
         public static ThemeManager Instance { get; } = new ThemeManager();
-        public PaletteTheme CurrentPaletteTheme { get; set; } = new PaletteTheme();
+        public static Autodesk.Windows.Palettes.PaletteSettings PaletteSettings { get; } = new Autodesk.Windows.Palettes.PaletteSettings();
+        public PaletteTheme CurrentPaletteTheme => PaletteSettings.CurrentTheme;
+    }
+
+    // Base of the theme classes: brushes as dependency properties.
+    public class ThemeBase : DependencyObject
+    {
+        public static DependencyProperty RegisterBrushDependencyProperty(string name, object defaultBrush, Type ownerType)
+            => DependencyProperty.Register(name, typeof(Brush), ownerType, new FrameworkPropertyMetadata(defaultBrush));
+    }
+}
+
+namespace Autodesk.Windows.Palettes
+{
+    public class PaletteSettings
+    {
+        public Autodesk.Windows.Themes.PaletteTheme CurrentTheme { get; set; } = new Autodesk.Windows.Themes.PaletteTheme();
     }
 }

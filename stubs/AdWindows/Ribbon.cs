@@ -20,11 +20,14 @@ namespace Autodesk.Windows
         public bool IsEnabled { get; set; } = true;
         public object ToolTip { get; set; }
         public object SourceObject { get; set; }
+        public Uri HelpSource { get; set; }
+        public string HelpTopic { get; set; }
     }
 
     public class RibbonCommandItem : RibbonItem, ICloneable
     {
         public ICommand CommandHandler { get; set; }
+        public object CommandParameter { get; set; }
         public object Clone() => MemberwiseClone();
     }
 
@@ -104,6 +107,25 @@ namespace Autodesk.Windows
     {
     }
 
+    public class ApplicationMenuItem : RibbonMenuItem
+    {
+    }
+
+    public class RibbonSplitButton : RibbonButton
+    {
+        public RibbonItem Current { get; set; }
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    // The help an item's tooltip opens on F1, as attached properties of its content.
+    public static class ToolTipHelpService
+    {
+        public static readonly System.Windows.DependencyProperty HelpSourceProperty =
+            System.Windows.DependencyProperty.RegisterAttached("HelpSource", typeof(Uri), typeof(ToolTipHelpService));
+        public static readonly System.Windows.DependencyProperty HelpTopicProperty =
+            System.Windows.DependencyProperty.RegisterAttached("HelpTopic", typeof(string), typeof(ToolTipHelpService));
+    }
+
     public class RibbonSeparator : RibbonItem
     {
     }
@@ -120,13 +142,21 @@ namespace Autodesk.Windows
     {
     }
 
-    public static class TaskDialog
+    // A task dialog read from the host's dialog file by id. Plain: no window of its own, so
+    // showing it answers Cancel (2).
+    public class TaskDialog
     {
         public static ImageSource DefaultWindowIcon { get; set; }
+        public System.Drawing.Icon CustomMainIcon { get; set; }
+
+        public static TaskDialog CreateFromFile(string source, string id) => new TaskDialog();
+        public static TaskDialog CreateFromFile(string source, string id, System.Collections.Generic.IDictionary<string, string> values) => new TaskDialog();
+        public int Show(IntPtr owner) => 2;
     }
 
     public static class ComponentManager
     {
+        public static IntPtr ApplicationWindow { get; set; }
         public static RibbonControl Ribbon { get; set; }
         public static PaletteMgr InfoCenterPaletteManager { get; } = new PaletteMgr();
         public static InfoToolbar InfoCenterToolBar { get; private set; }

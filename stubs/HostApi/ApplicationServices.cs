@@ -102,13 +102,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public void LaunchSubAwareModule(short resReqId, string courseId, string moduleId) { }
     }
 
-    public class Window
-    {
-        public IntPtr Handle { get; set; }
-#if NETCOREAPP
-        public System.Windows.Size DeviceIndependentSize { get; set; } = new System.Windows.Size(1280, 800);
-#endif
-    }
 
     public sealed class DocumentLock : IDisposable
     {
@@ -126,6 +119,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public string Name { get; }
         public Database Database { get; }
         public Editor Editor { get; } = new Editor();
+        public Windows.Window Window { get; } = new Windows.Window();
         public string CommandInProgress { get; private set; } = "";
 
         public event CommandEventHandler CommandWillStart;
@@ -180,7 +174,22 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event DocumentCollectionEventHandler DocumentActivated;
         public event DocumentLockModeChangedEventHandler DocumentLockModeChanged;
 
-        public Document MdiActiveDocument { get; private set; }
+        private Document active;
+
+        public event DocumentCollectionEventHandler DocumentToBeDeactivated;
+
+        // Making another drawing active deactivates the one before it.
+        public Document MdiActiveDocument
+        {
+            get { return active; }
+            set
+            {
+                if (value == active) return;
+                if (active != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(active));
+                active = value;
+                DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
+            }
+        }
         public Document CurrentDocument => MdiActiveDocument;
         public int Count => documents.Count;
 
@@ -189,7 +198,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             var document = new Document(name, filename);
             documents.Add(document);
-            MdiActiveDocument = document;
+            active = document;
             DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(document));
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
             return document;
@@ -202,7 +211,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             if (document == null) return;
             DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(document));
             documents.Remove(document);
-            MdiActiveDocument = documents.Count > 0 ? documents[documents.Count - 1] : null;
+            active = documents.Count > 0 ? documents[documents.Count - 1] : null;
         }
 
         internal void OnLockModeChanged(Document document, string globalCommandName, DocumentLockMode mode)
@@ -252,6 +261,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["LAYOUTTAB"] = (short)1,
             ["SDI"] = (short)0,
             ["FILETABTHUMBHOVER"] = (short)0,
+            ["FILETABSTATE"] = (short)1,
             ["ROAMABLEROOTPREFIX"] = System.IO.Path.GetTempPath(),
             ["TRUSTEDPATHS"] = "",
             ["CMDECHO"] = (short)1,
@@ -271,7 +281,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static bool IsInPlaceServer => false;
         public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
         public static Version Version { get; } = new Version(24, 3);
-        public static Window MainWindow { get; } = new Window();
+        public static Windows.Window MainWindow { get; } = new Windows.Window();
 
         public static object GetSystemVariable(string name)
         {
@@ -289,6 +299,12 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, changed));
         }
 
+#if NETCOREAPP
+        // The host shows the assembly's windows owned by its main window; here, WPF's own.
+        public static void ShowModelessWindow(this System.Windows.Window window) => window.Show();
+        public static bool? ShowModalWindow(System.Windows.Window window) => window.ShowDialog();
+#endif
+
         // The host's DIESEL evaluator; the stand-in has none and gives the text back as it is.
         public static string EvaluateDiesel(string expression) => expression;
 
@@ -302,5 +318,18 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             BeginQuit?.Invoke(null, new BeginQuitEventArgs());
         }
+    }
+}
+
+namespace Autodesk.AutoCAD.Windows
+{
+    // A window of the host: the main window or a drawing's window.
+    public class Window
+    {
+        public IntPtr Handle { get; set; }
+        public void Focus() { }
+#if NETCOREAPP
+        public System.Windows.Size DeviceIndependentSize { get; set; } = new System.Windows.Size(1280, 800);
+#endif
     }
 }

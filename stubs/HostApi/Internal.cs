@@ -17,6 +17,10 @@ namespace Autodesk.AutoCAD.Internal
         public static void NotifyStatusBarServiceReady() { }
         public static void DoHelpForCommand(string command) { }
         public static bool IsFlagOn(int flag, bool defaultValue) => defaultValue;
+        public static bool IsEditorReady => true;
+        public static bool IsDocumentInBlockEditor(ApplicationServices.Document document) => false;
+        public static bool IsAllowedToFloatDwgFrames() => false;
+        public static void DragOutDwgFrameWindow(IntPtr documentWindow) { }
     }
 
     // The in-place text editor's automatic numbering and stacking; nothing is edited here.
@@ -30,6 +34,25 @@ namespace Autodesk.AutoCAD.Internal
         public static bool Horizontal() => false;
         public static bool Diagonal() => false;
         public static void StackProperties() { }
+    }
+
+    // The host's task dialog file and the ids of its dialogs.
+    public static class QuadatorTaskDialogs
+    {
+        public static string Source() => "TaskDialogs.xml";
+        public const string StandardDuplicateNameError = "Standard.DuplicateNameError";
+        public const string StandardInvalidNameEmptyName = "Standard.InvalidName.EmptyName";
+        public const string StandardInvalidNameValueUnsupportedCharacters = "Standard.InvalidName.ValueUnsupportedCharacters";
+        public const string StandardInvalidNameValueTooLong = "Standard.InvalidName.ValueTooLong";
+        public const string PropertiesObjectsOnLockedLayers = "Properties.ObjectsOnLockedLayers";
+        public const string PropertiesObjectsMoveToFrozenOrOffLayers = "Properties.ObjectsMoveToFrozenOrOffLayers";
+        public const string LayerManagerCannotMakeCurrent = "LayerManager.CannotMakeCurrent";
+    }
+
+    // The host's block tools for the selection.
+    public static class BlockSpotTools
+    {
+        public static bool IsValidForTextToAttribute(ApplicationServices.Document document) => false;
     }
 
     public enum ColorThemeEnum { ColorThemeEnum_Dark, ColorThemeEnum_Light }
@@ -98,6 +121,8 @@ namespace Autodesk.AutoCAD.Internal
         public void LogIcQuery(string query, int paletteIndex) { }
         public void LogIcLaunch(string type, string group, string category, string title, string url) { }
         public void SetUaLaunchType(string type) { }
+        public void WaypointReachedWithStringAtt(string waypoint, string state, string attribute, string value) { }
+        public string getMacroString(string key) => key;
         public bool IsOperational() => false;
     }
 
@@ -210,6 +235,18 @@ namespace Autodesk.AutoCAD.Internal.Reactors
     public class WorkspaceEventArgs : EventArgs { }
 
     public delegate void WorkspaceEventHandler(object sender, WorkspaceEventArgs e);
+
+    // The host's main window events.
+    public class ApplicationEventManager
+    {
+        private static readonly ApplicationEventManager instance = new ApplicationEventManager();
+        public static ApplicationEventManager Instance() => instance;
+        public event EventHandler ApplicationMainWindowMoved;
+        public event EventHandler ApplicationMainWindowSized;
+        public event EventHandler ApplicationDockLayoutChanged;
+        public event EventHandler ApplicationMainWindowVisibleChanged;
+        public event EventHandler ApplicationDocumentFrameChanged;
+    }
 
     public class CuiEventManager
     {

@@ -91,10 +91,18 @@ namespace Autodesk.AutoCAD.Windows.Data
 
     public class CommandStack : List<string> { }
 
-    public class SystemVariable
+    public class SystemVariable : System.ComponentModel.INotifyPropertyChanged
     {
+        private object value;
         public string Name { get; set; }
-        public object Value { get; set; }
+
+        public object Value
+        {
+            get { return value; }
+            set { this.value = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Value))); }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     }
 
     public interface ILookup<T>

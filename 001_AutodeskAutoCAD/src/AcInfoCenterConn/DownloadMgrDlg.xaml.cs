@@ -7,7 +7,7 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
     /// <summary>
     /// Interaction logic for DownloadMgrDlg.xaml
     /// </summary>
-    public partial class DownloadMgrDlg : Window
+    public partial class DownloadMgrDlg : System.Windows.Window
     {
         public static readonly DependencyProperty DownloadTitleProperty = DependencyProperty.Register(
                                                                                 "DownloadTitle",

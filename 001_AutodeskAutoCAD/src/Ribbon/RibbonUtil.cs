@@ -17,6 +17,14 @@ namespace Autodesk.AutoCAD.Ribbon
             return new CommCntrAcCon().ReadProperty(rootKey, subKey, name, value);
         }
 
+        /// <summary>
+        /// Sends a command line to the active drawing.
+        /// </summary>
+        public static void SendStringToExecute(string command)
+        {
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.SendStringToExecute(command + " ", true, false, false);
+        }
+
         public static Autodesk.AutoCAD.Customization.RibbonAutoHideMode ConvertRibbonAutoHideMode(Autodesk.Internal.Windows.RibbonAutoHideMode mode)
         {
             return (Autodesk.AutoCAD.Customization.RibbonAutoHideMode)Enum.Parse(typeof(Autodesk.AutoCAD.Customization.RibbonAutoHideMode), mode.ToString());

@@ -176,7 +176,6 @@ namespace Autodesk.AutoCAD.Windows
                 return;
             }
             var currMousePos = e.GetPosition(CurrentDragSourceAdvisor.GetTopContainer());
-            var draggedElementData = mCurrentOrderTabCollection[mMainDraggedElementIndex];
             double mainDraggedElementOffset = currMousePos.X - mDragStartPoint.X;
 
             //Return if the mouse did not move in horizontal direction
@@ -688,7 +687,9 @@ namespace Autodesk.AutoCAD.Windows
                 // The index is read before the drag, because the window to detach is found from
                 // the tab's position at that moment.
                 var startIndex = ParentTabControl.ItemContainerGenerator.IndexFromContainer(mDraggedElt);
-                var closedDwgItem = Autodesk.AutoCAD.ViewModel.DocumentSwitch.FileTabsData.Instance.TabsCollection[startIndex];
+                // The dragged tab's own data: the parent may be a layout tab bar, whose items are not
+                // drawings.
+                var closedDwgItem = ParentTabControl.Items[startIndex] as WindowData;
 
                 Rect ddBound = Autodesk.AutoCAD.ViewModel.DocumentSwitch.FloatingFrameDragDropManager.GetDragDropBound();
                 // A drag is only started while the cursor is inside the drag-drop area, so
@@ -701,7 +702,8 @@ namespace Autodesk.AutoCAD.Windows
                 
                 if (isDraggingOutFrm)
                 {
-                    Autodesk.AutoCAD.Internal.Utils.DragOutDwgFrameWindow(((Window)closedDwgItem.DocWindow).Handle);
+                    if (closedDwgItem != null)
+                        Autodesk.AutoCAD.Internal.Utils.DragOutDwgFrameWindow(((Window)closedDwgItem.DocWindow).Handle);
                     isDraggingOutFrm = false;
                 }
             }

@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.Windows
     /// Borderless, transparent and non-activating window that changes the Win32 position messages
     /// so resizing from the top or left edges keeps the opposite edge fixed.
     /// </summary>
-    class FloatingWindow : Window, IResize
+    class FloatingWindow : System.Windows.Window, IResize
     {
         /// <summary>
         /// Custom message number; the window answers it with the result its parent window gives for

@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Internal;
 using Autodesk.AutoCAD.Windows;
 using System.Reflection;
+using RibbonCommandButton = Autodesk.AutoCAD.Customization.RibbonCommandButton;
 
 namespace Autodesk.AutoCAD.Internal.Windows
 {

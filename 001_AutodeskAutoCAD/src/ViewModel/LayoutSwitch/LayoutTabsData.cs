@@ -1,5 +1,3 @@
-using System.Collections.ObjectModel;
-using System.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Windows;
@@ -9,33 +7,15 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
 {
     /// <summary>
-    /// The layout tabs of the active drawing, in tab order: all of them in the drop-down, and as
-    /// many as the bar's width holds in TabsCollection, kept around the current layout. They are
-    /// read again when another drawing becomes active.
+    /// The layout tabs of the active drawing, in tab order, kept around the current layout. They
+    /// are read again when another drawing becomes active.
     /// </summary>
-    internal class LayoutTabsData : TabsData
+    internal class LayoutTabsData : CollectionTabsData
     {
-        public static readonly DependencyProperty TabsCollectionProperty =
-            DependencyProperty.Register("TabsCollection", typeof(ObservableCollection<TabItemData>), typeof(LayoutTabsData),
-                new PropertyMetadata(null));
-
-        readonly ObservableCollection<TabItemData> mDropDown = new ObservableCollection<TabItemData>();
-
         public LayoutTabsData()
         {
-            TabsCollection = new ObservableCollection<TabItemData>();
-            mLastTotalAvailableWidth = mTabItemsTotalAvailableWidth;
             Application.DocumentManager.DocumentActivated += (sender, e) => Load(e.Document);
             Load(Application.DocumentManager.MdiActiveDocument);
-        }
-
-        /// <summary>
-        /// The tabs shown.
-        /// </summary>
-        public ObservableCollection<TabItemData> TabsCollection
-        {
-            get { return (ObservableCollection<TabItemData>)GetValue(TabsCollectionProperty); }
-            set { SetValue(TabsCollectionProperty, value); }
         }
 
         /// <summary>
@@ -43,12 +23,9 @@ namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
         /// </summary>
         void Load(Document doc)
         {
-            foreach (LayoutData item in mDropDown)
+            foreach (LayoutData item in DropDownCollection)
                 item.Dispose();
-            mDropDown.Clear();
-            TabsCollection = new ObservableCollection<TabItemData>();
-            mCurrentTabItemsWidth = 0;
-            mCanAddMoreTabs = true;
+            Clear();
             if (doc == null)
                 return;
 
@@ -78,44 +55,7 @@ namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
         /// </summary>
         public void LayoutPalleteSizeChanged(object sender, PaletteSetSizeEventArgs e)
         {
-            bool grew = e.Width > mTabItemsTotalAvailableWidth;
-            mTabItemsTotalAvailableWidth = e.Width;
-            mLastTotalAvailableWidth = e.Width;
-            UpdateTabs(TabAction.Resize, null, grew);
+            Resize(e.Width);
         }
-
-        protected override double GetTabItemWidth(TabItemData tabItemData) => tabItemData.GetTabItemWidth();
-
-        protected override double GetTabItemsTotalAvailableWidth() => Application.MainWindow.DeviceIndependentSize.Width;
-
-        protected override TabItemData GetCurrentTabItem() => mDropDown.FirstOrDefault(item => item.IsSelected);
-
-        protected override double UpdateTabWidth(TabItemData tabItemData, bool remove)
-        {
-            mCurrentTabItemsWidth += (remove ? -1 : 1) * GetTabItemWidth(tabItemData);
-            return mCurrentTabItemsWidth;
-        }
-
-        protected override int GetTabsCount() => TabsCollection.Count;
-
-        protected override bool IsInTab(TabItemData tabItemData) => TabsCollection.Contains(tabItemData);
-
-        protected override void AddToTab(TabItemData tabItemData) => TabsCollection.Add(tabItemData);
-
-        protected override void RemoveFromTab(TabItemData tabItemData) => TabsCollection.Remove(tabItemData);
-
-        protected override bool IsInDropDown(TabItemData tabItemData) => mDropDown.Contains(tabItemData);
-
-        protected override void AddToDropDown(TabItemData tabItemData) => mDropDown.Add(tabItemData);
-
-        protected override void RemoveFromDropDown(TabItemData tabItemData) => mDropDown.Remove(tabItemData);
-
-        protected override int GetDropDownItemsCount() => mDropDown.Count;
-
-        protected override void CreateNewTabCollection() => mNewTabCollection = new ObservableCollection<TabItemData>(TabsCollection);
-
-        protected override void CreateNewDropDownCollection() => mDropDownCollection = mDropDown;
-
-        protected override void AssignUpdatedTabCollection() => TabsCollection = mNewTabCollection;
     }
 }

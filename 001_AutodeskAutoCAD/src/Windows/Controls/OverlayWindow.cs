@@ -17,7 +17,7 @@ namespace Autodesk.AutoCAD.Windows.Controls
     /// From an external caller's point of view, these holes are identified by their bounding rectangles.
     /// We associate a given hole with the data object used to create the palette set or host dialog
     /// </summary>
-    public partial class OverlayWindow : Window
+    public partial class OverlayWindow : System.Windows.Window
     {
         IntPtr ParentWindowHandle;
         bool HasBlurBackground { get; set; }

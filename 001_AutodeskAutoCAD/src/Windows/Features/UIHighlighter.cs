@@ -14,7 +14,7 @@ using Ctrl = System.Windows.Controls;
 
 using Autodesk.Internal.Windows;
 using Rect = System.Windows.Rect;
-using Autodesk.AutoCAD.Util;
+using static Autodesk.AutoCAD.Util;
 
 namespace Autodesk.AutoCAD.Windows.Features
 {

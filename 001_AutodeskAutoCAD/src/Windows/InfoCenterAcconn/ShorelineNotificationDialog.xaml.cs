@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD.Windows.InfoCenterAcconn
   /// <summary>
   /// Interaction logic for  ShorelineNotificationDialog.xaml
   /// </summary>
-  public partial class ShorelineNotificationDialog : Window
+  public partial class ShorelineNotificationDialog : System.Windows.Window
   {
     /// <summary>
     /// DependencyProperty as the backing store for WindowTitle.

@@ -6,7 +6,7 @@ namespace Autodesk.AutoCAD.Windows.Features.PointCloudManager {
   /// <summary>
   /// Interaction logic for RenameDlg.xaml
   /// </summary>
-  public partial class RenameDlg : Window, IComponentConnector {
+  public partial class RenameDlg : System.Windows.Window, IComponentConnector {
     public string TextName { get; set; }
 
     public RenameDlg() {
