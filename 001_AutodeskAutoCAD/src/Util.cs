@@ -109,21 +109,9 @@ namespace Autodesk.AutoCAD
             {
                 using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
                     graphics.CopyFromScreen(rect.Left, rect.Top, 0, 0, bitmap.Size);
-                IntPtr hBitmap = bitmap.GetHbitmap();
-                try
-                {
-                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
-                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                }
-                finally
-                {
-                    DeleteObject(hBitmap);
-                }
+                return Windows.QuickView.QuickViewManagerUtility.CreateBitmapSourceFromBitmap(bitmap);
             }
         }
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        static extern bool DeleteObject(IntPtr handle);
 
         /// <summary>
         /// The side of the drawing area that a docked window keeps to.

@@ -165,7 +165,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
-    public class DocumentCollection
+    public class DocumentCollection : System.Collections.IEnumerable
     {
         private readonly List<Document> documents = new List<Document>();
 
@@ -192,6 +192,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
         public Document CurrentDocument => MdiActiveDocument;
         public int Count => documents.Count;
+        public System.Collections.IEnumerator GetEnumerator() => documents.GetEnumerator();
 
         // Host side: opens a drawing (a new one has no file name yet) and makes it active.
         public Document Open(string name, string filename)

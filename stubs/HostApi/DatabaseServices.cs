@@ -21,6 +21,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DBObject Target { get; }
         public static ObjectId Null => new ObjectId();
         public bool IsNull => Target == null;
+        public DBObject Open(OpenMode mode) => Target;
     }
 
     public struct DBDictionaryEntry
@@ -59,7 +60,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBObject : IDisposable
     {
         public ObjectId ObjectId { get; internal set; }
+        public void Close() { }
         public void Dispose() { }
+    }
+
+    // A named view; ShowMotion's sequences and shots are views with a category and a thumbnail.
+    public class ViewTableRecord : DBObject
+    {
+        public string Name { get; set; }
+        public string CategoryName { get; set; } = "";
+        public System.Drawing.Bitmap Thumbnail { get; set; }
     }
 
     public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>

@@ -5,6 +5,9 @@ namespace Autodesk.AutoCAD.EditorInput
 {
     public class Editor
     {
+        // No command runs in the stand-in between typed lines.
+        public bool IsQuiescent => true;
+
         public void WriteMessage(string message)
         {
             Console.WriteLine(message);

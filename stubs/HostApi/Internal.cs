@@ -49,6 +49,18 @@ namespace Autodesk.AutoCAD.Internal
         public const string LayerManagerCannotMakeCurrent = "LayerManager.CannotMakeCurrent";
     }
 
+    // The host's ShowMotion engine: sequences and shots of the active drawing; none here.
+    public static class SMManager
+    {
+        public enum PlayMode { Once, Loop }
+        public enum PlayAction { Play, Pause, Stop, Continue }
+
+        public static Array GetSequenceIds() => new DatabaseServices.ObjectId[0];
+        public static Array GetShotIds(string categoryName) => new DatabaseServices.ObjectId[0];
+        public static void GetPlayStatus(ref string sequenceName, ref string activeShot, ref PlayMode playMode, ref PlayAction playAction, ref bool paused) { }
+        public static void UpdateCachedData() { }
+    }
+
     // The host's block tools for the selection.
     public static class BlockSpotTools
     {

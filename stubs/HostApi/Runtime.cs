@@ -50,10 +50,13 @@ namespace Autodesk.AutoCAD.Runtime
         Int32 = 5010,
     }
 
+    public enum ErrorStatus { OK = 0, KeyNotFound = 1, WasOpenForWrite = 2 }
+
     public class Exception : System.Exception
     {
         public Exception() { }
         public Exception(string message) : base(message) { }
+        public ErrorStatus ErrorStatus { get; set; }
     }
 
     public enum DistanceUnitFormat { Current = 0, Scientific, Decimal, Engineering, Architectural, Fractional }
