@@ -26,6 +26,9 @@ namespace Autodesk.Internal.Windows
     }
 
     public class RibbonPlaceholder : RibbonItem { }
+
+    // The floating frame of a ribbon panel.
+    public class RibbonPanelFrame : FloatingFrame { }
 }
 
 namespace Autodesk.Internal.Windows

@@ -43,10 +43,15 @@ namespace Autodesk.Internal.InfoCenter
         string CurrentProfileKey { get; }
     }
 
+    public enum WebServicesAnimationType { None, Settings, Sync }
+
+    // The sign-in button of the info center; the host fills its menu each time it opens.
     public class WebServicesLoginButton : RibbonButton
     {
+        public bool IsLoggedIn { get; set; }
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public event EventHandler DropDownOpened;
+        public void StopAnimation(WebServicesAnimationType type) { }
     }
 
     public class InfoToolbar : Control
@@ -82,4 +87,38 @@ namespace Autodesk.Internal.InfoCenter
 namespace Autodesk.Private.InfoCenter
 {
     public delegate void BalloonFunctionClickedEventHandler(object sender, EventArgs e);
+}
+
+namespace Autodesk.Internal.InfoCenter
+{
+    // The settings sync service of the signed-in user. Plain: nobody is signed in, nothing syncs.
+    public delegate void DataSyncLoggedOutHandler();
+
+    public class DataSyncManager
+    {
+        private static readonly DataSyncManager manager = new DataSyncManager();
+        public static DataSyncManager GetManager() => manager;
+        public event DataSyncLoggedOutHandler LoggedOut;
+        public bool IsBackupAvailable => false;
+        public void RestorePreviousSettings() { }
+        public void DeleteBackupSettings() { }
+        public void LoadCustomSettings() { }
+    }
+
+    public static class SyncService
+    {
+        public static bool IsSettingsReady => false;
+        public static int OnlineSettingsSync { get; set; }
+        public static bool IsOutOfSync { get; set; }
+        public static bool IsDownloading => false;
+        public static bool IsUploading => false;
+        public static void SyncMySettings() { }
+        public static void ViewOnlineAccount() { }
+        public static void SyncNow() { }
+    }
+
+    // The balloons the sync service shows.
+    public class SyncBalloonNotification
+    {
+    }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's UI framework: Autodesk.Windows.Media (a bitmap that adapts to the
 // screen's scale), Autodesk.Windows.Interop (a bitmap from a native handle), Autodesk.Windows.Themes
-// and .Palettes (the current palette theme and its brushes) and the ribbon tooltip. Plain: the
-// bitmaps are WPF's own, the brushes the system's.
+// and .Palettes (the current palette theme and its brushes), .ToolBars and the ribbon tooltip.
+// Plain: the bitmaps are WPF's own, the brushes the system's.
 using System;
 using System.Windows;
 using System.Windows.Interop;
@@ -90,4 +90,10 @@ namespace Autodesk.Windows.Palettes
     {
         public Autodesk.Windows.Themes.PaletteTheme CurrentTheme { get; set; } = new Autodesk.Windows.Themes.PaletteTheme();
     }
+}
+
+namespace Autodesk.Windows.ToolBars
+{
+    // The toolbar controls' namespace; the code imports it for the quick access toolbar.
+    internal static class Placeholder { }
 }

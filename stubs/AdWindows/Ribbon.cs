@@ -10,8 +10,11 @@ using Autodesk.Internal.InfoCenter;
 
 namespace Autodesk.Windows
 {
-    public class RibbonItem
+    public class RibbonItem : System.ComponentModel.INotifyPropertyChanged
     {
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        protected void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+
         public string Id { get; set; }
         public string UID { get; set; }
         public string Text { get; set; }
@@ -22,10 +25,12 @@ namespace Autodesk.Windows
         public object SourceObject { get; set; }
         public Uri HelpSource { get; set; }
         public string HelpTopic { get; set; }
+        public bool IsToolTipEnabled { get; set; } = true;
     }
 
     public class RibbonCommandItem : RibbonItem, ICloneable
     {
+        public const string IsCheckedPropertyName = "IsChecked";
         public ICommand CommandHandler { get; set; }
         public object CommandParameter { get; set; }
         public object Clone() => MemberwiseClone();
@@ -64,6 +69,7 @@ namespace Autodesk.Windows
     public class RibbonPanelSource
     {
         public string Id { get; set; }
+        public RibbonCommandItem DialogLauncher { get; set; }
         public object SourceObject { get; set; }
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
 
@@ -78,6 +84,9 @@ namespace Autodesk.Windows
     public class RibbonPanel
     {
         public bool IsVisible { get; set; } = true;
+        public bool IsFloating { get; set; }
+        public bool IsCollapsed { get; set; }
+        public bool IsPinned { get; set; }
         public string UID { get; set; }
         public RibbonPanelSource Source { get; set; }
     }
@@ -100,21 +109,35 @@ namespace Autodesk.Windows
         public bool ShowPanelTitleInHorizontalRibbon { get; set; } = true;
         public bool ShowPanelTitleInVerticalRibbon { get; set; } = true;
         public Autodesk.Internal.Windows.RibbonAutoHideMode AutoHideMode { get; set; }
+        public Autodesk.Internal.Windows.RibbonAutoHideMode CurrentAutoHideMode => AutoHideMode;
         public RibbonLockModes LockMode { get; set; }
     }
 
     public class RibbonMenuItem : RibbonButton
     {
+        private bool isChecked;
+
+        public bool IsChecked
+        {
+            get { return isChecked; }
+            set { if (isChecked == value) return; isChecked = value; OnPropertyChanged(IsCheckedPropertyName); }
+        }
+
+        public bool IsCheckable { get; set; }
     }
 
     public class ApplicationMenuItem : RibbonMenuItem
     {
     }
 
-    public class RibbonSplitButton : RibbonButton
+    public class RibbonListButton : RibbonButton
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonSplitButton : RibbonListButton
     {
         public RibbonItem Current { get; set; }
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
     }
 
     // The help an item's tooltip opens on F1, as attached properties of its content.
@@ -142,6 +165,18 @@ namespace Autodesk.Windows
     {
     }
 
+    public enum TaskDialogNotification { Created, ButtonClicked, HyperLinkClicked, Destroyed }
+
+    public class TaskDialogCallbackArgs : EventArgs
+    {
+        public TaskDialogNotification Notification { get; set; }
+    }
+
+    // The task dialog while it is shown.
+    public class ActiveTaskDialog
+    {
+    }
+
     // A task dialog read from the host's dialog file by id. Plain: no window of its own, so
     // showing it answers Cancel (2).
     public class TaskDialog
@@ -154,8 +189,19 @@ namespace Autodesk.Windows
         public int Show(IntPtr owner) => 2;
     }
 
+    public enum QuickAccessToolBarLocation { Ribbon, Floating }
+
+    // The quick access toolbar's items and its overflow button.
+    public class QuickAccessToolBarSource
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItem OverflowButton { get; } = new RibbonButton();
+    }
+
     public static class ComponentManager
     {
+        public static QuickAccessToolBarSource QuickAccessToolBar { get; } = new QuickAccessToolBarSource();
+        public static QuickAccessToolBarLocation QuickAccessToolBarLocation { get; set; }
         public static IntPtr ApplicationWindow { get; set; }
         public static RibbonControl Ribbon { get; set; }
         public static PaletteMgr InfoCenterPaletteManager { get; } = new PaletteMgr();

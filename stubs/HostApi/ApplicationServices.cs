@@ -239,6 +239,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void PostSearchQuery(string query) { }
         public static void InvokeHelp(string file, string topic) { }
         public static bool InvokeHelpForExternal(string topic) => false;
+#if NETCOREAPP
+        public static Windows.StatusBar StatusBar { get; } = new Windows.StatusBar();
+#endif
         public static Windows.Data.DataBindings UIBindings { get; } = new Windows.Data.DataBindings();
         public static void CommitModalWindow(bool ok) { }
 

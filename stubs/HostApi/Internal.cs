@@ -21,6 +21,8 @@ namespace Autodesk.AutoCAD.Internal
         public static bool IsDocumentInBlockEditor(ApplicationServices.Document document) => false;
         public static bool IsAllowedToFloatDwgFrames() => false;
         public static void DragOutDwgFrameWindow(IntPtr documentWindow) { }
+        public static bool IsCustSyncEnabled() => false;
+        public static System.Drawing.Icon GetQuadatorResourceIcon(string name) => null;
     }
 
     // The in-place text editor's automatic numbering and stacking; nothing is edited here.
@@ -116,9 +118,28 @@ namespace Autodesk.AutoCAD.Internal
         public static void SetPreviewContextProvider(IPreviewContextProvider provider) { PreviewContextProvider = provider; }
     }
 
+    public enum HttpMethod { Get, Post, Put, Delete }
+
+    public class WebServiceRequestParam
+    {
+        public WebServiceRequestParam(string name, string value) { Name = name; Value = value; }
+        public string Name { get; }
+        public string Value { get; }
+    }
+
+    public static class DebugUtil
+    {
+        public static void Assert(bool condition, string message) => System.Diagnostics.Debug.Assert(condition, message);
+    }
+
+    public enum WebServiceRequestParsingMode { None, ParseForQueryParameter }
+
     public static class WSUtils
     {
-        public enum Server { ServerTypeProduction, ServerTypeStaging, ServerTypeUAT }
+        public enum Server { ServerTypeProduction, Staging }
+
+        // Signing needs a signed-in user; nobody is, so the request goes unsigned.
+        public static string SignRequest(string url, object parameters, HttpMethod method, WebServiceRequestParsingMode mode, string consumerKey, string consumerSecret) => url;
 
         public static bool IsLoggedIn() => false;
         public static bool Login() => false;

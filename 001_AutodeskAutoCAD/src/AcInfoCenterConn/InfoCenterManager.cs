@@ -131,6 +131,10 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
 
 				mToolbar = ComponentManager.InfoCenterToolBar;
 
+				// The sign-in button's sync and cloud entries.
+				new Autodesk.AutoCAD.Windows.Sync.SyncManager();
+				new Autodesk.AutoCAD.Windows.Sync.AboutAutodeskCloudMenuItem();
+
 				// A routed handler on the toolbar catches clicks from buttons it generates,
 				// including those inside templates.
 				mToolbar.AddHandler(

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using Autodesk.Windows;
+using Autodesk.Internal.InfoCenter;
 
 namespace Autodesk.AutoCAD.Windows.Sync
 {
@@ -67,7 +68,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
 
             if (menuItemAboutAutodeskCloud == selectedItem)
             {
-                System.Diagnostics.Process.Start("http://cloud.example");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://cloud.example") { UseShellExecute = true });
             }
         }
     }

@@ -45,7 +45,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
             storageApiUrl = "https://api.autodesk.com/";
             var serverType = WSUtils.GetServer();
 
-            if (serverType == WSUtils.Server.UAT)
+            if (serverType == WSUtils.Server.Staging)
             {
                 storageApiUrl = "https://api-staging.autodesk.com/";
             }
@@ -479,7 +479,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
             if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
         }
 

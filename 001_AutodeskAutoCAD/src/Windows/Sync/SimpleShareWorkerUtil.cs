@@ -181,7 +181,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
 
                                 using (var requestMessage = new HttpRequestMessage())
                                 {
-                                    requestMessage.Method = HttpMethod.Post;
+                                    requestMessage.Method = System.Net.Http.HttpMethod.Post;
                                     requestMessage.Content = formData;
                                     requestMessage.RequestUri = new Uri(uploadUrl);
                                     requestMessage.Headers.UserAgent.TryParseAdd(userAgentValue);
@@ -215,7 +215,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
             {
                 using (var requestMessage = new HttpRequestMessage())
                 {
-                    requestMessage.Method = HttpMethod.Get;
+                    requestMessage.Method = System.Net.Http.HttpMethod.Get;
                     requestMessage.RequestUri = new Uri(url);
                     requestMessage.Headers.UserAgent.TryParseAdd(userAgentValue);
 
