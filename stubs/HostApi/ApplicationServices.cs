@@ -266,6 +266,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["SDI"] = (short)0,
             ["FILETABTHUMBHOVER"] = (short)0,
             ["FILETABSTATE"] = (short)1,
+            ["BLOCKNAVIGATE"] = "",
             ["ROAMABLEROOTPREFIX"] = System.IO.Path.GetTempPath(),
             ["TRUSTEDPATHS"] = "",
             ["CMDECHO"] = (short)1,
@@ -291,6 +292,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             return systemVariables.TryGetValue(name, out object value) ? value : null;
         }
+
+        public static object TryGetSystemVariable(string name) => GetSystemVariable(name);
 
         public static void SetSystemVariable(string name, object value)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the CAD host's namespaces that the code imports without using any of their types
-// (interop, geometry, plotting, boundary representation, tool palettes, graphics): one placeholder
+// (interop, geometry, plotting, boundary representation, tool palettes, graphics, HTTP extensions): one placeholder
 // each, so the imports resolve.
 namespace Autodesk.AutoCAD.Interop { internal static class Placeholder { } }
 namespace Autodesk.AutoCAD.Interop.Common { internal static class Placeholder { } }
@@ -8,3 +8,4 @@ namespace Autodesk.AutoCAD.PlottingServices { internal static class Placeholder 
 namespace Autodesk.AutoCAD.BoundaryRepresentation { internal static class Placeholder { } }
 namespace Autodesk.AutoCAD.Windows.ToolPalette { internal static class Placeholder { } }
 namespace Autodesk.AutoCAD.GraphicsSystem { internal static class Placeholder { } }
+namespace Autodesk.AutoCAD.Http.Extensions { internal static class Placeholder { } }

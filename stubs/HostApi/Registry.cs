@@ -58,9 +58,28 @@ namespace Autodesk.AutoCAD.Runtime
         public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
     }
 
+    public class DynamicLinkerEventArgs : EventArgs
+    {
+        public DynamicLinkerEventArgs(string fileName) { FileName = fileName; }
+        public string FileName { get; }
+    }
+
+    public delegate void DynamicLinkerEventHandler(object sender, DynamicLinkerEventArgs e);
+
+    // The host's module loader: which modules are loaded, and the event when one loads.
     public class DynamicLinker
     {
+        private readonly List<string> loaded = new List<string>();
         public int ProductLcid { get; set; } = 1033;
+        public event DynamicLinkerEventHandler ModuleLoaded;
+        public bool IsModuleLoaded(string fileName) => loaded.Exists(f => string.Equals(f, fileName, StringComparison.OrdinalIgnoreCase));
+
+        // Host side: a module loads.
+        public void LoadModule(string fileName)
+        {
+            loaded.Add(fileName);
+            ModuleLoaded?.Invoke(this, new DynamicLinkerEventArgs(fileName));
+        }
     }
 
     public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Paper }

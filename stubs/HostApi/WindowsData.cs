@@ -12,6 +12,29 @@ namespace Autodesk.AutoCAD.Windows.Data
         public CommandStack ActiveCommands { get; } = new CommandStack();
         public ILookup<SystemVariable> SystemVariables { get; } = new Lookup<SystemVariable>();
         public InplaceTextEditorBindings InplaceTextEditor { get; } = new InplaceTextEditorBindings();
+        public CommandEditorManager CommandEditorManager { get; } = new CommandEditorManager();
+    }
+
+    // The command line's editors and what is typed in them.
+    public class CommandEditorManager
+    {
+        public CommandEditor ActiveEditor { get; } = new CommandEditor();
+    }
+
+    public class CommandEditor
+    {
+        public PromptAndInput PromptAndInput { get; } = new PromptAndInput();
+    }
+
+    public class PromptAndInput
+    {
+        public InputBuffer InputBuffer { get; } = new InputBuffer();
+    }
+
+    public class InputBuffer
+    {
+        public string Text { get; private set; } = "";
+        public void ReplaceInputQueue(string text) { Text = text; }
     }
 
     public class InplaceTextEditorBindings

@@ -35,8 +35,16 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
                 mICM.Dispose();
         }
 
+        /// <summary>
+        /// Starts what the assembly keeps running with the host: the block palette's recent
+        /// blocks and their snapshot, once the block module loads, and the docking of floating
+        /// windows to the drawing area.
+        /// </summary>
         public void Initialize()
         {
+            Autodesk.AutoCAD.Windows.BlockStream.RecentBlockLauncher.InitLauncher();
+            Autodesk.AutoCAD.Windows.BlockStream.RecentBlockSnapshotConfigureLoader.InitLoader();
+            _ = Autodesk.AutoCAD.Windows.Layout.AnchorArea.Instance;
         }
         /// <summary>
         /// True only when the per-user InfoCenter key exists and its InfoCenterOn value is a

@@ -69,7 +69,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             BlockStreamCIPLog.logNumberOfBlocksInExternalTab(BlockList.Count);
         }
 
-        protected override void syncBlockListDirect()
+        public override void syncBlockListDirect()
         {
             // Items are flagged invalid before clearing, so any still referenced elsewhere carry
             // that flag.
@@ -118,7 +118,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             }
         }
 
-        protected override BlockViewMode readeViewMode()
+        protected override BlockViewMode readViewMode()
         {
             // View mode 1 is used when nothing is stored.
             return (BlockViewMode)BlockStreamUtils.readRegistryInt(View_Mode_Key, 1);

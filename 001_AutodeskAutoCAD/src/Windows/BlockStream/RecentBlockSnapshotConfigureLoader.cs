@@ -41,8 +41,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
         private static void initSnapshotConfigure()
         {
-            // Each call adds another Idle handler, and nothing here removes it after it runs, so
-            // later Idle events run it again.
+            // The handler removes itself after it runs.
             Application.Idle += deferedInitialization;
         }
 
@@ -50,6 +49,8 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
         {
             // Reading Instance is the whole point: it forces the singleton to be created.
             var obj = ConfigSnapshotRecentBlock.Instance;
+            // Once is enough, as in RecentBlockLauncher.
+            Application.Idle -= deferedInitialization;
         }
     }
 }
