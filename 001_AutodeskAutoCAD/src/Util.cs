@@ -12,6 +12,25 @@ namespace Autodesk.AutoCAD
     /// </summary>
     public static class Util
     {
+        /// <summary>
+        /// The system variable's value as T; default(T) when it is missing or of another type.
+        /// </summary>
+        public static T GetSysVarSafely<T>(string name)
+        {
+            return ApplicationServices.Core.Application.GetSystemVariable(name) is T value ? value : default(T);
+        }
+
+        /// <summary>
+        /// The face opacity of the current visual style (VSFACEOPACITY); its sign tells the X-ray
+        /// mode.
+        /// </summary>
+        public static double XRayModeValue => Convert.ToDouble(ApplicationServices.Core.Application.GetSystemVariable("VSFACEOPACITY") ?? 60, System.Globalization.CultureInfo.InvariantCulture);
+
+        /// <summary>
+        /// What a property shows when the selected objects' values differ.
+        /// </summary>
+        public static string VariesString => Windows.ResxResource.GetString("VariesString");
+
         public static void VerifyNullArguments(params object[] arguments)
         {
             foreach (object argument in arguments)

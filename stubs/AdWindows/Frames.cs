@@ -16,6 +16,9 @@ namespace Autodesk.Internal.Windows
 
     public enum RibbonAutoHideMode { None, Focus, Toggle }
 
+    // Where a ribbon item that sends a command string lives.
+    public enum RibbonItemHost { None, Ribbon, Core, AWI, PropertyPalette }
+
     public class RibbonCompositeItem : RibbonItem { }
 
     // A ribbon tooltip with the help it opens on F1.
@@ -26,6 +29,35 @@ namespace Autodesk.Internal.Windows
     }
 
     public class RibbonPlaceholder : RibbonItem { }
+
+    // The settings of a dialog the user may hide ("do not show again").
+    public class HideableDialogSettings
+    {
+        public string Id { get; set; }
+        public string Title { get; set; }
+        public string Category { get; set; }
+        public string Application { get; set; }
+    }
+
+    // The hidden dialogs, by id, with the answer each gives while hidden.
+    public class HideableDialogSettingsDictionary
+    {
+        private readonly System.Collections.Generic.Dictionary<string, HideableDialogSettings> settings = new System.Collections.Generic.Dictionary<string, HideableDialogSettings>();
+        private readonly System.Collections.Generic.Dictionary<string, int> results = new System.Collections.Generic.Dictionary<string, int>();
+
+        public bool ContainsKey(string id) => settings.ContainsKey(id);
+        public void Add(HideableDialogSettings dialog) => settings[dialog.Id] = dialog;
+        public void Remove(string id) { settings.Remove(id); results.Remove(id); }
+        public void SetResult(string id, int result) => results[id] = result;
+        public int GetResult(string id) => results.TryGetValue(id, out int result) ? result : 0;
+    }
+
+    // The list of hidden dialogs that the user may show again; Save keeps the choices.
+    public class HideableDialogSettingsControl : System.Windows.Controls.Control
+    {
+        public string DefaultApplication { get; set; }
+        public void Save() { }
+    }
 
     // The floating frame of a ribbon panel.
     public class RibbonPanelFrame : FloatingFrame { }

@@ -42,7 +42,7 @@ namespace Autodesk.Windows.Interop
 {
     public static class InteropAdaptiveBitmap
     {
-        public static ImageSource FromHBitmap(IntPtr hBitmap, bool deleteObject)
+        public static BitmapSource FromHBitmap(IntPtr hBitmap, bool deleteObject)
             => Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
     }
 }
@@ -94,6 +94,23 @@ namespace Autodesk.Windows.Palettes
 
 namespace Autodesk.Windows.ToolBars
 {
-    // The toolbar controls' namespace; the code imports it for the quick access toolbar.
-    internal static class Placeholder { }
+    // The undo and redo buttons of the quick access toolbar, with the history in their drop-down.
+    public class ToolBarHistoryButton : RibbonSplitButton
+    {
+        public System.Collections.IEnumerable ItemsSource { get; set; }
+        public event EventHandler DropDownOpening;
+
+        // The history entries from the first one down to the one chosen.
+        public System.Collections.Generic.IEnumerable<string> GetSelectedItems(RibbonItem upTo)
+        {
+            var selected = new System.Collections.Generic.List<string>();
+            if (ItemsSource == null) return selected;
+            foreach (object item in ItemsSource)
+            {
+                selected.Add(item?.ToString());
+                if (ReferenceEquals(item, upTo) || (item as RibbonItem)?.Text == upTo?.Text) break;
+            }
+            return selected;
+        }
+    }
 }

@@ -26,6 +26,16 @@ namespace Autodesk.Windows
         public Uri HelpSource { get; set; }
         public string HelpTopic { get; set; }
         public bool IsToolTipEnabled { get; set; } = true;
+
+        // The ribbon copies an item (to a panel's flyout, a floating panel); here, its common state.
+        public virtual void CopyFrom(RibbonItem source)
+        {
+            Id = source.Id;
+            Text = source.Text;
+            IsVisible = source.IsVisible;
+            IsEnabled = source.IsEnabled;
+            ToolTip = source.ToolTip;
+        }
     }
 
     public class RibbonCommandItem : RibbonItem, ICloneable
@@ -110,12 +120,16 @@ namespace Autodesk.Windows
         public bool ShowPanelTitleInVerticalRibbon { get; set; } = true;
         public Autodesk.Internal.Windows.RibbonAutoHideMode AutoHideMode { get; set; }
         public Autodesk.Internal.Windows.RibbonAutoHideMode CurrentAutoHideMode => AutoHideMode;
+        public RibbonTab ActiveTab { get; set; }
+        public RibbonTab FindTab(string id) => System.Linq.Enumerable.FirstOrDefault(Tabs, tab => string.Equals(tab.Id, id, StringComparison.OrdinalIgnoreCase));
         public RibbonLockModes LockMode { get; set; }
     }
 
     public class RibbonMenuItem : RibbonButton
     {
         private bool isChecked;
+        public object Tag { get; set; }
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
 
         public bool IsChecked
         {
@@ -130,8 +144,62 @@ namespace Autodesk.Windows
     {
     }
 
+    public class RibbonToggleButton : RibbonButton
+    {
+        public bool IsChecked { get; set; }
+    }
+
+    public class RibbonMenuButton : RibbonButton
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public event EventHandler<EventArgs> DropDownOpened;
+    }
+
+    public enum RibbonListButtonSynchronizeOption { None, SynchronizeWithCurrent }
+
+    // What a command of an items control gets: the control and the property holding its current item.
+    public class ItemsControlCommandParameter
+    {
+        public System.Windows.DependencyObject Control { get; set; }
+        public System.Windows.DependencyProperty CurrentProperty { get; set; }
+    }
+
+    // A drop-down list of ribbon items; Current is the chosen one.
+    public class RibbonCombo : RibbonItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public object Current { get; set; }
+        public event EventHandler<EventArgs> DropDownClosed;
+        public event EventHandler DropDownOpened;
+    }
+
+    public class RibbonGallery : RibbonCombo
+    {
+    }
+
+    public class RibbonSlider : RibbonItem
+    {
+        public double Value { get; set; }
+        public double Minimum { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    // A spin box; the text it shows and reads goes through ConvertToString/ConvertFromString.
+    public class RibbonSpinner : RibbonItem
+    {
+        public object Value { get; set; }
+        protected virtual string ConvertToString(object value, System.Globalization.CultureInfo culture) => Convert.ToString(value, culture);
+        protected virtual object ConvertFromString(string text, System.Globalization.CultureInfo culture) => text;
+    }
+
+    // A command a gallery runs for an item.
+    public interface IGalleryCommand
+    {
+    }
+
     public class RibbonListButton : RibbonButton
     {
+        public RibbonListButtonSynchronizeOption SynchronizeOption { get; set; }
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
     }
 
@@ -182,6 +250,7 @@ namespace Autodesk.Windows
     public class TaskDialog
     {
         public static ImageSource DefaultWindowIcon { get; set; }
+        public static Autodesk.Internal.Windows.HideableDialogSettingsDictionary HideableDialogSettingsDictionary { get; } = new Autodesk.Internal.Windows.HideableDialogSettingsDictionary();
         public System.Drawing.Icon CustomMainIcon { get; set; }
 
         public static TaskDialog CreateFromFile(string source, string id) => new TaskDialog();

@@ -221,6 +221,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
+    // The host's reading and writing of its options.
+    public class PreferencesIO
+    {
+    }
+
     public class FilePreferences
     {
         public string SupportPath { get; set; } = "support";
@@ -239,10 +244,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void PostSearchQuery(string query) { }
         public static void InvokeHelp(string file, string topic) { }
         public static bool InvokeHelpForExternal(string topic) => false;
+        public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
+        public static Windows.Window MainWindow => Core.Application.MainWindow;
 #if NETCOREAPP
         public static Windows.StatusBar StatusBar { get; } = new Windows.StatusBar();
 #endif
+#if NETCOREAPP
         public static Windows.Data.DataBindings UIBindings { get; } = new Windows.Data.DataBindings();
+#endif
         public static void CommitModalWindow(bool ok) { }
 
         public static void ReloadAllMenus()

@@ -6,12 +6,35 @@ using System.Globalization;
 
 namespace Autodesk.AutoCAD.Colors
 {
+    public enum ColorMethod { ByLayer = 0xC0, ByBlock = 0xC1, ByColor = 0xC2, ByAci = 0xC3, ByPen = 0xC4, Foreground = 0xC5, LayerOff = 0xC6, LayerFrozen = 0xC7, None = 0xC8 }
+
+    public enum TransparencyMethod { ByLayer = 0, ByBlock = 1, ByAlpha = 2, ErrorValue = 3 }
+
+    // A colour: by layer, by block, an index colour or a true colour, with an optional book name.
     [TypeConverter(typeof(ColorConverter))]
     public sealed class Color
     {
-        private Color(System.Drawing.Color value) { ColorValue = value; }
+        private Color(ColorMethod method, short index, System.Drawing.Color value) { ColorMethod = method; ColorIndex = index; ColorValue = value; }
         public System.Drawing.Color ColorValue { get; }
-        public static Color FromRgb(byte red, byte green, byte blue) => new Color(System.Drawing.Color.FromArgb(red, green, blue));
+        public ColorMethod ColorMethod { get; }
+        public short ColorIndex { get; }
+        public byte Red => ColorValue.R;
+        public byte Green => ColorValue.G;
+        public byte Blue => ColorValue.B;
+        public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
+        public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
+        public bool IsByColor => ColorMethod == ColorMethod.ByColor;
+        public bool IsByAci => ColorMethod == ColorMethod.ByAci;
+        public bool IsNone => ColorMethod == ColorMethod.None;
+        public string BookName { get; private set; } = "";
+        public string ColorName { get; private set; } = "";
+        public bool HasBookName => BookName.Length > 0;
+
+        public static Color FromRgb(byte red, byte green, byte blue) => new Color(ColorMethod.ByColor, -1, System.Drawing.Color.FromArgb(red, green, blue));
+        public static Color FromColorIndex(ColorMethod method, short index) => new Color(method, index, System.Drawing.Color.Empty);
+
+        public override bool Equals(object obj) => obj is Color other && other.ColorMethod == ColorMethod && other.ColorIndex == ColorIndex && other.ColorValue.ToArgb() == ColorValue.ToArgb();
+        public override int GetHashCode() => ((int)ColorMethod << 16) ^ ColorIndex ^ ColorValue.ToArgb();
     }
 
     public class ColorConverter : TypeConverter

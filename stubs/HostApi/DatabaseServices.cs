@@ -15,12 +15,60 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum OpenMode { ForRead, ForWrite, ForNotify }
 
+    public enum UnitType { Unitless, Distance, Angle, Area, Volume }
+
+    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Paper }
+
+    // A layer; its colour and whether it is frozen or off.
+    public class LayerTableRecord : DBObject
+    {
+        public string Name { get; set; }
+        public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
+        public bool IsFrozen { get; set; }
+        public bool IsOff { get; set; }
+        public bool IsErased { get; set; }
+        public bool IsDependent { get; set; }
+    }
+
+    // The layers of a drawing, by name.
+    public class LayerTable : DBObject
+    {
+        internal readonly DBDictionary Records = new DBDictionary();
+        public bool Has(string name) => Records.Contains(name);
+        public ObjectId this[string name] => Records.GetAt(name);
+    }
+
+    public class Hatch : DBObject
+    {
+        public ObjectId LayerId { get; set; }
+    }
+
+    public enum PointCloudStylizationType { TrueColor, SingleColor, NormalRamp, IntensityRamp, HeightRamp, ClassificationRamp }
+
+    // The host's point cloud engine.
+    public static class PointCloud
+    {
+        public static void RegenPointClouds() { }
+    }
+
+    public enum PointCloudProperty { Normal, Intensity, Classification, ClassRGB }
+
+    public enum PropertyState { NotApplicable, Applicable }
+
+    // A point cloud; which optional properties its points carry.
+    public class PointCloudEx : DBObject
+    {
+        public System.Collections.Generic.HashSet<PointCloudProperty> Properties { get; } = new System.Collections.Generic.HashSet<PointCloudProperty>();
+        public PropertyState HasProperty(PointCloudProperty property) => Properties.Contains(property) ? PropertyState.Applicable : PropertyState.NotApplicable;
+    }
+
     public struct ObjectId
     {
         internal ObjectId(DBObject target) { Target = target; }
         internal DBObject Target { get; }
         public static ObjectId Null => new ObjectId();
         public bool IsNull => Target == null;
+        public bool IsValid => Target != null;
         public DBObject Open(OpenMode mode) => Target;
     }
 
@@ -124,6 +172,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly DBDictionary namedObjects = new DBDictionary();
         internal readonly DBDictionary Layouts = new DBDictionary();
+        private readonly LayerTable layers = new LayerTable();
 
         public Database()
         {
@@ -131,7 +180,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Layouts.ObjectId = new ObjectId(Layouts);
             Layouts.SetAt("Model", new Layout { LayoutName = "Model", TabOrder = 0, TabSelected = true });
             Layouts.SetAt("Layout1", new Layout { LayoutName = "Layout1", TabOrder = 1 });
+            layers.ObjectId = new ObjectId(layers);
+            Clayer = layers.Records.SetAt("0", new LayerTableRecord { Name = "0" });
         }
+
+        public ObjectId LayerTableId => layers.ObjectId;
+        public ObjectId Clayer { get; set; }
+        public Colors.Color Cecolor { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByLayer, 256);
 
         public string Filename { get; internal set; } = "";
         public ObjectId NamedObjectsDictionaryId => namedObjects.ObjectId;
@@ -142,7 +197,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TransactionManager
     {
         public Transaction StartTransaction() => new Transaction();
-        public Transaction StartOpenCloseTransaction() => new Transaction();
+        public OpenCloseTransaction StartOpenCloseTransaction() => new OpenCloseTransaction();
+    }
+
+    public class OpenCloseTransaction : Transaction
+    {
     }
 
     public class Transaction : IDisposable

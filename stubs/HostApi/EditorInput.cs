@@ -71,6 +71,8 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             Console.WriteLine(message);
         }
+
+        public void WriteMessage(string format, params object[] args) => WriteMessage(string.Format(format, args));
     }
 
     // The host's live-preview engine: it applies a previewed value to its target and takes it

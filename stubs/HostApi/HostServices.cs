@@ -15,6 +15,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Program { get; set; } = "HOST";
         public string Product { get; set; } = "Host";
         public string LocalRootFolder { get; set; } = Path.GetTempPath();
+        public static Database WorkingDatabase => ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
         public string RoamableRootFolder { get; set; } = Path.GetTempPath();
 
         public string FindFile(string fileName, Database database, FindFileHint hint)

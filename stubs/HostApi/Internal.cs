@@ -15,6 +15,28 @@ namespace Autodesk.AutoCAD.Internal
         public static void SetHelpContext(string context, string topic) { }
         public static void SetFocusToDwgView() { }
         public static void NotifyStatusBarServiceReady() { }
+        public static void ActivateStartTab() { }
+        public static bool IsUndoAvailable() => false;
+        public static bool IsMultiRedoAvaliable() => false;
+        public static System.Collections.ObjectModel.ObservableCollection<string> GetUndoHistory() => new System.Collections.ObjectModel.ObservableCollection<string>();
+        public static System.Collections.ObjectModel.ObservableCollection<string> GetRedoHistory() => new System.Collections.ObjectModel.ObservableCollection<string>();
+        public static void SendMenuStringToExecute(ApplicationServices.Document document, string macro, bool activate) => document?.SendStringToExecute(macro, activate, false, false);
+        public static string AngleToString(double value) => Runtime.Converter.AngleToString(value, Runtime.AngularUnitFormat.Current, 0);
+        public static bool StringToAngle(string text, ref double value) => TryParse(text, ref value);
+        public static string NumberToUnitsString(double value) => Runtime.Converter.DistanceToString(value, Runtime.DistanceUnitFormat.Current, 4);
+        public static bool UnitsStringToNumber(string text, ref double value) => TryParse(text, ref value);
+        // The host draws a line weight swatch; the stand-in has no drawing engine.
+        public static IntPtr DrawLineWeight(DatabaseServices.LineWeight lineWeight, int width, int height) => IntPtr.Zero;
+#if NETCOREAPP
+        public static System.Windows.Controls.MenuItem ApplicationToolbarsMenu => new System.Windows.Controls.MenuItem();
+#endif
+
+        private static bool TryParse(string text, ref double value)
+        {
+            if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out double parsed)) return false;
+            value = parsed;
+            return true;
+        }
         public static void DoHelpForCommand(string command) { }
         public static bool IsFlagOn(int flag, bool defaultValue) => defaultValue;
         public static bool IsEditorReady => true;
@@ -36,6 +58,13 @@ namespace Autodesk.AutoCAD.Internal
         public static bool Horizontal() => false;
         public static bool Diagonal() => false;
         public static void StackProperties() { }
+        public static string NoUnitsNumberToString(double value) => value.ToString(System.Globalization.CultureInfo.CurrentCulture);
+        public static bool StringToNoUnitsNumber(string text, ref double value)
+        {
+            if (!double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out double parsed)) return false;
+            value = parsed;
+            return true;
+        }
     }
 
     // The host's task dialog file and the ids of its dialogs.
@@ -286,5 +315,13 @@ namespace Autodesk.AutoCAD.Internal.Reactors
         private static readonly CuiEventManager instance = new CuiEventManager();
         public static CuiEventManager Instance() => instance;
         public event WorkspaceEventHandler WorkspaceRestore;
+    }
+}
+
+namespace Autodesk.AutoCAD.Internal.Interfaces
+{
+    // The host application object.
+    public interface IQuadatorApplication
+    {
     }
 }

@@ -35,6 +35,8 @@ namespace Autodesk.AutoCAD.Runtime
 
         public void SetValue(string name, object value) => values[name ?? ""] = value;
         public object GetValue(string name) => GetValue(name, null);
+        public string[] GetValueNames() => new List<string>(values.Keys).ToArray();
+        public void SetValue(string name, object value, Microsoft.Win32.RegistryValueKind kind) => SetValue(name, value);
         public object GetValue(string name, object defaultValue) => values.TryGetValue(name ?? "", out object value) ? value : defaultValue;
         public void Close() { }
         public void Dispose() { }
@@ -56,6 +58,24 @@ namespace Autodesk.AutoCAD.Runtime
     public static class SystemObjects
     {
         public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
+        public static SystemVariables Variables { get; } = new SystemVariables();
+    }
+
+    // The system variables by name; a value set goes to the host's table.
+    public class SystemVariables
+    {
+        public Variable this[string name] => new Variable(name);
+    }
+
+    public class Variable
+    {
+        private readonly string name;
+        internal Variable(string name) { this.name = name; }
+        public object Value
+        {
+            get => ApplicationServices.Core.Application.GetSystemVariable(name);
+            set => ApplicationServices.Core.Application.SetSystemVariable(name, value);
+        }
     }
 
     public class DynamicLinkerEventArgs : EventArgs
@@ -82,12 +102,10 @@ namespace Autodesk.AutoCAD.Runtime
         }
     }
 
-    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Paper }
-
     public static class Utilities
     {
         // The host's reserved names, in English or (localized) in the product's language.
-        public static string GetReservedString(ReservedStringEnumType type, bool localized) => type.ToString();
+        public static string GetReservedString(DatabaseServices.ReservedStringEnumType type, bool localized) => type.ToString();
 
         // Reads a value of the product's registry key, or of its redirection when one is set.
         public static string GetRedirectedRegistryValue(string subKey, string name)

@@ -19,6 +19,8 @@ namespace Autodesk.AutoCAD.Runtime
         NoUndoMarker = 4,
         NoBlockEditor = 8,
         NoActionRecording = 16,
+        Session = 32,
+        NoHistory = 64,
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -26,6 +28,9 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
         public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { Flags = flags; }
+        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags) : this(globalName, flags) { GroupName = groupName; }
+        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, string helpTopic) : this(groupName, globalName, localizedNameId, flags) { }
+        public string GroupName { get; }
         public string GlobalName { get; }
         public CommandFlags Flags { get; }
     }
@@ -50,6 +55,20 @@ namespace Autodesk.AutoCAD.Runtime
         Int32 = 5010,
     }
 
+    // Loads the extension applications the assembly attributes name.
+    public class ExtensionLoader : IExtensionApplication
+    {
+        public void Initialize() { }
+        public void Terminate() { }
+    }
+
+    // Gives generated rule code typed access to a data item's properties.
+    public class WrapICustomTypeDescriptor
+    {
+        public WrapICustomTypeDescriptor(System.ComponentModel.ICustomTypeDescriptor descriptor) { Descriptor = descriptor; }
+        public System.ComponentModel.ICustomTypeDescriptor Descriptor { get; }
+    }
+
     public enum ErrorStatus { OK = 0, KeyNotFound = 1, WasOpenForWrite = 2 }
 
     public class Exception : System.Exception
@@ -68,6 +87,8 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public static string DistanceToString(double value, DistanceUnitFormat format, int precision)
             => value.ToString("F" + Math.Max(0, precision), System.Globalization.CultureInfo.InvariantCulture);
+
+        public static double StringToAngle(string text, AngularUnitFormat format) => double.Parse(text, System.Globalization.CultureInfo.CurrentCulture) * Math.PI / 180;
 
         public static string AngleToString(double value, AngularUnitFormat format, int precision)
             => (value * 180 / Math.PI).ToString("F" + Math.Max(0, precision), System.Globalization.CultureInfo.InvariantCulture);

@@ -118,7 +118,7 @@ namespace Autodesk.AutoCAD.Ribbon
         /// </summary>
         private void ValuePropertyChanged(DependencyPropertyChangedEventArgs e)
         {
-            if (LivePreview.IsPreviewRecording())
+            if (Autodesk.AutoCAD.EditorInput.LivePreview.IsPreviewRecording())
                 return;
             if (ValueChanged != null)
             {

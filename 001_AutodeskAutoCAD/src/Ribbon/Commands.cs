@@ -440,8 +440,8 @@ namespace Autodesk.AutoCAD.Ribbon
             }
             Autodesk.AutoCAD.ApplicationServices.Core.Application
                 .DocumentManager.DocumentToBeDestroyed -= new Autodesk.AutoCAD.ApplicationServices.DocumentCollectionEventHandler(PointCloudManager_DocumentToBeDestroyed);
-            // DocumentToBeDeactivated, added when the palette is created, is not unsubscribed
-            // here, so PointCloudManager_DocumentDeactivated keeps running after destroy.
+            Autodesk.AutoCAD.ApplicationServices.Core.Application
+                .DocumentManager.DocumentToBeDeactivated -= new Autodesk.AutoCAD.ApplicationServices.DocumentCollectionEventHandler(PointCloudManager_DocumentDeactivated);
             Autodesk.AutoCAD.ApplicationServices.Core.Application
                 .DocumentManager.DocumentActivated -= new Autodesk.AutoCAD.ApplicationServices.DocumentCollectionEventHandler(PointCloudManager_DocumentActivated);
         }

@@ -63,7 +63,7 @@ namespace Autodesk.AutoCAD.Ribbon
             }
 
             // The selection is marked as continuing before the command runs.
-            Application.UIBindings.Collections.Selection.IsContinuing = true;
+            Autodesk.AutoCAD.ApplicationServices.Application.UIBindings.Collections.Selection.IsContinuing = true;
             RibbonUtil.SendStringToExecute(command, true, false, false, true, null, Autodesk.Internal.Windows.RibbonItemHost.PropertyPalette, true, true);
 
             // Returning UnsetValue leaves the source property unchanged; the change is applied by

@@ -51,7 +51,7 @@ namespace Autodesk.AutoCAD.Ribbon
         }
     }
 
-    internal class SystemVariableToggleButtonConverter : CommandDrivenValueToBooleanConverter
+    internal class SystemVariableToggleButtonConverter : PaletteToggleButtonConverter
     {
 
     }

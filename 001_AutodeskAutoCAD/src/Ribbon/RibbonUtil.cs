@@ -22,7 +22,84 @@ namespace Autodesk.AutoCAD.Ribbon
         /// </summary>
         public static void SendStringToExecute(string command)
         {
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.SendStringToExecute(command + " ", true, false, false);
+            SendStringToExecute(command, true);
+        }
+
+        public static void SendStringToExecute(string command, bool activate)
+        {
+            SendStringToExecute(command, activate, false, true, false, null, null, Autodesk.Internal.Windows.RibbonItemHost.None, false, false);
+        }
+
+        public static void SendStringToExecute(string command, object tag, Autodesk.Internal.Windows.RibbonItemHost host, bool cancelRunning)
+        {
+            SendStringToExecute(command, true, false, true, false, tag, null, host, cancelRunning, false);
+        }
+
+        public static void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand, bool isMenuMacro, object tag, Autodesk.Internal.Windows.RibbonItemHost host, bool cancelRunning, bool logUsage)
+        {
+            SendStringToExecute(command, activate, wrapUpInactiveDoc, echoCommand, isMenuMacro, tag, null, host, cancelRunning, logUsage);
+        }
+
+        /// <summary>
+        /// Sends the command line to the active drawing, first cancelling the running command when
+        /// asked; a menu macro goes as one, with its ^C cancels and its control characters as the
+        /// host reads them. A usage entry records what sends it (host) when logUsage is set.
+        /// </summary>
+        public static void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand, bool isMenuMacro, object tag, object source, Autodesk.Internal.Windows.RibbonItemHost host, bool cancelRunning, bool logUsage)
+        {
+            var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (doc == null || string.IsNullOrEmpty(command))
+                return;
+            if (logUsage)
+                Util.CIPClickedLog(host + " " + command);
+            if (isMenuMacro)
+            {
+                Autodesk.AutoCAD.Internal.Utils.SendMenuStringToExecute(doc, command, activate);
+                return;
+            }
+            doc.SendStringToExecute((cancelRunning ? "\x03\x03" : "") + command, activate, wrapUpInactiveDoc, echoCommand);
+        }
+
+        /// <summary>
+        /// A menu text without its access key marks: "_File" gives "File", "__" gives "_".
+        /// </summary>
+        public static string RemoveAccessKey(string text)
+        {
+            if (text == null)
+                return null;
+            var result = new System.Text.StringBuilder(text.Length);
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '_' && i + 1 < text.Length && text[i + 1] == '_')
+                {
+                    result.Append('_');
+                    i++;
+                }
+                else if (text[i] != '_')
+                {
+                    result.Append(text[i]);
+                }
+            }
+            return result.ToString();
+        }
+
+        public static Autodesk.AutoCAD.Colors.TransparencyMethod GetTransparencyEnum(Autodesk.AutoCAD.Windows.Data.TransparencyItem item)
+        {
+            return item?.Method ?? Autodesk.AutoCAD.Colors.TransparencyMethod.ErrorValue;
+        }
+
+        /// <summary>
+        /// A transparency from its text: the ByLayer or ByBlock name, or a percentage (0 to 90).
+        /// </summary>
+        public static object GetTransparencyValue(string text)
+        {
+            if (string.Equals(text, Autodesk.AutoCAD.Runtime.Utilities.GetReservedString(Autodesk.AutoCAD.DatabaseServices.ReservedStringEnumType.ByLayer, true), StringComparison.OrdinalIgnoreCase))
+                return new Autodesk.AutoCAD.Windows.Data.TransparencyItem(Autodesk.AutoCAD.Colors.TransparencyMethod.ByLayer, 255);
+            if (string.Equals(text, Autodesk.AutoCAD.Runtime.Utilities.GetReservedString(Autodesk.AutoCAD.DatabaseServices.ReservedStringEnumType.ByBlock, true), StringComparison.OrdinalIgnoreCase))
+                return new Autodesk.AutoCAD.Windows.Data.TransparencyItem(Autodesk.AutoCAD.Colors.TransparencyMethod.ByBlock, 255);
+            if (!int.TryParse(text, out int percent) || percent < 0 || percent > 90)
+                return new Autodesk.AutoCAD.Windows.Data.TransparencyItem(Autodesk.AutoCAD.Colors.TransparencyMethod.ErrorValue, 0);
+            return new Autodesk.AutoCAD.Windows.Data.TransparencyItem(Autodesk.AutoCAD.Colors.TransparencyMethod.ByAlpha, (byte)Math.Round(255 * (100 - percent) / 100.0));
         }
 
         public static Autodesk.AutoCAD.Customization.RibbonAutoHideMode ConvertRibbonAutoHideMode(Autodesk.Internal.Windows.RibbonAutoHideMode mode)

@@ -26,7 +26,8 @@ namespace Autodesk.AutoCAD.Ribbon
             // double.
             if(value is string)
             {
-                return ConvertFromText((string) value);
+                double fVal = ConvertFromText((string) value);
+                return double.IsNaN(fVal) ? Binding.DoNothing : fVal;
             }
             else
             {
@@ -67,9 +68,9 @@ namespace Autodesk.AutoCAD.Ribbon
 
             if(bOK == false)
             {
-                //returns a special value which tells the WPF binding not to 
-                //transfer any value.  Useful for on textbox lost focus events.
-                return (double)Binding.DoNothing;
+                // NaN marks text that is not a number; ConvertBack then tells the WPF binding not
+                // to transfer any value.  Useful for on textbox lost focus events.
+                return double.NaN;
             }
 
             return fVal;
@@ -301,7 +302,8 @@ namespace Autodesk.AutoCAD.Ribbon
 
             if( fVal <=150)
             {
-                val = fVal * (1.0 / 100.0);
+                // The inverse of the first band: tick 1 + 150 * f.
+                val = (fVal - 1) * (1.0 / 150.0);
             }
             else if (fVal > 150 && fVal <= 880)
             {

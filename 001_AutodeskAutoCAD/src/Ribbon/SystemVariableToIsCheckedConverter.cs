@@ -23,7 +23,7 @@ namespace Autodesk.AutoCAD.Ribbon
         public object ConvertBack(object value, Type targetType
            , object parameter, System.Globalization.CultureInfo culture)
         {
-            var comparefront = (short)Application.GetSystemVariable("COMPAREFRONT");
+            var comparefront = (short)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("COMPAREFRONT");
 
             // Toggle between 1 and 2. Any value other than 1, including 0, becomes 1.
             var newValue = comparefront == 1 ? 2 : 1;

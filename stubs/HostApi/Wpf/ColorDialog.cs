@@ -5,6 +5,8 @@ namespace Autodesk.AutoCAD.Windows
     public class ColorDialog
     {
         public Colors.Color Color { get; set; } = Colors.Color.FromRgb(255, 255, 255);
+        public bool IncludeByBlockByLayer { get; set; }
         public System.Windows.Forms.DialogResult ShowDialog() => System.Windows.Forms.DialogResult.Cancel;
+        public bool? ShowModal() => false;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's palette window, Autodesk.AutoCAD.Windows.PaletteSet: a named set of
-// visuals that keeps what is set; no window of its own. Setting Size raises SizeChanged.
+// visuals that keeps what is set; no window of its own. Setting Size raises SizeChanged, showing
+// or hiding it StateChanged.
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
@@ -11,6 +12,16 @@ namespace Autodesk.AutoCAD.Windows
 
     [Flags]
     public enum PaletteSetStyles { ShowPropertiesMenu = 0x2, ShowAutoHideButton = 0x4, ShowCloseButton = 0x8, NameEditable = 0x10, Snappable = 0x20 }
+
+    public enum StateEventIndex { Show, Hide, ThemeChange }
+
+    public class PaletteSetStateEventArgs : EventArgs
+    {
+        public PaletteSetStateEventArgs(StateEventIndex newState) { NewState = newState; }
+        public StateEventIndex NewState { get; }
+    }
+
+    public delegate void PaletteSetStateEventHandler(object sender, PaletteSetStateEventArgs e);
 
     public class PaletteSetSizeEventArgs : EventArgs
     {
@@ -27,10 +38,27 @@ namespace Autodesk.AutoCAD.Windows
 
         public PaletteSet(string name) { Name = name; }
         public PaletteSet(string name, Guid toolId) : this(name) { Id = toolId; }
+        public PaletteSet(string name, string command, Guid toolId) : this(name, toolId) { }
 
         public string Name { get; set; }
         public Guid Id { get; }
-        public bool Visible { get; set; }
+        private bool visible;
+
+        // Showing or hiding the set raises StateChanged.
+        public bool Visible
+        {
+            get { return visible; }
+            set
+            {
+                if (visible == value) return;
+                visible = value;
+                StateChanged?.Invoke(this, new PaletteSetStateEventArgs(value ? StateEventIndex.Show : StateEventIndex.Hide));
+            }
+        }
+
+        public System.Drawing.Size DeviceIndependentMinimumSize { get; set; }
+        public event PaletteSetStateEventHandler StateChanged;
+        public event EventHandler PaletteSetDestroy;
         public DockSides DockEnabled { get; set; }
         public DockSides Dock { get; set; }
         public PaletteSetStyles Style { get; set; }
@@ -45,5 +73,6 @@ namespace Autodesk.AutoCAD.Windows
         public event PaletteSetSizeEventHandler SizeChanged;
 
         public void AddVisual(string name, Visual control, bool bResizeContentToPaletteSize) { Visuals[name] = control; }
+        public void AddVisual(string name, Visual control) => AddVisual(name, control, true);
     }
 }
