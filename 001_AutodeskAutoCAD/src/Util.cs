@@ -57,8 +57,7 @@ namespace Autodesk.AutoCAD
         /// </summary>
         public static Point GetCursorPosition(bool inDIP = false)
         {
-            var position = System.Windows.Forms.Control.MousePosition;
-            var point = new Point(position.X, position.Y);
+            var point = Win32.GetCursorPosition();
             return inDIP ? point.FromPixelToDIP() : point;
         }
 
@@ -183,7 +182,7 @@ namespace Autodesk.AutoCAD
         {
             if (!string.IsNullOrEmpty(usageName))
                 CIPClickedLog(usageName);
-            doc.SendStringToExecute((cancelRunning ? "\x03\x03" : "") + command + " ", true, false, false);
+            SendStringToExecute(doc, command, true, false, false, cancelRunning);
         }
 
         /// <summary>

@@ -89,17 +89,10 @@ namespace Autodesk.AutoCAD.Runtime
     // The host's module loader: which modules are loaded, and the event when one loads.
     public class DynamicLinker
     {
-        private readonly List<string> loaded = new List<string>();
         public int ProductLcid { get; set; } = 1033;
         public event DynamicLinkerEventHandler ModuleLoaded;
-        public bool IsModuleLoaded(string fileName) => loaded.Exists(f => string.Equals(f, fileName, StringComparison.OrdinalIgnoreCase));
-
-        // Host side: a module loads.
-        public void LoadModule(string fileName)
-        {
-            loaded.Add(fileName);
-            ModuleLoaded?.Invoke(this, new DynamicLinkerEventArgs(fileName));
-        }
+        // No native module loads here.
+        public bool IsModuleLoaded(string fileName) => false;
     }
 
     public static class Utilities

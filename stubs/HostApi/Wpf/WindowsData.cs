@@ -26,7 +26,7 @@ namespace Autodesk.AutoCAD.Windows.Data
     // The viewport the bindings describe.
     public class Viewport
     {
-        public bool IsValid2d { get; set; } = true;
+        public bool IsVS2dType { get; set; } = true;
     }
 
     // The properties the selection has in common, by name; Invalidate asks for one again.

@@ -8,14 +8,14 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
 {
     /// <summary>
-    /// Carries one requested action and the sheet name it applies to, passed to the tile's action
-    /// handler.
-    /// </summary>
-    /// <summary>
     /// Carries out what a thumbnail tile asks for (publish, plot, activate or preview a layout).
     /// </summary>
     internal delegate void ThumbnailActionDelegate(ThumbnailActionData data);
 
+    /// <summary>
+    /// Carries one requested action and the sheet name it applies to, passed to the tile's action
+    /// handler.
+    /// </summary>
     class ThumbnailActionData
     {
         public enum ActionType

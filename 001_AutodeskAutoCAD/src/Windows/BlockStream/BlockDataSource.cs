@@ -43,8 +43,6 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
         public BlockDataComparer BlockComparer { get; set; }
 
-        public BlockViewMode ViewMode => mViewMode;
-
         public event BlockDataSourceErrorHandler errorNotifier;
 
         /// <summary>
