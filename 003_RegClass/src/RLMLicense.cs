@@ -8,7 +8,7 @@ namespace RegClass
     {
         private static int licenseValid;
 
-        public static void SetLicenseValid(int valid)
+        internal static void SetLicenseValid(int valid)
         {
             licenseValid = valid;
         }

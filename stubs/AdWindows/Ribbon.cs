@@ -79,6 +79,7 @@ namespace Autodesk.Windows
     public class RibbonPanelSource
     {
         public string Id { get; set; }
+        public string Title { get; set; }
         public RibbonCommandItem DialogLauncher { get; set; }
         public object SourceObject { get; set; }
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
@@ -104,6 +105,7 @@ namespace Autodesk.Windows
     public class RibbonTab
     {
         public string Id { get; set; }
+        public string Title { get; set; }
         public bool IsContextualTab { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsActive { get; set; }

@@ -1,6 +1,8 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.ApplicationServices namespace: the application
-// with its system variable table, the document manager with its events, and documents with their
-// command events. The Open/Close/RunCommand/Quit members are the host's own side, called by
+// with its system variable table, the document manager with its events, documents with their
+// command events and locks, the profile and system variable events, the in-place text editor,
+// the user configuration manager, the message hook, the info center's host side, the preferences,
+// and the host's windows (Autodesk.AutoCAD.Windows.Window). The Open/Close/RunCommand/Quit members are the host's own side, called by
 // stubs/HostRunner; the plug-ins call the rest.
 using System;
 using System.Collections.Generic;
@@ -270,9 +272,11 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             ["ACADVER"] = "24.3s",
             ["MENUNAME"] = "main",
+            ["WSCURRENT"] = "Drafting",
             ["CPROFILE"] = "<<Unnamed Profile>>",
             ["LAYOUTTAB"] = (short)1,
             ["SDI"] = (short)0,
+            ["*SDI"] = (short)0,
             ["FILETABTHUMBHOVER"] = (short)0,
             ["FILETABSTATE"] = (short)1,
             ["BLOCKNAVIGATE"] = "",

@@ -1,6 +1,10 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.Customization namespace. A customization file is
 // read as plain text, one entry a line: "partial <path>" for a partial menu file loaded into it,
-// "toolbar <name>" for a toolbar of its menu group. Save writes the entries back.
+// "toolbar <name>" for a toolbar of its menu group, and its ribbon: "macro <id> <command>",
+// "tab <id> <text>", "panel <tab id> <id> <text>" (a panel of one row on that tab),
+// "button <panel id> <id> <macro id> <text>" and "workspace <name> <tab id> [active]" (a tab the
+// workspace shows). A file that does not exist holds DefaultRibbon: a small workspace with two
+// tabs. Save writes the entries back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +23,29 @@ namespace Autodesk.AutoCAD.Customization
     public class MenuGroup
     {
         public List<Toolbar> Toolbars { get; } = new List<Toolbar>();
+        public RibbonRoot RibbonRoot { get; } = new RibbonRoot();
+    }
+
+    // The ribbon's tab and panel sources of a menu group.
+    public class RibbonRoot
+    {
+        internal readonly List<RibbonTabSource> Tabs = new List<RibbonTabSource>();
+        internal readonly List<RibbonPanelSource> Panels = new List<RibbonPanelSource>();
+        public RibbonTabSource FindTab(string id) => Tabs.FirstOrDefault(tab => tab.ElementID == id);
+        public RibbonPanelSource FindPanel(string id) => Panels.FirstOrDefault(panel => panel.ElementID == id);
+    }
+
+    // A ribbon tab: its text and the ids of its panels, in order.
+    public class RibbonTabSource : ElementBase
+    {
+        public string Text { get; set; }
+        public List<string> PanelIds { get; } = new List<string>();
+    }
+
+    public class Workspace
+    {
+        public string Name { get; set; }
+        public WSRibbonRoot WorkspaceRibbonRoot { get; } = new WSRibbonRoot();
     }
 
     public class PartialCuiFileCollection : IEnumerable<string>
@@ -48,16 +75,64 @@ namespace Autodesk.AutoCAD.Customization
             MenuGroupName = menuGroupName;
         }
 
+        public static readonly string[] DefaultRibbon =
+        {
+            "macro ID_Line ^C^C_line", "macro ID_Circle ^C^C_circle", "macro ID_Insert ^C^C_insert",
+            "tab ID_TabHome Home", "panel ID_TabHome ID_PanelDraw Draw",
+            "button ID_PanelDraw ID_ButtonLine ID_Line Line", "button ID_PanelDraw ID_ButtonCircle ID_Circle Circle",
+            "tab ID_TabInsert Insert", "panel ID_TabInsert ID_PanelBlock Block",
+            "button ID_PanelBlock ID_ButtonInsert ID_Insert Insert",
+            "workspace Drafting ID_TabHome active", "workspace Drafting ID_TabInsert",
+        };
+
+        private readonly List<string> ribbonLines = new List<string>();
+        private readonly List<Workspace> workspaces = new List<Workspace>();
+
         public CustomizationSection(string fileName)
         {
             this.fileName = fileName;
-            if (!File.Exists(fileName)) return;
-            foreach (string line in File.ReadAllLines(fileName))
+            MenuGroupName = Path.GetFileNameWithoutExtension(fileName);
+            foreach (string line in File.Exists(fileName) ? File.ReadAllLines(fileName) : DefaultRibbon)
             {
                 if (line.StartsWith("partial ")) PartialCuiFiles.Files.Add(line.Substring(8).Trim());
                 else if (line.StartsWith("toolbar ")) MenuGroup.Toolbars.Add(new Toolbar(line.Substring(8).Trim()));
+                else ReadRibbonLine(line);
             }
         }
+
+        private void ReadRibbonLine(string line)
+        {
+            string[] w = line.Split(new[] { ' ' }, line.StartsWith("button ") ? 5 : line.StartsWith("panel ") ? 4 : 3, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length < 3) return;
+            ribbonLines.Add(line);
+            RibbonRoot root = MenuGroup.RibbonRoot;
+            switch (w[0])
+            {
+                case "macro": elements[w[1]] = new MenuMacro { ElementID = w[1], Command = w[2] }; break;
+                case "tab": root.Tabs.Add(new RibbonTabSource { ElementID = w[1], Text = w[2] }); break;
+                case "panel":
+                    var panel = new RibbonPanelSource { ElementID = w[2], Text = w.Length > 3 ? w[3] : w[2], CustomizationSection = this };
+                    panel.Items.Add(new RibbonRow(panel) { ElementID = w[2] + "_Row" });
+                    root.Panels.Add(panel);
+                    root.FindTab(w[1])?.PanelIds.Add(panel.ElementID);
+                    elements[panel.ElementID] = panel;
+                    break;
+                case "button":
+                    if (w.Length < 5 || !(root.FindPanel(w[1])?.Items[0] is RibbonRow row)) return;
+                    var button = new RibbonCommandButton { ElementID = w[2], MacroID = w[3], Text = w[4], CustomizationSection = this };
+                    row.Items.Add(button);
+                    elements[button.ElementID] = button;
+                    break;
+                case "workspace":
+                    Workspace workspace = getWorkspace(w[1]);
+                    if (workspace == null) workspaces.Add(workspace = new Workspace { Name = w[1] });
+                    string[] tab = w[2].Split(' ');
+                    workspace.WorkspaceRibbonRoot.WorkspaceTabs.Add(new WSRibbonTabSourceReference { MenuGroup = MenuGroupName, TabId = tab[0], IsActive = tab.Contains("active") });
+                    break;
+            }
+        }
+
+        public Workspace getWorkspace(string name) => workspaces.FirstOrDefault(w => string.Equals(w.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public PartialCuiFileCollection PartialCuiFiles { get; } = new PartialCuiFileCollection();
         public MenuGroup MenuGroup { get; } = new MenuGroup();
@@ -91,7 +166,7 @@ namespace Autodesk.AutoCAD.Customization
 
         public bool Save()
         {
-            File.WriteAllLines(fileName, PartialCuiFiles.Select(f => "partial " + f).Concat(MenuGroup.Toolbars.Select(t => "toolbar " + t.Name)));
+            File.WriteAllLines(fileName, PartialCuiFiles.Select(f => "partial " + f).Concat(MenuGroup.Toolbars.Select(t => "toolbar " + t.Name)).Concat(ribbonLines));
             IsModified = false;
             return true;
         }
@@ -106,14 +181,17 @@ namespace Autodesk.AutoCAD.Customization
         public ElementBase Parent { get; set; }
     }
 
-    public class MenuMacro : ElementBase { }
+    public class MenuMacro : ElementBase
+    {
+        public string Command { get; set; }
+    }
 
     public class RibbonItem : ElementBase
     {
         public string Id { get; set; }
+        public string Text { get; set; }
         public CustomizationSection CustomizationSection { get; set; }
-        public bool IsModified { get; private set; }
-        public void SetIsModified() { IsModified = true; }
+        public void SetIsModified() { }
     }
 
     // Adding an item makes the collection's owner its parent.

@@ -26,6 +26,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
         public bool IsFrozen { get; set; }
         public bool IsOff { get; set; }
+        public bool IsLocked { get; set; }
         public bool IsErased { get; set; }
         public bool IsDependent { get; set; }
     }
@@ -40,7 +41,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Hatch : DBObject
     {
-        public ObjectId LayerId { get; set; }
     }
 
     public enum PointCloudStylizationType { TrueColor, SingleColor, NormalRamp, IntensityRamp, HeightRamp, ClassificationRamp }
@@ -108,6 +108,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBObject : IDisposable
     {
         public ObjectId ObjectId { get; internal set; }
+        public ObjectId LayerId { get; set; }
         public void Close() { }
         public void Dispose() { }
     }

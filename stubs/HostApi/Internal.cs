@@ -1,5 +1,8 @@
 // Stand-in for the CAD host's wrappers of native services in Autodesk.AutoCAD.Internal and
-// .Internal.Windows: sign-in, usage logging, downloads, the startup UI callback and the CLIC UI.
+// .Internal.Windows: sign-in, usage logging, downloads, the startup UI callback, the in-place text
+// editor's utilities, the quick dialogs' task dialogs, ShowMotion, block tools, the theme colour,
+// subscription settings, the live-preview contracts, web service requests, the design automation
+// work items, the product profile, workspace and customization events, and the CLIC UI.
 // Plain: nothing is signed in, nothing downloads, events can be raised.
 using System;
 
@@ -98,7 +101,8 @@ namespace Autodesk.AutoCAD.Internal
         public static bool IsValidForTextToAttribute(ApplicationServices.Document document) => false;
     }
 
-    public enum ColorThemeEnum { ColorThemeEnum_Dark, ColorThemeEnum_Light }
+    // The dark theme stands under both of the names the code uses.
+    public enum ColorThemeEnum { ColorThemeEnum_Dark, ColorThemeEnum_Light, Dark = ColorThemeEnum_Dark }
 
     public static class ActiveThemeColor
     {
@@ -165,7 +169,7 @@ namespace Autodesk.AutoCAD.Internal
 
     public static class WSUtils
     {
-        public enum Server { ServerTypeProduction, Staging }
+        public enum Server { ServerTypeProduction, Staging, UAT }
 
         // Signing needs a signed-in user; nobody is, so the request goes unsigned.
         public static string SignRequest(string url, object parameters, HttpMethod method, WebServiceRequestParsingMode mode, string consumerKey, string consumerSecret) => url;

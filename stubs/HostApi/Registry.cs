@@ -1,5 +1,7 @@
-// Stand-in for the CAD host's registry wrapper, Autodesk.AutoCAD.Runtime.Registry: an in-memory
-// tree of keys and values, empty at start.
+// Stand-in for the CAD host's registry wrapper, Autodesk.AutoCAD.Runtime.Registry (an in-memory
+// tree of keys and values, holding the product's installed UI language), the JavaScript callback attribute, the system variables by name
+// (SystemObjects.Variables), the module loader (DynamicLinker), Utilities' reserved strings and
+// redirected registry values, and the host's trace events (Autodesk.AutoCAD.Diagnostics).
 using System;
 using System.Collections.Generic;
 
@@ -45,7 +47,15 @@ namespace Autodesk.AutoCAD.Runtime
     public static class Registry
     {
         public static RegistryKey CurrentUser { get; } = new RegistryKey();
-        public static RegistryKey LocalMachine { get; } = new RegistryKey();
+        public static RegistryKey LocalMachine { get; } = CreateLocalMachine();
+
+        // The product's installed UI language, a folder of the host's own beside its program.
+        private static RegistryKey CreateLocalMachine()
+        {
+            var machine = new RegistryKey();
+            machine.CreateSubKey(DatabaseServices.HostApplicationServices.Current.MachineRegistryProductRootKey + "\\InstalledUILanguages").SetValue("", "en-US");
+            return machine;
+        }
     }
 
     [AttributeUsage(AttributeTargets.Method)]

@@ -55,7 +55,7 @@ namespace Autodesk.AutoCAD.Runtime
         Int32 = 5010,
     }
 
-    // Loads the extension applications the assembly attributes name.
+    // The extension application the generated tab rule assemblies name; it does nothing on load or unload.
     public class ExtensionLoader : IExtensionApplication
     {
         public void Initialize() { }

@@ -33,18 +33,21 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
         {
             if (mICM != null)
                 mICM.Dispose();
+            Autodesk.AutoCAD.Windows.BlockStream.RecentBlockLauncher.UninitLauncher();
+            Autodesk.AutoCAD.Windows.BlockStream.RecentBlockSnapshotConfigureLoader.UninitLoader();
         }
 
         /// <summary>
         /// Starts what the assembly keeps running with the host: the block palette's recent
-        /// blocks and their snapshot, once the block module loads, and the docking of floating
-        /// windows to the drawing area.
+        /// blocks and their snapshot, once the block module loads, the docking of floating
+        /// windows to the drawing area, and the file and layout tab bars.
         /// </summary>
         public void Initialize()
         {
             Autodesk.AutoCAD.Windows.BlockStream.RecentBlockLauncher.InitLauncher();
             Autodesk.AutoCAD.Windows.BlockStream.RecentBlockSnapshotConfigureLoader.InitLoader();
             _ = Autodesk.AutoCAD.Windows.Layout.AnchorArea.Instance;
+            Autodesk.AutoCAD.ViewModel.DocumentSwitch.DocumentSwitchServices.PlaceDocumentSwitchControl();
         }
         /// <summary>
         /// True only when the per-user InfoCenter key exists and its InfoCenterOn value is a

@@ -8,13 +8,26 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
     /// <summary>
     /// Decides whether the info center shows the assistant button. The CAD manager setting
     /// CadManagerControl\InfoCenter\EnableAssistant (default on) turns it off; Init reads it once
-    /// the toolbar exists and reports the result through AssistantSupportChanged.
+    /// the toolbar exists and reports the result through AssistantSupportChanged, also to a
+    /// subscriber that comes after Init.
     /// </summary>
     internal class AssistantHandler
     {
         public static AssistantHandler Instance { get; } = new AssistantHandler();
 
-        public event EventHandler AssistantSupportChanged;
+        EventHandler mAssistantSupportChanged;
+        bool mInitialized;
+
+        public event EventHandler AssistantSupportChanged
+        {
+            add
+            {
+                mAssistantSupportChanged += value;
+                if (mInitialized)
+                    value(this, EventArgs.Empty);
+            }
+            remove { mAssistantSupportChanged -= value; }
+        }
 
         public bool Enabled { get; private set; }
 
@@ -27,7 +40,8 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
             {
                 Enabled = (int)RibbonUtil.ReadProperty(prodKey, "CadManagerControl\\InfoCenter", "EnableAssistant", 1) != 0;
             }
-            AssistantSupportChanged?.Invoke(this, EventArgs.Empty);
+            mInitialized = true;
+            mAssistantSupportChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

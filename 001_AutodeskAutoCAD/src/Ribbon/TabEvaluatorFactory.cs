@@ -174,12 +174,12 @@ namespace Autodesk.AutoCAD.Ribbon
 
         private static void GenerateRule(StringBuilder code, string id, int index)
         {
-            // A rule is skipped when all its tabs are already selected, and any exception from its
-            // condition only skips that rule.
+            // A rule is skipped when its trigger is not the one evaluated or all its tabs are already
+            // selected, and any exception from its condition only skips that rule.
             code.AppendFormat(@"
             rule = m_rules[{1}];
             try {{
-                if (!ContainsAll(selectedTabs,rule.Tabs) && {0}()) 
+                if ((rule.Trigger & trigger) != 0 && !ContainsAll(selectedTabs,rule.Tabs) && {0}()) 
                     selectedTabs.AddRange(rule.Tabs);
             }}
             catch (System.Exception) {{
@@ -190,14 +190,15 @@ namespace Autodesk.AutoCAD.Ribbon
         private static void GenerateInitializer(StringBuilder code, Rule rule, bool last)
         {
             // Values are embedded in quotes unescaped, so a quote or backslash in Uid, DisplayName
-            // or Theme breaks the generated source.
-            code.AppendFormat("new Rule(\"{0}\",\"{1}\",{2},\"{3}\",{4}){5}\n", 
+            // Theme or a tab id breaks the generated source.
+            code.AppendFormat("new Rule(\"{0}\",\"{1}\",{2},\"{3}\",{4}) {{ Tabs = {{ {6} }} }}{5}\n", 
                 rule.Uid,
                 rule.DisplayName,
                 rule.Activate? "true" : "false",
                 rule.Theme,
                 (int)rule.Trigger,
-                last? "" : ",");
+                last? "" : ",",
+                string.Join(",", rule.Tabs.Select(tab => "\"" + tab + "\"")));
         }
 
         private static Rule[] Consolidate(List<TabSelectorRules> selectors)

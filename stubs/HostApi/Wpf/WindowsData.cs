@@ -1,6 +1,9 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.Windows.Data namespace: the UI bindings data model
 // (selection, named objects, running commands, system variables, hatch patterns, the command
-// line's auto-complete list) that XAML binds to. Plain: empty collections.
+// line's auto-complete list, the named-object lists, the 2D view and hatch commands, the effective
+// properties and extended-property registration, the data item and image contracts) that XAML
+// binds to. Plain: collections hold what is added; the selection answers from its objects' types
+// and layers.
 using System;
 using System.Collections.Generic;
 
@@ -243,19 +246,67 @@ namespace Autodesk.AutoCAD.Windows.Data
         public List<object> AllPatterns { get; } = new List<object>();
     }
 
-    public class Selection : System.Collections.ObjectModel.ObservableCollection<object>
+    // A plain collection that tells of its changes, so the tab rules compiled at run time need no
+    // reference beyond the core library to read it.
+    public class Selection : System.Collections.ObjectModel.Collection<object>
     {
+        public event System.Collections.Specialized.NotifyCollectionChangedEventHandler CollectionChanged;
+
+        protected override void InsertItem(int index, object item) { base.InsertItem(index, item); OnChanged(); }
+        protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
+        protected override void SetItem(int index, object item) { base.SetItem(index, item); OnChanged(); }
+        protected override void ClearItems() { base.ClearItems(); OnChanged(); }
+        private void OnChanged() => CollectionChanged?.Invoke(this, new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
+
         public enum NonEditableType { LockedLayer, LayerFrozenOrOff }
 
         public Dictionary<string, object> CommonProperties { get; } = new Dictionary<string, object>();
         public bool IsContinuing { get; set; }
 
-        // The host takes the objects it may not edit out of the selection and answers how many.
-        public int RemoveNonEditableObjects(NonEditableType type) => 0;
-        public bool ContainsAny(params string[] types) => false;
-        public bool ContainsOnly(params string[] types) => false;
-        public bool ContainsOnlyCenterTypeEntities() => false;
-        public bool ContainsOnlyRevcloudEntities() => false;
+        // Takes the objects on a locked (or a frozen or off) layer out of the selection and answers how many.
+        public int RemoveNonEditableObjects(NonEditableType type)
+        {
+            int removed = 0;
+            for (int i = Count - 1; i >= 0; i--)
+            {
+                var layer = ObjectOf(this[i])?.LayerId.Target as DatabaseServices.LayerTableRecord;
+                if (layer == null || !(type == NonEditableType.LockedLayer ? layer.IsLocked : layer.IsFrozen || layer.IsOff)) continue;
+                RemoveAt(i);
+                removed++;
+            }
+            return removed;
+        }
+
+        // An object is of a type when its class or one of its base classes has that name.
+        public bool ContainsAny(params string[] types)
+        {
+            foreach (object item in this) if (IsOf(item, types)) return true;
+            return false;
+        }
+
+        public bool ContainsOnly(params string[] types)
+        {
+            foreach (object item in this) if (!IsOf(item, types)) return false;
+            return Count > 0;
+        }
+
+        public bool ContainsOnlyCenterTypeEntities() => ContainsOnly("CenterMark", "CenterLine");
+        public bool ContainsOnlyRevcloudEntities() => ContainsOnly("Revcloud");
+
+        private static DatabaseServices.DBObject ObjectOf(object item)
+        {
+            if (!(item is IDataItem dataItem)) return item as DatabaseServices.DBObject;
+            using (IDataItemTransaction tr = dataItem.StartTransaction(DatabaseServices.OpenMode.ForRead)) return tr.Item;
+        }
+
+        private static bool IsOf(object item, string[] types)
+        {
+            for (Type type = (ObjectOf(item) ?? item).GetType(); type != null; type = type.BaseType)
+            {
+                if (Array.IndexOf(types, type.Name) >= 0) return true;
+            }
+            return false;
+        }
     }
 
     // A drawing object as the bindings show it, opened in a transaction to read it.

@@ -48,7 +48,7 @@ namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
             Style = Windows.PaletteSetStyles.NameEditable | Windows.PaletteSetStyles.ShowPropertiesMenu |
                 Windows.PaletteSetStyles.ShowAutoHideButton | Windows.PaletteSetStyles.Snappable;
 
-            SetTheme(ActiveThemeColor.CurrentTheme == ColorThemeEnum.ColorThemeEnum_Dark);
+            SetTheme(ActiveThemeColor.CurrentTheme == ColorThemeEnum.Dark);
 
             // Starts as wide as the main window and 20 units tall; ShowLayoutPaletteSet later sets
             // the height from the control.

@@ -48,7 +48,7 @@ namespace Autodesk.AutoCAD.Windows.Controls
         {
             WindowInteropHelper windowInteropHelper = new WindowInteropHelper(this);
             windowInteropHelper.Owner = hWnd;
-            Win32.EnableWindow(windowInteropHelper.EnsureHandle(), false);
+            Win32.EnableWindow(windowInteropHelper.Handle, false);
 
             InitializeComponent();
             ParentWindowHandle = hWnd;

@@ -154,12 +154,20 @@ namespace Autodesk.AutoCAD.Windows.Help
 
     /// <summary>
     /// +FINDUI: finds the element of a command macro id or help topic on the ribbon's panels,
-    /// then on the quick access toolbar, shows it, and tells where it is.
+    /// then on the quick access toolbar, shows it, and tells where it is. The element shown last
+    /// is no longer highlighted, and the toolbar's overflow it opened is closed again.
     /// </summary>
     internal static class UIFinder
     {
+        static FrameworkElement sHighlighted;
+        static QATFlyout sOpenFlyout;
+
         internal static string FindMe(string id, bool isContext)
         {
+            sHighlighted?.Highlight(false, UIHighlighter.AdornerType.Default);
+            sOpenFlyout?.CloseMe();
+            sHighlighted = null;
+            sOpenFlyout = null;
             UIFinderItem found = null;
             string where = null;
             RibbonControl ribbon = ComponentManager.Ribbon;
@@ -175,6 +183,8 @@ namespace Autodesk.AutoCAD.Windows.Help
                     if (found != null)
                     {
                         where = source.Panel?.Source?.Id;
+                        if ((found as UIFinderRibbonItem)?.Location == UIFinderRibbonItem.RibbonItemLocation.Floating)
+                            where = string.Format(ResxResource.GetString("FindUI_FloatingPanel"), where);
                         break;
                     }
                 }
@@ -187,7 +197,14 @@ namespace Autodesk.AutoCAD.Windows.Help
             if (found == null)
                 return string.Format(ResxResource.GetString("FindUI_NotFound"), id);
 
+            // An item in the toolbar's overflow is shown in its opened overflow menu.
+            if (found is QATFlyout flyout)
+            {
+                sOpenFlyout = flyout;
+                found = flyout.OpenMe() ?? found;
+            }
             found.Show();
+            sHighlighted = found.UIItem;
             return string.Format(ResxResource.GetString("FindUI_Found"), id, where);
         }
     }

@@ -45,7 +45,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
             storageApiUrl = "https://api.autodesk.com/";
             var serverType = WSUtils.GetServer();
 
-            if (serverType == WSUtils.Server.Staging)
+            if (serverType == WSUtils.Server.UAT)
             {
                 storageApiUrl = "https://api-staging.autodesk.com/";
             }
