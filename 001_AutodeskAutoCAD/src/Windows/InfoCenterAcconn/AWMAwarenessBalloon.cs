@@ -4,7 +4,8 @@ using System.Windows.Controls;
 namespace Autodesk.AutoCAD.Windows.InfoCenterAcconn
 {
     /// <summary>
-    /// The awareness balloon the info center shows: its title as the text.
+    /// The awareness balloon the info center shows: its title (the info center shows it above
+    /// the content) and its message from the resources.
     /// </summary>
     public class AWMAwarenessBalloon : StackPanel
     {
@@ -12,7 +13,7 @@ namespace Autodesk.AutoCAD.Windows.InfoCenterAcconn
         {
             Id = id;
             AppName = appName;
-            Children.Add(new TextBlock { Text = title, TextWrapping = TextWrapping.Wrap });
+            Children.Add(new TextBlock { Text = ResxResource.GetString("AwarenessInfoCenterBalloon_Message"), TextWrapping = TextWrapping.Wrap });
         }
 
         public string Id { get; }

@@ -40,18 +40,19 @@ namespace Autodesk.AutoCAD.Windows.InfoCenterAcconn
         public Brush ClicForegroundBrush
         {
             get { return (Brush)GetValue(ClicForegroundBrushProperty); }
-            set { SetValue(ClicForegroundBrushProperty, value); mText.Foreground = value; }
+            set { SetValue(ClicForegroundBrushProperty, value); }
         }
 
         public Brush ClicHoverBackgroundBrush { get; set; }
         public Brush ClicHoverBorderBrush { get; set; }
         public Brush ClicHoverForegroundBrush { get; set; }
 
+        // SetCurrentValue keeps the XAML bindings, so later changes of the normal brushes show.
         private void ShowBrushes(bool hover)
         {
-            mButton.Background = hover ? ClicHoverBackgroundBrush : ClicBackgroundBrush;
-            mButton.BorderBrush = hover ? ClicHoverBorderBrush : ClicBorderBrush;
-            mText.Foreground = hover ? ClicHoverForegroundBrush : ClicForegroundBrush;
+            mButton.SetCurrentValue(Control.BackgroundProperty, hover ? ClicHoverBackgroundBrush : ClicBackgroundBrush);
+            mButton.SetCurrentValue(Control.BorderBrushProperty, hover ? ClicHoverBorderBrush : ClicBorderBrush);
+            mButton.SetCurrentValue(Control.ForegroundProperty, hover ? ClicHoverForegroundBrush : ClicForegroundBrush);
         }
     }
 }

@@ -59,6 +59,17 @@ public partial class BconvertSettingDlg : System.Windows.Window
     {
         InitializeComponent();
         mAutoClose = true;
+        DataContext = new BconvertSettingDataContext();
+        mTextBlock1.Text = ResxResource.GetString("BCONVERT_IncludeExistingBlocks");
+        mTextBlock2.Text = ResxResource.GetString("BCONVERT_IncludeTextVariations");
+
+        // The two choices are kept in the user's product key, read on opening and written as
+        // they change.
+        Runtime.RegistryKey key = Runtime.Registry.CurrentUser.CreateSubKey(Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.UserRegistryProductRootKey + "\\BCONVERT");
+        mIncludeExistingBlocks.IsChecked = (int)key.GetValue("IncludeExistingBlocks", 0) != 0;
+        mIncludeTextVariations.IsChecked = (int)key.GetValue("IncludeTextVariations", 0) != 0;
+        mIncludeExistingBlocks.Click += (s, e) => key.SetValue("IncludeExistingBlocks", mIncludeExistingBlocks.IsChecked == true ? 1 : 0);
+        mIncludeTextVariations.Click += (s, e) => key.SetValue("IncludeTextVariations", mIncludeTextVariations.IsChecked == true ? 1 : 0);
 
         this.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(HandleHotKeys);
 
