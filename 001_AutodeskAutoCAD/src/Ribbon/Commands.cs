@@ -590,6 +590,7 @@ namespace Autodesk.AutoCAD.Ribbon
             // The list is replaced as a whole in the dialog's order, so the order the user set
             // becomes the new search order.
             CommandLineSettings.Instance.ContentOrderList = li;
+            CommandLineSettings.Instance.Save();
         }
 
         /// <summary>

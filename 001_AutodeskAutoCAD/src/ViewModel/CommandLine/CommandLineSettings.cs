@@ -1,12 +1,41 @@
+using System.Reflection;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Ribbon;
+using Autodesk.AutoCAD.Runtime;
+
 namespace Autodesk.AutoCAD.ViewModel.CommandLine
 {
     /// <summary>
     /// The command line's search options (the INPUTSEARCHOPTIONS dialog edits them) and the
-    /// kinds of content it searches, in search order.
+    /// kinds of content it searches, in search order. They are kept in the user's product key
+    /// (InputSearchOptions): read at start, written by Save.
     /// </summary>
     internal class CommandLineSettings
     {
         public static CommandLineSettings Instance { get; } = new CommandLineSettings();
+
+        CommandLineSettings()
+        {
+            foreach (PropertyInfo option in Options)
+                option.SetValue(this, Convert.ChangeType(RibbonUtil.ReadProperty(Registry.CurrentUser, SubKey, option.Name, Convert.ToString(option.GetValue(this))), option.PropertyType));
+            // The order is kept as "key=enabled" entries; a kind not kept stays at the end.
+            var order = ((string)RibbonUtil.ReadProperty(Registry.CurrentUser, SubKey, "ContentOrder", "")).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Split('=')).ToList();
+            ContentOrderList = ContentOrderList.OrderBy(item => order.FindIndex(entry => entry[0] == item.StringKey) is int index && index >= 0 ? index : int.MaxValue).ToList();
+            foreach (ContentItem item in ContentOrderList)
+                item.Enabled = order.Find(entry => entry[0] == item.StringKey)?[1] != bool.FalseString;
+        }
+
+        static string SubKey => HostApplicationServices.Current.UserRegistryProductRootKey + "\\InputSearchOptions";
+
+        IEnumerable<PropertyInfo> Options => GetType().GetProperties().Where(p => p.PropertyType == typeof(bool) || p.PropertyType == typeof(short));
+
+        public void Save()
+        {
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(SubKey);
+            foreach (PropertyInfo option in Options)
+                key.SetValue(option.Name, Convert.ToString(option.GetValue(this)));
+            key.SetValue("ContentOrder", string.Join(";", ContentOrderList.Select(item => item.StringKey + "=" + item.Enabled)));
+        }
 
         public bool AutoComplete { get; set; } = true;
         public bool AutoCorrect { get; set; } = true;
@@ -21,15 +50,8 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         public bool SortByUsage { get; set; } = true;
         public bool ShowTooltip { get; set; } = true;
 
-        public List<ContentItem> ContentOrderList { get; set; } = new List<ContentItem>
-        {
-            new ContentItem("Block", "Blocks", true),
-            new ContentItem("Layer", "Layers", true),
-            new ContentItem("Hatch", "Hatch Patterns", true),
-            new ContentItem("TextStyle", "Text Styles", true),
-            new ContentItem("DimStyle", "Dimension Styles", true),
-            new ContentItem("VisualStyle", "Visual Styles", true),
-        };
+        public List<ContentItem> ContentOrderList { get; set; } = new[] { "Block", "Layer", "Hatch", "TextStyle", "DimStyle", "VisualStyle" }
+            .Select(key => new ContentItem(key, Windows.ResxResource.GetString("CML_Content_" + key), true)).ToList();
 
         /// <summary>
         /// A kind of content the command line searches: its key, the name the options dialog
@@ -73,16 +95,5 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
                 Instance.ContentOrderList.RemoveAll(i => i.StringKey == stringKey);
             }
         }
-    }
-
-    /// <summary>
-    /// The command line's shared state: LastDWGResized tells windows over the drawing that the
-    /// last drawing window changed size.
-    /// </summary>
-    internal class CommandLineViewModel
-    {
-        public static CommandLineViewModel Instance { get; } = new CommandLineViewModel();
-
-        public event EventHandler LastDWGResized;
     }
 }
