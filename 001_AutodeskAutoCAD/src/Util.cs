@@ -151,7 +151,7 @@ namespace Autodesk.AutoCAD
         {
             if (!(resources[key] is Style style))
                 return null;
-            var button = new Button { Style = style };
+            var button = new Button { Style = style, Content = Windows.ResxResource.GetString(key) };
             button.Click += click;
             panel.Children.Add(button);
             return button;

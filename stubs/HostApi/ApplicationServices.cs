@@ -285,6 +285,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["CMDECHO"] = (short)1,
             ["FILEDIA"] = (short)1,
             ["MENUBAR"] = (short)0,
+            ["QVDRAWINGPIN"] = (short)0,
+            ["QVLAYOUTPIN"] = (short)0,
+            ["BACKGROUNDPLOT"] = (short)2,
         };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();

@@ -85,6 +85,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int TabOrder { get; set; }
         public bool TabSelected { get; set; }
         public bool ModelType => TabOrder == 0;
+        public System.Drawing.Bitmap Thumbnail { get; set; }
     }
 
     // The layouts of the active drawing, by name.
@@ -190,6 +191,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Colors.Color Cecolor { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByLayer, 256);
 
         public string Filename { get; internal set; } = "";
+        public System.Drawing.Bitmap ThumbnailBitmap { get; set; }
         public ObjectId NamedObjectsDictionaryId => namedObjects.ObjectId;
         public ObjectId LayoutDictionaryId => Layouts.ObjectId;
         public TransactionManager TransactionManager { get; } = new TransactionManager();

@@ -83,15 +83,27 @@ namespace Autodesk.AutoCAD.Internal
         public const string LayerManagerCannotMakeCurrent = "LayerManager.CannotMakeCurrent";
     }
 
-    // The host's ShowMotion engine: sequences and shots of the active drawing; none here.
+    // The host's ShowMotion engine: sequences and shots of the active drawing, none here; what
+    // was last played or gone to is its play status.
     public static class SMManager
     {
         public enum PlayMode { Once, Loop }
         public enum PlayAction { Play, Pause, Stop, Continue }
 
+        private static string sequence, shot;
+        private static PlayAction action = PlayAction.Stop;
+
         public static Array GetSequenceIds() => new DatabaseServices.ObjectId[0];
         public static Array GetShotIds(string categoryName) => new DatabaseServices.ObjectId[0];
-        public static void GetPlayStatus(ref string sequenceName, ref string activeShot, ref PlayMode playMode, ref PlayAction playAction, ref bool paused) { }
+        public static void Play(string categoryName, string shotName) { sequence = shotName ?? categoryName; shot = shotName; action = PlayAction.Play; }
+        public static void GoTo(string categoryName, string shotName) { sequence = shotName ?? categoryName; shot = shotName; action = PlayAction.Stop; }
+
+        public static void GetPlayStatus(ref string sequenceName, ref string activeShot, ref PlayMode playMode, ref PlayAction playAction, ref bool paused)
+        {
+            sequenceName = sequence;
+            activeShot = shot;
+            playAction = action;
+        }
         public static void UpdateCachedData() { }
     }
 

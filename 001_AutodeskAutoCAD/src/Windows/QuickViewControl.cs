@@ -3,6 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.Windows
 {
@@ -14,8 +17,9 @@ namespace Autodesk.AutoCAD.Windows
 
     /// <summary>
     /// A quick view: rows of named thumbnails, one row a level, above a control panel. Resting the
-    /// pointer on a thumbnail makes it active and fills the next row with its children; the wheel
-    /// scrolls a row by the number of items given.
+    /// pointer on a thumbnail makes it active and fills the next row with its children; clicking
+    /// a drawing makes it the active one, clicking a layout makes it current; renaming a layout's
+    /// name renames it; the wheel scrolls a row by the number of items given.
     /// </summary>
     internal abstract class QuickViewControl : UserControl
     {
@@ -35,6 +39,16 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         const int LevelCount = 2;
+
+        /// <summary>
+        /// The widths of a thumbnail (and of its name) in the first row and in the rows below.
+        /// </summary>
+        static readonly double[] ImageWidths = { 160, 120 };
+
+        /// <summary>
+        /// Shown for a thumbnail the host has no image for.
+        /// </summary>
+        static readonly BitmapSource BlankThumbnail = new BitmapImage(new Uri("pack://application:,,,/AcWindows;component/Resources/Images/qv_thumbnail.tif"));
 
         readonly GetListBoxData mGetListBoxData;
         readonly int mMouseWheel;
@@ -67,10 +81,39 @@ namespace Autodesk.AutoCAD.Windows
             Content = mRoot;
         }
 
+        bool mIdle = true;
+
         /// <summary>
-        /// False while a command the quick view started runs, so the panel's buttons wait for it.
+        /// False while a command the quick view started runs, so the panel's buttons wait for it;
+        /// true again once that command ends, is cancelled or fails.
         /// </summary>
-        public bool Idle { get; set; } = true;
+        public bool Idle
+        {
+            get { return mIdle; }
+            set
+            {
+                mIdle = value;
+                Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+                if (value || doc == null)
+                    return;
+                CommandEventHandler done = null;
+                done = (sender, e) =>
+                {
+                    mIdle = true;
+                    doc.CommandEnded -= done;
+                    doc.CommandCancelled -= done;
+                    doc.CommandFailed -= done;
+                };
+                doc.CommandEnded += done;
+                doc.CommandCancelled += done;
+                doc.CommandFailed += done;
+            }
+        }
+
+        /// <summary>
+        /// An unpinned view closes when it loses the focus.
+        /// </summary>
+        public bool IsPinned => mIsPinned;
 
         /// <summary>
         /// The first row's thumbnails as they were loaded.
@@ -83,7 +126,7 @@ namespace Autodesk.AutoCAD.Windows
         /// </summary>
         protected virtual void CustomiseUI()
         {
-            QVDataDefaultList = mGetListBoxData(0, -1);
+            QVDataDefaultList = Sized(mGetListBoxData(0, -1), 0);
             QuickViewDefaultDataProvider.SetUIControl(this);
             mLevelArray[0].GetListBox().ItemsSource = QVDataDefaultList;
             UIElement panel = GetControlPanel();
@@ -95,6 +138,20 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         protected abstract UIElement GetControlPanel();
+
+        /// <summary>
+        /// The row's thumbnails at the width of their level, the blank one where the host gave no
+        /// image.
+        /// </summary>
+        static List<QuickViewData> Sized(List<QuickViewData> data, int level)
+        {
+            foreach (QuickViewData item in data)
+            {
+                item.ImageWidth = item.TextBoxMaxWidth = ImageWidths[Math.Min(level, ImageWidths.Length - 1)];
+                item.Image ??= BlankThumbnail;
+            }
+            return data;
+        }
 
         protected abstract void SetToolTipPinButton(bool bIsPinned);
 
@@ -110,17 +167,102 @@ namespace Autodesk.AutoCAD.Windows
             name.SetBinding(NameTextBox.mIsEditableProperty, new Binding(nameof(QuickViewData.IsImageNameEditable)));
             name.SetBinding(FrameworkElement.MaxWidthProperty, new Binding(nameof(QuickViewData.TextBoxMaxWidth)));
 
+            name.AddHandler(LoadedEvent, new RoutedEventHandler((sender, e) =>
+            {
+                ((NameTextBox)sender).Renamed -= NameTextBox_Renamed;
+                ((NameTextBox)sender).Renamed += NameTextBox_Renamed;
+            }));
+
+            // The play and go buttons, shown where the row gives their images (ShowMotion).
+            var buttons = new FrameworkElementFactory(typeof(StackPanel));
+            buttons.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            buttons.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center);
+            buttons.AppendChild(CreateImageButton(nameof(QuickViewData.LeftButtonImage), nameof(QuickViewData.LeftButtonToolTip), true));
+            buttons.AppendChild(CreateImageButton(nameof(QuickViewData.RightButtonImage), nameof(QuickViewData.RightButtonToolTip), false));
+
             var stack = new FrameworkElementFactory(typeof(StackPanel));
             stack.AppendChild(image);
             stack.AppendChild(name);
+            stack.AppendChild(buttons);
 
             var border = new FrameworkElementFactory(typeof(Border));
             border.SetValue(Border.PaddingProperty, new Thickness(4));
             border.SetValue(Border.BackgroundProperty, Brushes.Transparent);
             border.AddHandler(MouseEnterEvent, new MouseEventHandler(ListBoxItem_MouseEnter));
             border.AddHandler(MouseRightButtonUpEvent, new MouseButtonEventHandler(ListBoxItem_MouseRightButtonUp));
+            border.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(ListBoxItem_MouseLeftButtonUp));
             border.AppendChild(stack);
             return new DataTemplate { VisualTree = border };
+        }
+
+        FrameworkElementFactory CreateImageButton(string imagePath, string toolTipPath, bool left)
+        {
+            var image = new FrameworkElementFactory(typeof(Image));
+            image.SetBinding(Image.SourceProperty, new Binding(imagePath));
+            image.SetValue(FrameworkElement.WidthProperty, 16.0);
+            var button = new FrameworkElementFactory(typeof(Button));
+            button.SetBinding(FrameworkElement.ToolTipProperty, new Binding(toolTipPath));
+            button.SetBinding(VisibilityProperty, new Binding(imagePath) { Converter = new NullToVisibilityConverter() });
+            button.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler((sender, e) =>
+            {
+                int level = -1, index = -1;
+                if (((FrameworkElement)sender).DataContext is QuickViewData data && FindLevelIndex(GetListBoxItemFromImageBorder(((FrameworkElement)sender).FindVisualParent<Border>()), ref level, ref index))
+                    OnImageButton(data, level, left);
+                e.Handled = true;
+            }));
+            button.AppendChild(image);
+            return button;
+        }
+
+        sealed class NullToVisibilityConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => value == null ? Visibility.Collapsed : Visibility.Visible;
+            public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// The play (left) or go (right) button of a thumbnail was clicked.
+        /// </summary>
+        protected virtual void OnImageButton(QuickViewData data, int level, bool left)
+        {
+        }
+
+        /// <summary>
+        /// A click on a drawing makes it the active drawing; on a layout, makes that layout of its
+        /// drawing current.
+        /// </summary>
+        protected virtual void ListBoxItem_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            ListBoxItem item = GetListBoxItemFromImageBorder(sender);
+            if (!(item?.DataContext is QuickViewData data) || !(data.CustomData is Document doc))
+                return;
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument = doc;
+            if (!data.HasChild)
+            {
+                using (doc.LockDocument())
+                    LayoutManager.Current.CurrentLayout = data.ImageName;
+            }
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// A layout's new name renames it in its drawing; a name the host refuses is put back.
+        /// </summary>
+        void NameTextBox_Renamed(object sender, RenamedEventArgs e)
+        {
+            var box = (NameTextBox)sender;
+            if (!(box.DataContext is QuickViewData data) || !(data.CustomData is Document doc))
+                return;
+            try
+            {
+                using (doc.LockDocument())
+                    LayoutManager.Current.RenameLayout(e.OldName, e.NewName);
+                data.ImageName = e.NewName;
+            }
+            catch (Autodesk.AutoCAD.Runtime.Exception)
+            {
+                box.ActualText = e.OldName;
+            }
         }
 
         /// <summary>
@@ -174,7 +316,7 @@ namespace Autodesk.AutoCAD.Windows
             mActiveLBI = item;
             item.IsSelected = true;
             if (level + 1 < mLevelArray.Length && item.DataContext is QuickViewData data && data.HasChild)
-                mLevelArray[level + 1].GetListBox().ItemsSource = mGetListBoxData(level + 1, index);
+                mLevelArray[level + 1].GetListBox().ItemsSource = Sized(mGetListBoxData(level + 1, index), level + 1);
         }
 
         /// <summary>
@@ -187,7 +329,7 @@ namespace Autodesk.AutoCAD.Windows
             if (level <= 0 || level >= mLevelArray.Length)
                 return;
             int parent = mLevelArray[level - 1].GetListBox().SelectedIndex;
-            List<QuickViewData> data = mGetListBoxData(level, parent);
+            List<QuickViewData> data = Sized(mGetListBoxData(level, parent), level);
             if (select)
                 data.ForEach(item => item.Active = true);
             mLevelArray[level].GetListBox().ItemsSource = data;

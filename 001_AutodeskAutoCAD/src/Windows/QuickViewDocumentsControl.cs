@@ -43,6 +43,7 @@ namespace Autodesk.AutoCAD.Windows
     {
       mPerformQVCommand = performQVCommand;
       CustomiseUI();
+      UpdatePinState(Convert.ToInt32(Core.Application.GetSystemVariable("QVDRAWINGPIN")) != 0);
     }
 
     private bool mInvokedExternalUI = false;

@@ -20,6 +20,7 @@ namespace Autodesk.AutoCAD.Windows
       : base(getListBoxData, nMouseWheel)
     {
       CustomiseUI();
+      UpdatePinState(Convert.ToInt32(Core.Application.GetSystemVariable("QVLAYOUTPIN")) != 0);
     }
 
     private bool mInvokedExternalUI = false;

@@ -16,7 +16,8 @@ namespace Autodesk.AutoCAD.Windows.QuickView
 
     /// <summary>
     /// Opens one kind of quick view in its frame, a tool window owned by the main window, and
-    /// closes it. The frame is null while the view is closed.
+    /// closes it. The frame is null while the view is closed; an unpinned view closes when its
+    /// frame loses the focus to anything but the layout menu it opened.
     /// </summary>
     internal abstract class QuickViewManager
     {
@@ -33,16 +34,22 @@ namespace Autodesk.AutoCAD.Windows.QuickView
 
         public void InvokeQVCtrl()
         {
+            QuickViewControl control = CreateControl();
             var frame = new System.Windows.Window
             {
                 Title = Title,
-                Content = CreateControl(),
+                Content = control,
                 WindowStyle = WindowStyle.ToolWindow,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 ShowInTaskbar = false,
             };
             new WindowInteropHelper(frame).Owner = Application.MainWindow.Handle;
             frame.Closed += (sender, e) => { if (QVFrame == frame) QVFrame = null; };
+            frame.Deactivated += (sender, e) =>
+            {
+                if (!control.IsPinned && !(control is QuickViewDocumentsControl { InvokedExternalUI: true }) && !(control is QuickViewLayoutsControl { InvokedExternalUI: true }))
+                    CloseQVCtrl();
+            };
             QVFrame = frame;
             frame.Show();
         }
@@ -52,6 +59,14 @@ namespace Autodesk.AutoCAD.Windows.QuickView
             System.Windows.Window frame = QVFrame;
             QVFrame = null;
             frame?.Close();
+        }
+
+        /// <summary>
+        /// A thumbnail the host keeps, or null when it has none.
+        /// </summary>
+        protected static System.Windows.Media.Imaging.BitmapSource Thumbnail(System.Drawing.Bitmap bitmap)
+        {
+            return bitmap == null ? null : QuickViewManagerUtility.CreateBitmapSourceFromBitmap(bitmap);
         }
 
         /// <summary>
@@ -75,6 +90,7 @@ namespace Autodesk.AutoCAD.Windows.QuickView
                 data.Add(new QuickViewData(level, index++)
                 {
                     ImageName = layout.LayoutName,
+                    Image = Thumbnail(layout.Thumbnail),
                     IsImageNameEditable = !layout.ModelType,
                     Current = string.Equals(layout.LayoutName, LayoutManager.Current.CurrentLayout, StringComparison.OrdinalIgnoreCase),
                     CustomData = doc,
@@ -93,7 +109,7 @@ namespace Autodesk.AutoCAD.Windows.QuickView
 
         public static DocumentsQuickViewManager GetInstance() => mInstance ??= new DocumentsQuickViewManager();
 
-        protected override string Title => "Drawings";
+        protected override string Title => ResxResource.GetString("QV_Title_Drawings");
 
         protected override QuickViewControl CreateControl()
         {
@@ -113,6 +129,7 @@ namespace Autodesk.AutoCAD.Windows.QuickView
                 return Documents().Select(doc => new QuickViewData(0, index++)
                 {
                     ImageName = doc.Name,
+                    Image = Thumbnail(doc.Database.ThumbnailBitmap),
                     HasChild = true,
                     Current = doc == Application.DocumentManager.MdiActiveDocument,
                     CustomData = doc,
@@ -160,7 +177,7 @@ namespace Autodesk.AutoCAD.Windows.QuickView
 
         public static LayoutsQuickViewManager GetInstance() => mInstance ??= new LayoutsQuickViewManager();
 
-        protected override string Title => "Layouts";
+        protected override string Title => ResxResource.GetString("QV_Title_Layouts");
 
         protected override QuickViewControl CreateControl()
         {

@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.Windows.QuickView
         /// </summary>
         public QuickViewControl SMControl { get; private set; }
 
-        protected override string Title => "ShowMotion";
+        protected override string Title => ResxResource.GetString("QV_Title_ShowMotion");
 
         protected override QuickViewControl CreateControl()
         {
@@ -49,11 +49,24 @@ namespace Autodesk.AutoCAD.Windows.QuickView
         public int NodeIndexArray { get; set; }
 
         /// <summary>
-        /// The mark drawn over the shot that plays (a blank placeholder).
+        /// The mark drawn over the shot that plays.
         /// </summary>
         public System.Drawing.Image GetPlayMaskImage()
         {
-            return new System.Drawing.Bitmap(1, 1);
+            using (System.IO.Stream stream = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/AcWindows;component/Resources/Images/sm_play_mask.tif")).Stream)
+                return new System.Drawing.Bitmap(stream);
+        }
+
+        /// <summary>
+        /// Play plays the category or the shot; go moves to it.
+        /// </summary>
+        protected override void OnImageButton(QuickViewData data, int level, bool left)
+        {
+            string shot = level == 0 ? null : data.ImageName;
+            if (left)
+                Autodesk.AutoCAD.Internal.SMManager.Play(ActiveCategoryName, shot);
+            else
+                Autodesk.AutoCAD.Internal.SMManager.GoTo(ActiveCategoryName, shot);
         }
 
         protected override void ListBoxItem_MouseEnter(object sender, MouseEventArgs e)
@@ -65,13 +78,24 @@ namespace Autodesk.AutoCAD.Windows.QuickView
             base.ListBoxItem_MouseEnter(sender, e);
         }
 
+        /// <summary>
+        /// The pin and close buttons of the shared control panel.
+        /// </summary>
         protected override UIElement GetControlPanel()
         {
-            return null;
+            var resDict = (ResourceDictionary)System.Windows.Application.LoadComponent(new Uri("/AcWindows;component/QuickView/ControlPanelDictionary.xaml", UriKind.Relative));
+            var border = (Border)resDict["QVControlPanel"];
+            var stackPanel = (StackPanel)border.Child;
+            mQVPinButton = Util.AddButton(resDict, "QVPinButton", (sender, e) => UpdatePinState(!mIsPinned), stackPanel);
+            SetToolTipPinButton(false);
+            Button close = Util.AddButton(resDict, "QVCloseButton", (sender, e) => Util.RunCommand(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument, "_NAVSMOTIONCLOSE", "", true), stackPanel);
+            close.ToolTip = ResxResource.GetString("TT_SM_CP_CLOSE");
+            return border;
         }
 
         protected override void SetToolTipPinButton(bool bIsPinned)
         {
+            mQVPinButton.ToolTip = ResxResource.GetString(bIsPinned ? "TT_SM_CP_UNPIN" : "TT_SM_CP_PIN");
         }
     }
 }
