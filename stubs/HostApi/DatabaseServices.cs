@@ -1,9 +1,10 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.DatabaseServices namespace: an in-memory drawing
-// database with its named objects dictionary, its layouts (Model and Layout1 to start with),
-// transactions and extended records.
+// database with its named objects dictionary, its layouts (Model and Layout1 to start with) and
+// their manager, its layers and point clouds, named views, transactions and extended records.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
@@ -55,11 +56,26 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum PropertyState { NotApplicable, Applicable }
 
-    // A point cloud; which optional properties its points carry.
+    // A point cloud; which optional properties its points carry, its scans and regions by name,
+    // and which of them are shown.
     public class PointCloudEx : DBObject
     {
+        private readonly HashSet<string> hidden = new HashSet<string>();
         public System.Collections.Generic.HashSet<PointCloudProperty> Properties { get; } = new System.Collections.Generic.HashSet<PointCloudProperty>();
         public PropertyState HasProperty(PointCloudProperty property) => Properties.Contains(property) ? PropertyState.Applicable : PropertyState.NotApplicable;
+        public string Name { get; set; }
+        public List<string> Scans { get; } = new List<string>();
+        public List<string> Regions { get; } = new List<string>();
+        public bool IsVisible(string name) => !hidden.Contains(name);
+        public void SetVisibility(string name, bool visible) { if (visible) hidden.Remove(name); else hidden.Add(name); }
+        // Shows only the one scan or region; Restore shows all of them again.
+        public void Isolate(string name) { Restore(); foreach (string other in Scans.Concat(Regions)) if (other != name) hidden.Add(other); }
+        public void Restore() => hidden.Clear();
+        public void Rename(string oldName, string newName)
+        {
+            foreach (List<string> names in new[] { Scans, Regions }) { int i = names.IndexOf(oldName); if (i >= 0) names[i] = newName; }
+        }
+        public void RemoveRegion(string name) => Regions.Remove(name);
     }
 
     public struct ObjectId
@@ -95,6 +111,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public string CurrentLayout { get; set; } = "Model";
 
+        public event EventHandler LayoutCreated;
+        public event EventHandler LayoutRemoved;
+        public event EventHandler LayoutRenamed;
+
         public void RenameLayout(string oldName, string newName)
         {
             Database db = ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
@@ -103,6 +123,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             db.Layouts.Remove(oldName);
             layout.LayoutName = newName;
             db.Layouts.SetAt(newName, layout);
+            if (string.Equals(CurrentLayout, oldName, StringComparison.OrdinalIgnoreCase)) CurrentLayout = newName;
+            LayoutRenamed?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -187,6 +209,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public ObjectId LayerTableId => layers.ObjectId;
+
+        // The drawing's point clouds: one with two scans and a region to start with.
+        public List<PointCloudEx> PointClouds { get; } = new List<PointCloudEx> { new PointCloudEx { Name = "PointCloud1", Scans = { "Scan1", "Scan2" }, Regions = { "Region1" } } };
         public ObjectId Clayer { get; set; }
         public Colors.Color Cecolor { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByLayer, 256);
 

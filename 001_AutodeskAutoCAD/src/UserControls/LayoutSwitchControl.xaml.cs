@@ -8,7 +8,8 @@ namespace Autodesk.AutoCAD.UserControls
 {
     /// <summary>
     /// The layout tab bar: a tab for each layout its LayoutTabsData shows; choosing a tab makes
-    /// that layout current, and a double click renames it.
+    /// that layout current, and a double click renames it; a name the rules refuse is told and
+    /// the tab stays in edit mode.
     /// </summary>
     public partial class LayoutSwitchControl : UserControl
     {
@@ -21,6 +22,20 @@ namespace Autodesk.AutoCAD.UserControls
         {
             InitializeComponent();
             DataContext = new LayoutTabsData();
+        }
+
+        /// <summary>
+        /// The title takes the click, so the tab is selected here.
+        /// </summary>
+        void OnTabClick(object sender, RoutedEventArgs e)
+        {
+            if (((FrameworkElement)sender).DataContext is LayoutData data)
+                data.IsSelected = true;
+        }
+
+        void OnValidationHasError(object sender, ValidationErrorEventArgs e)
+        {
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog(e.Message);
         }
 
         /// <summary>

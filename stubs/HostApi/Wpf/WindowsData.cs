@@ -354,5 +354,9 @@ namespace Autodesk.AutoCAD.Windows.Data
         T this[string name] { get; }
     }
 
-    internal class Lookup<T> : Dictionary<string, T>, ILookup<T> { }
+    // A name nothing was set for is looked up as null.
+    internal class Lookup<T> : Dictionary<string, T>, ILookup<T>
+    {
+        T ILookup<T>.this[string name] => TryGetValue(name, out T value) ? value : default;
+    }
 }

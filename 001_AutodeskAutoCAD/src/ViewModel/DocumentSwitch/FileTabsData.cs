@@ -51,6 +51,10 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
 
         FileTabsData()
         {
+            // The drawings already open get their tabs, the active one selected.
+            foreach (Document document in Application.DocumentManager)
+                UpdateTabs(TabAction.Add, new WindowData(document));
+            Select(Application.DocumentManager.MdiActiveDocument);
             Application.DocumentManager.DocumentCreated += (sender, e) => UpdateTabs(TabAction.AddShowNew, new WindowData(e.Document));
             Application.DocumentManager.DocumentToBeDestroyed += (sender, e) =>
             {
@@ -58,19 +62,21 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
                 if (data != null)
                     UpdateTabs(TabAction.Delete, data);
             };
-            Application.DocumentManager.DocumentActivated += (sender, e) =>
+            Application.DocumentManager.DocumentActivated += (sender, e) => Select(e.Document);
+        }
+
+        void Select(Document document)
+        {
+            WindowData data = Find(document);
+            if (data == null)
+                return;
+            data.IsSelected = true;
+            foreach (TabItemData other in DropDownCollection)
             {
-                WindowData data = Find(e.Document);
-                if (data == null)
-                    return;
-                data.IsSelected = true;
-                foreach (TabItemData other in DropDownCollection)
-                {
-                    if (other != data)
-                        other.IsSelected = false;
-                }
-                UpdateTabs(TabAction.Activate, data);
-            };
+                if (other != data)
+                    other.IsSelected = false;
+            }
+            UpdateTabs(TabAction.Activate, data);
         }
 
         WindowData Find(Document document)

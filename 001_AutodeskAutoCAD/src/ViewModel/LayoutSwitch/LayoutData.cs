@@ -223,6 +223,7 @@ namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
                     // must still match the database name when the change arrives.
                     LayoutManager.Current.RenameLayout(oldvalue, value);
                 }
+                SetNames(value);
             }
             catch (System.Exception)
             {
@@ -284,6 +285,14 @@ namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
                         // Committed inside the dictionary's using block; an early return before
                         // this point leaves the transaction uncommitted.
                         trans.Commit();
+                    }
+                }
+                // The picked tab's layout becomes the current one.
+                if (value && !string.Equals(LayoutManager.Current.CurrentLayout, GlobalName, StringComparison.OrdinalIgnoreCase))
+                {
+                    using (Doc.LockDocument())
+                    {
+                        LayoutManager.Current.CurrentLayout = GlobalName;
                     }
                 }
             }

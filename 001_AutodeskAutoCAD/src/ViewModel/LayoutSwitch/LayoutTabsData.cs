@@ -8,13 +8,17 @@ namespace Autodesk.AutoCAD.ViewModel.LayoutSwitch
 {
     /// <summary>
     /// The layout tabs of the active drawing, in tab order, kept around the current layout. They
-    /// are read again when another drawing becomes active.
+    /// are read again when another drawing becomes active and when a layout is created, removed
+    /// or renamed.
     /// </summary>
     internal class LayoutTabsData : CollectionTabsData
     {
         public LayoutTabsData()
         {
             Application.DocumentManager.DocumentActivated += (sender, e) => Load(e.Document);
+            LayoutManager.Current.LayoutCreated += (sender, e) => Load(Application.DocumentManager.MdiActiveDocument);
+            LayoutManager.Current.LayoutRemoved += (sender, e) => Load(Application.DocumentManager.MdiActiveDocument);
+            LayoutManager.Current.LayoutRenamed += (sender, e) => Load(Application.DocumentManager.MdiActiveDocument);
             Load(Application.DocumentManager.MdiActiveDocument);
         }
 

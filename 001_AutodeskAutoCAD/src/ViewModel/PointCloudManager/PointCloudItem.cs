@@ -35,6 +35,11 @@ namespace Autodesk.AutoCAD.ViewModel.PointCloudManager
 
         public PointCloudItemType CategoryId { get; }
 
+        /// <summary>
+        /// The point cloud the entry belongs to.
+        /// </summary>
+        public Autodesk.AutoCAD.DatabaseServices.PointCloudEx Cloud { get; set; }
+
         public ObservableCollection<PointCloudItem> Children { get; } = new ObservableCollection<PointCloudItem>();
     }
 }
