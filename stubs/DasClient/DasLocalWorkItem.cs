@@ -44,9 +44,12 @@ namespace DasClientLibrary
         public virtual void OnSuccess(string res) { }
     }
 
-    // The local engine's queue.
+    // The local engine's queue; MaxParallelism is how many work items it may run at once (with no
+    // engine here, none runs).
     public static class DasLocalClient
     {
+        public static int MaxParallelism { get; set; } = 1;
+
         public static void Submit(DasLocalWorkItem item)
         {
             item.Status = WorkItemStatus.Failed;

@@ -280,6 +280,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["FILETABTHUMBHOVER"] = (short)0,
             ["FILETABSTATE"] = (short)1,
             ["BLOCKNAVIGATE"] = "",
+            ["INSNAME"] = "",
             ["ROAMABLEROOTPREFIX"] = System.IO.Path.GetTempPath(),
             ["TRUSTEDPATHS"] = "",
             ["CMDECHO"] = (short)1,

@@ -26,18 +26,26 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
     /// <summary>
     /// The blocks one tab of the block palette shows (BlockList), read from DataSourceUrl in the
     /// tab's view mode, which each source keeps in its settings. syncBlockList reads them again
-    /// and tells the tab (DataUpdated); a source that cannot read reports it (errorNotifier).
+    /// and tells the tab (DataUpdated), sorted by the source's BlockComparer; a source that cannot
+    /// read reports it (errorNotifier). A new BlockList is told to the tab's bindings.
     /// </summary>
-    public abstract class BlockDataSource
+    public abstract class BlockDataSource : System.ComponentModel.INotifyPropertyChanged
     {
         protected BlockViewMode mViewMode;
+        ObservableCollection<BlockDisplayItem> mBlockList = new ObservableCollection<BlockDisplayItem>();
 
         protected BlockDataSource()
         {
             mViewMode = readViewMode();
         }
 
-        public ObservableCollection<BlockDisplayItem> BlockList { get; set; } = new ObservableCollection<BlockDisplayItem>();
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public ObservableCollection<BlockDisplayItem> BlockList
+        {
+            get { return mBlockList; }
+            set { mBlockList = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(BlockList))); }
+        }
 
         public string DataSourceUrl { get; set; }
 
@@ -58,6 +66,12 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
         protected virtual void dataWasUpdated()
         {
+            if (BlockComparer != null && BlockList.Count > 1)
+            {
+                List<BlockDisplayItem> sorted = BlockList.ToList();
+                sorted.Sort((x, y) => BlockComparer.Compare(x, y));
+                BlockList = new ObservableCollection<BlockDisplayItem>(sorted);
+            }
             DataUpdated?.Invoke(this);
         }
 
@@ -149,7 +163,8 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
     /// <summary>
     /// The blocks inserted lately, or those marked as favourites: kept across sessions in a
-    /// snapshot (SnapshotConfig) and read back from it.
+    /// snapshot (SnapshotConfig) and read back from it. A block inserted in a drawing (the insert
+    /// command ending; INSNAME names it) comes first in the recent list.
     /// </summary>
     internal class RecentBlockDataSource : BlockDataSource
     {
@@ -162,6 +177,25 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             SnapshotConfig = type == BlockDataSourceType.kRecent ? ConfigSnapshotRecentBlock.Instance : new ConfigSnapshotRecentBlock("Favorites");
             mSnapshot = new RecentBlockSerializerSnapshot(this);
             mSnapshot.Load();
+            if (type != BlockDataSourceType.kRecent)
+                return;
+            foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager)
+                doc.CommandEnded += onCommandEnded;
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentCreated += (sender, e) => e.Document.CommandEnded += onCommandEnded;
+        }
+
+        void onCommandEnded(object sender, Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e)
+        {
+            if (e.GlobalCommandName.IndexOf("INSERT", StringComparison.OrdinalIgnoreCase) < 0 || !(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("INSNAME") is string name) || name.Length == 0)
+                return;
+            var list = new ObservableCollection<BlockDisplayItem>(BlockList.Where(item => !string.Equals(item.Name, name, StringComparison.OrdinalIgnoreCase)));
+            list.Insert(0, new BlockDisplayItem(((Autodesk.AutoCAD.ApplicationServices.Document)sender).Database.Filename, name, 0, DateTime.UtcNow.Ticks));
+            syncBlockList(list);
+        }
+
+        protected override void syncBlockListDirectByParam(ObservableCollection<BlockDisplayItem> src)
+        {
+            BlockList = src;
         }
 
         public ConfigSnapshotRecentBlock SnapshotConfig { get; }

@@ -23,16 +23,15 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
         RecentBlockOnBoardingSwitcher mRecentOnBoarding;
 
         /// <summary>
-        /// Opens the palette with its first tabCount tabs.
+        /// Opens the palette at the tab of the source type given (a BlockDataSourceType).
         /// </summary>
-        public void openPalettes(int tabCount)
+        public void openPalettes(int dataSourceType)
         {
             if (mPaletteSet == null)
                 Create();
-            for (int i = 0; i < mTabs.Items.Count; i++)
-                ((TabItem)mTabs.Items[i]).Visibility = i < tabCount ? Visibility.Visible : Visibility.Collapsed;
             foreach (BlockDataSource source in mSources)
                 source.syncBlockList(null);
+            mTabs.SelectedIndex = Math.Max(0, mSources.FindIndex(source => (int)source.dataSourceType() == dataSourceType));
             mPaletteSet.Visible = true;
             mRecentOnBoarding.onRecentTabDisplayed(true);
         }
@@ -53,7 +52,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             BlockDataSource favorite = manager.GetDataSource(BlockDataSourceType.kFavorite);
             BlockDataSource library = manager.GetDataSource(BlockDataSourceType.kLibrary);
             BlockDataSource other = manager.GetDataSource(BlockDataSourceType.kOther);
-            library.DataSourceUrl = BlockStreamUtils.readRegistryString("LibraryPath", "");
+            library.DataSourceUrl = Crawler.CrawlerConfig.Folders.FirstOrDefault() ?? "";
             other.DataSourceUrl = BlockStreamUtils.getBlockNavigateFile();
             mSources.AddRange(new[] { current, recent, favorite, library, other });
 
@@ -82,7 +81,8 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
         }
 
         /// <summary>
-        /// A tab: the title, shortened to fit, the prompt, and the blocks by name.
+        /// A tab: the title, shortened to fit, the prompt, shown while the tab has no blocks
+        /// (the recent tab's is its onboarding page), and the blocks by name.
         /// </summary>
         static TabItem CreateTab(BlockUIData data)
         {
@@ -94,6 +94,8 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
             var prompt = new TextBlock { TextWrapping = TextWrapping.Wrap, Visibility = Visibility.Collapsed };
             prompt.SetBinding(TextBlock.TextProperty, new Binding(nameof(BlockUIData.EmptyPromptString)));
+            if (data.BlockUIType != BlockUITypeEnum.kRecent)
+                data.Source.DataUpdated += source => prompt.Visibility = source.BlockList.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
 
             var blocks = new ListBox { DisplayMemberPath = nameof(BlockDisplayItem.Name) };
             blocks.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(BlockUIData.Source) + "." + nameof(BlockDataSource.BlockList)));

@@ -14,8 +14,12 @@ namespace Autodesk.AutoCAD.Windows.BlockStream.DasService
     {
         public static DasLocalConfiguration Configuration { get; } = new DasLocalConfiguration();
 
+        /// <summary>
+        /// The client runs at most MaxParallelism work items at once.
+        /// </summary>
         public static void Submit(DasLocalWorkItem item)
         {
+            DasLocalClient.MaxParallelism = Configuration.MaxParallelism;
             DasLocalClient.Submit(item);
         }
 
@@ -31,7 +35,14 @@ namespace Autodesk.AutoCAD.Windows.BlockStream.DasService
                 doc?.Editor.WriteMessage(ResxResource.GetString("BP_DrawingNotSaved"));
                 return;
             }
-            Submit(new BlockStreamMetadataWorkItem(dwg, Path.GetDirectoryName(dwg), BlockViewMode.kSingle));
+            var item = new BlockStreamMetadataWorkItem(dwg, Path.GetDirectoryName(dwg), BlockViewMode.kSingle);
+            // The answers to this work item are written to the command line.
+            BlockWebSocketClient.Instance.MessageReceived += response =>
+            {
+                if (response.conversationId == item.ConversationId)
+                    doc.Editor.WriteMessage("\n" + response.action + ": " + string.Join(", ", (response.data as Dictionary<string, object>)?.Select(pair => pair.Key + "=" + pair.Value) ?? Enumerable.Empty<string>()));
+            };
+            Submit(item);
         }
 
         /// <summary>

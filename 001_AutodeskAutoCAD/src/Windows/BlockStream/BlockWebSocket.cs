@@ -69,8 +69,8 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
     }
 
     /// <summary>
-    /// The answers of block indexing, and the temporary files the indexing work leaves, deleted
-    /// when the host quits.
+    /// The answers of block indexing, written to the command line on the next idle, and the
+    /// temporary files the indexing work leaves, deleted when the host quits.
     /// </summary>
     internal class IndexWebSocketClient
     {
@@ -80,6 +80,11 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
         IndexWebSocketClient()
         {
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.Idle += (sender, e) =>
+            {
+                while (MessageQueue.TryDequeue(out string message))
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n" + message);
+            };
             Autodesk.AutoCAD.ApplicationServices.Core.Application.BeginQuit += (sender, e) =>
             {
                 foreach (string file in mTempFiles)

@@ -210,7 +210,6 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             mLibrary.MetadataValidationResultEventHandler += LibraryMetadataValidationResultEventHandler;
             mLibrary.MetadataExtractionResultEventHandler += LibraryMetadataExtractionResultEventHandler;
             mMetadataRootDir = mLibrary.GetMetadataRoot();
-            mLibrary.GetBlockList(mViewMode, ThemeManager.Instance.CurrentPaletteTheme.IsDark);
         }
 
         protected override void dataWasUpdated()
@@ -238,6 +237,11 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             {
                 if (DataSourceUrlTypeCache.Instance.getDataSourceUrlType(DataSourceUrl) != DataSourceUrlTypeEnum.kFile) return;
                 BlockList = BlockStreamUtils.getBlocksFromExternalFile(DataSourceUrl, true, mViewMode);
+            }
+            // The library's blocks are asked for once the list is cleared, so they stay in it.
+            else
+            {
+                mLibrary?.GetBlockList(mViewMode, ThemeManager.Instance.CurrentPaletteTheme.IsDark);
             }
         }
 

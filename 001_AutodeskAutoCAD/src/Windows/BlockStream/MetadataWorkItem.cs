@@ -110,6 +110,12 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             return "AutoCAD.ExtractBlockFileMetadata+prod";
         }
 
+        // The time one work item may take, as CONFIGDASLOCAL set it.
+        public override int Timeout()
+        {
+            return (int)DasService.DasServiceClient.Configuration.JobTimeout.TotalSeconds;
+        }
+
         public override void CacheFailedItems()
         {
             FailedWorkItemDrawingCache.Instance.CacheFailedDrawing(mDwg, MetadataFailFlag.kBlockStream);
