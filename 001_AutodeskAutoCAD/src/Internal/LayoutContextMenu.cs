@@ -18,6 +18,7 @@ public sealed class LayoutContextMenu
     readonly Func<LayoutTabCtrl.Menu, bool> _handler;
     bool _execute;
     Document _doc;
+    int _index;
 
     /// <summary>
     /// The entries as the caller's handler sees them; CANCEL is the menu dismissed without a
@@ -54,6 +55,7 @@ public sealed class LayoutContextMenu
     public void Invoke(Document doc, int index, IntPtr hwnd)
     {
         _doc = doc;
+        _index = index;
         Show(index);
         if (_popup == null || !_popup.IsOpen) return;
 
@@ -64,23 +66,41 @@ public sealed class LayoutContextMenu
         _popup.Closed -= closed;
     }
 
+    /// <summary>
+    /// The commands name the right-clicked layout; page setup and plot make it current first.
+    /// </summary>
     bool RunDefault(LayoutTabCtrl.Menu menu)
     {
         string command;
+        string layout = "\"" + LayoutName() + "\" ";
         switch (menu)
         {
             case LayoutTabCtrl.Menu.NEWLAYOUT:       command = "._LAYOUT _N "; break;
             case LayoutTabCtrl.Menu.FROMTEMPLATE:    command = "._LAYOUT _T "; break;
-            case LayoutTabCtrl.Menu.DELETE:          command = "._LAYOUT _D "; break;
-            case LayoutTabCtrl.Menu.RENAME:          command = "._LAYOUT _R "; break;
-            case LayoutTabCtrl.Menu.MOVECOPY:        command = "._LAYOUT _C "; break;
-            case LayoutTabCtrl.Menu.PAGESETUP:       command = "._PAGESETUP "; break;
-            case LayoutTabCtrl.Menu.PLOT:            command = "._PLOT "; break;
+            case LayoutTabCtrl.Menu.DELETE:          command = "._LAYOUT _D " + layout; break;
+            case LayoutTabCtrl.Menu.RENAME:          command = "._LAYOUT _R " + layout; break;
+            case LayoutTabCtrl.Menu.MOVECOPY:        command = "._LAYOUT _C " + layout; break;
+            case LayoutTabCtrl.Menu.PAGESETUP:       command = "._LAYOUT _S " + layout + "._PAGESETUP "; break;
+            case LayoutTabCtrl.Menu.PLOT:            command = "._LAYOUT _S " + layout + "._PLOT "; break;
             case LayoutTabCtrl.Menu.UPDATETHUMBNAIL: command = "._UPDATETHUMBSNOW "; break;
             default: return false;
         }
         _doc?.SendStringToExecute(command, true, false, false);
         return true;
+    }
+
+    /// <summary>
+    /// The name of the layout at the menu's index, in tab order.
+    /// </summary>
+    string LayoutName()
+    {
+        if (_doc == null) return "";
+        using (var trans = _doc.Database.TransactionManager.StartOpenCloseTransaction())
+        {
+            var dictionary = (DatabaseServices.DBDictionary)trans.GetObject(_doc.Database.LayoutDictionaryId, DatabaseServices.OpenMode.ForRead);
+            return dictionary.Select(entry => (DatabaseServices.Layout)trans.GetObject(entry.Value, DatabaseServices.OpenMode.ForRead))
+                             .OrderBy(layout => layout.TabOrder).ElementAtOrDefault(_index)?.LayoutName ?? "";
+        }
     }
 
     public LayoutContextMenu(Func<LayoutTabCtrl.Menu, bool> handler)

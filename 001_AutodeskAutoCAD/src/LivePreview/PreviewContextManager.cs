@@ -84,7 +84,14 @@ namespace Autodesk.AutoCAD.LivePreview
             }
 
             FrameworkElement context = FindContext(element, (FrameworkElement)sender);
-            if (context == null || context == mPreviewing || context == mTimer.Measurable)
+            // A part with no context ends the preview and the pending timer of the one left.
+            if (context == null)
+            {
+                mTimer.ClearTimer();
+                EndPreview();
+                return;
+            }
+            if (context == mPreviewing || context == mTimer.Measurable)
                 return;
 
             EndPreview();

@@ -98,6 +98,13 @@ namespace Autodesk.AutoCAD.StatusBar
                     RibbonServices.RibbonPaletteSet.SuppressDisableRibbonInModal = orig;
                 }
             }
+
+            // The items go back to their menu once it has closed, for the next right click.
+            menuItems = new object[menuHost.PART_Menu.Items.Count];
+            menuHost.PART_Menu.Items.CopyTo(menuItems, 0);
+            menuHost.PART_Menu.Items.Clear();
+            foreach (var menuItem in menuItems)
+                item.Items.Add(menuItem);
         }
     }
 }

@@ -36,11 +36,12 @@ namespace Autodesk.AutoCAD.StatusBar
                 return true;
 
             bool useTransitions = true;
-            // The states belong to the element that shows this item. The result of GoToState
-            // becomes the return value, so a state with no matching visual state, or an item that
-            // is not shown, is reported as unhandled.
-            FrameworkElement element = StatusBarService.GetItemContainer(this);
-            return element != null && VisualStateManager.GoToState(element, state, useTransitions);
+            // The states belong to the root of the item's own template (Content), below the tray's
+            // presenter. The result of GoToElementState becomes the return value, so a state with
+            // no matching visual state, or an item that is not shown, is reported as unhandled.
+            var presenter = StatusBarService.GetItemContainer(this)?.FindVisualChild<System.Windows.Controls.ContentPresenter>();
+            var root = presenter != null && System.Windows.Media.VisualTreeHelper.GetChildrenCount(presenter) > 0 ? System.Windows.Media.VisualTreeHelper.GetChild(presenter, 0) as FrameworkElement : null;
+            return root != null && VisualStateManager.GoToElementState(root, state, useTransitions);
         }
     }
 }

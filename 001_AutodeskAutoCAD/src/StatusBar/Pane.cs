@@ -82,6 +82,42 @@ namespace Autodesk.AutoCAD.StatusBar
         {
             ((Pane)d).Owner?.OnItemIsVisibleChanged();
         }
+
+        /// <summary>
+        /// A left click turns a pane that has an on/off state on or off.
+        /// </summary>
+        public override void OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton == System.Windows.Input.MouseButton.Left && IsChecked.HasValue)
+            {
+                IsChecked = !IsChecked.Value;
+                e.Handled = true;
+            }
+            base.OnMouseDown(sender, e);
+        }
+    }
+
+    /// <summary>
+    /// The bar's customization pane: a click opens its menu, which turns each named pane of the
+    /// bar on or off (IsCheckedFromCustomization).
+    /// </summary>
+    public class CustomizationPane : Pane
+    {
+        public override void OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            var bar = Owner as AppStatusBar;
+            if (bar == null)
+                return;
+            ContextMenu = new System.Windows.Controls.MenuItem();
+            foreach (Pane pane in bar.Panes.Concat(bar.OverflowPanes).Concat(bar.AdditionalItems).Where(pane => pane.ToolTip is string))
+            {
+                var entry = new System.Windows.Controls.MenuItem { Header = pane.ToolTip, IsCheckable = true };
+                entry.SetBinding(System.Windows.Controls.MenuItem.IsCheckedProperty, new System.Windows.Data.Binding(nameof(IsCheckedFromCustomization)) { Source = pane, Mode = System.Windows.Data.BindingMode.TwoWay });
+                ContextMenu.Items.Add(entry);
+            }
+            StatusBarService.ShowContextMenu(ContextMenu, this, new Point());
+            e.Handled = true;
+        }
     }
 
     /// <summary>

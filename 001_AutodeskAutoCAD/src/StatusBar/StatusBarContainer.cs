@@ -8,7 +8,8 @@ namespace Autodesk.AutoCAD.StatusBar
     /// Root of the status bar's window: the application status bar in a StatusBarControl, with
     /// the message and progress bar that StatusBarService's SetMessage, BeginProgress and
     /// UpdateProgress ask for. Panes that do not fit the width move to the overflow list, a whole
-    /// group at a time from the front, and come back when the bar is resized.
+    /// group at a time from the front, shown by the bar's overflow button, and come back when the
+    /// bar is resized.
     /// </summary>
     public class StatusBarContainer : DockPanel
     {
@@ -22,6 +23,7 @@ namespace Autodesk.AutoCAD.StatusBar
         {
             mControl.mItems.ItemsSource = mStatusBar.Panes;
             mControl.mTrayItems.ItemsSource = mStatusBar.TrayItems;
+            mControl.mOverflowItems.ItemsSource = mStatusBar.OverflowPanes;
             mControl.mAdditionalItems.ItemsSource = new CompositeCollection
             {
                 new CollectionContainer { Collection = mStatusBar.AdditionalItems },
@@ -51,6 +53,9 @@ namespace Autodesk.AutoCAD.StatusBar
                     mMessage.Text = e.Message;
                     mProgress.Minimum = e.Minimum;
                     mProgress.Maximum = e.Maximum;
+                    // Moved off first, so the bar shows the start even when the value already is
+                    // the minimum.
+                    mProgress.Value = e.Minimum + 1;
                     mProgress.Value = e.Minimum;
                     mProgress.Visibility = Visibility.Visible;
                     break;
@@ -88,6 +93,9 @@ namespace Autodesk.AutoCAD.StatusBar
                     mStatusBar.Panes.Remove(pane);
                     mStatusBar.OverflowPanes.Add(pane);
                 }
+                // The shrink is laid out under the guard, so it starts no second run.
+                UpdateLayout();
+                mControl.mOverflowButton.Visibility = mStatusBar.OverflowPanes.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
             }
             finally
             {

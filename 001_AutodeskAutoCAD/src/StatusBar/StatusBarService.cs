@@ -67,6 +67,7 @@ namespace Autodesk.AutoCAD.StatusBar
                     mApplicationStatusBar = new AppStatusBar();
 
                     AddAdditionalItems();
+                    BridgeHostTray();
 
                     Internal.Utils.NotifyStatusBarServiceReady();
 
@@ -124,6 +125,83 @@ namespace Autodesk.AutoCAD.StatusBar
         /// collection while enumerating it would throw. Only the first pane with that key is
         /// removed.
         /// </summary>
+        /// <summary>
+        /// The host's tray items (Application.StatusBar) show in the bar's tray, and while a
+        /// drawing plots or publishes the plot tray item shows its progress.
+        /// </summary>
+        static void BridgeHostTray()
+        {
+            var hostTray = Autodesk.AutoCAD.ApplicationServices.Application.StatusBar.TrayItems;
+            foreach (Autodesk.AutoCAD.Windows.TrayItem hostItem in hostTray)
+                mApplicationStatusBar.TrayItems.Add(new HostTrayItem(hostItem));
+            hostTray.CollectionChanged += (sender, e) =>
+            {
+                foreach (Autodesk.AutoCAD.Windows.TrayItem hostItem in e.NewItems ?? new Autodesk.AutoCAD.Windows.TrayItem[0])
+                    mApplicationStatusBar.TrayItems.Add(new HostTrayItem(hostItem));
+            };
+
+            var plotItem = new PlotTrayItem();
+            CommandEventHandler started = (sender, e) =>
+            {
+                if ((e.GlobalCommandName == "PLOT" || e.GlobalCommandName == "PUBLISH") && !mApplicationStatusBar.TrayItems.Contains(plotItem))
+                {
+                    mApplicationStatusBar.TrayItems.Add(plotItem);
+                    plotItem.GoToState("Image.PrintProgress");
+                }
+            };
+            CommandEventHandler ended = (sender, e) =>
+            {
+                plotItem.GoToState("Image.PrintProgress_1");
+                mApplicationStatusBar.TrayItems.Remove(plotItem);
+            };
+            Action<Document> follow = doc =>
+            {
+                doc.CommandWillStart += started;
+                doc.CommandEnded += ended;
+                doc.CommandCancelled += ended;
+                doc.CommandFailed += ended;
+            };
+            foreach (Document doc in ApplicationServices.Core.Application.DocumentManager)
+                follow(doc);
+            ApplicationServices.Core.Application.DocumentManager.DocumentCreated += (sender, e) => follow(e.Document);
+        }
+
+        /// <summary>
+        /// Shows the balloon above the item until it is clicked away; its link opens in the
+        /// browser. Closed tells why it closed.
+        /// </summary>
+        internal static void ShowBubbleWindow(BubbleWindow bubble, StatusBarItem item)
+        {
+            var text = new TextBlock { TextWrapping = TextWrapping.Wrap, MaxWidth = 280 };
+            text.Inlines.Add(new System.Windows.Documents.Bold(new System.Windows.Documents.Run(bubble.Title)));
+            foreach (string line in new[] { bubble.Text, bubble.Description })
+            {
+                if (!string.IsNullOrEmpty(line))
+                    text.Inlines.AddRange(new System.Windows.Documents.Inline[] { new System.Windows.Documents.LineBreak(), new System.Windows.Documents.Run(line) });
+            }
+            var popup = new System.Windows.Controls.Primitives.Popup
+            {
+                Child = new Border { Background = SystemColors.InfoBrush, BorderBrush = SystemColors.ActiveBorderBrush, BorderThickness = new Thickness(1), Padding = new Thickness(6), Child = text },
+                PlacementTarget = GetItemContainer(item),
+                Placement = System.Windows.Controls.Primitives.PlacementMode.Top,
+                StaysOpen = false,
+            };
+            var reason = BubbleWindowClosedReason.ClosedByUser;
+            if (!string.IsNullOrEmpty(bubble.Hyperlink))
+            {
+                var link = new System.Windows.Documents.Hyperlink(new System.Windows.Documents.Run(bubble.Hypertext ?? bubble.Hyperlink));
+                link.Click += (sender, e) =>
+                {
+                    reason = BubbleWindowClosedReason.HyperlinkClicked;
+                    popup.IsOpen = false;
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(bubble.Hyperlink) { UseShellExecute = true });
+                };
+                text.Inlines.AddRange(new System.Windows.Documents.Inline[] { new System.Windows.Documents.LineBreak(), link });
+            }
+            popup.Closed += (sender, e) => bubble.BubbleWindowBubbleWindowClosed(reason);
+            popup.IsOpen = true;
+        }
+
         public static void RemoveAdditionalItem(string RegKey)
         {
             foreach(var item in mApplicationStatusBar.AdditionalItems)

@@ -41,4 +41,36 @@ namespace Autodesk.AutoCAD.StatusBar
             return true;
         }
     }
+
+    /// <summary>
+    /// A tray item of the host's (Application.StatusBar) in the bar's tray: its icon and tooltip;
+    /// a click goes back to it, and its balloons show as BubbleWindows at the item.
+    /// </summary>
+    internal class HostTrayItem : TrayItem
+    {
+        readonly Autodesk.AutoCAD.Windows.TrayItem mHostItem;
+
+        public HostTrayItem(Autodesk.AutoCAD.Windows.TrayItem hostItem)
+        {
+            mHostItem = hostItem;
+            ToolTip = hostItem.ToolTipText;
+            if (hostItem.Icon != null)
+                Image = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(hostItem.Icon.Handle, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            hostItem.BubbleWindowShown += window => StatusBarService.ShowBubbleWindow(new BubbleWindow
+            {
+                Title = window.Title,
+                Text = window.Text,
+                Description = window.Text2,
+                Hyperlink = window.HyperLink,
+                Hypertext = window.HyperText,
+                IconType = window.IconType == IconType.Error ? BubbleWindowIconType.Error : window.IconType == IconType.Warning ? BubbleWindowIconType.Warning : BubbleWindowIconType.Message,
+            }, this);
+        }
+
+        public override void OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            mHostItem.OnMouseDown(new StatusBarMouseDownEventArgs { Button = e.ChangedButton == System.Windows.Input.MouseButton.Right ? System.Windows.Forms.MouseButtons.Right : System.Windows.Forms.MouseButtons.Left });
+            base.OnMouseDown(sender, e);
+        }
+    }
 }

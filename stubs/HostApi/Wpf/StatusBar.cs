@@ -1,6 +1,7 @@
 // Stand-in for the CAD host's status bar: its tray items and their balloons
 // (Autodesk.AutoCAD.Windows), reached through Application.StatusBar. Plain: items are kept in the
-// tray's list; a balloon is kept as the item's last one; no window of its own.
+// tray's list, which tells of its changes; showing a balloon raises BubbleWindowShown; no window
+// of its own. OnMouseDown is the host's side of a click.
 using System;
 using System.Collections.Generic;
 
@@ -30,13 +31,14 @@ namespace Autodesk.AutoCAD.Windows
         public bool Visible { get; set; }
         public System.Drawing.Icon Icon { get; set; }
         public string ToolTipText { get; set; }
-        public TrayItemBubbleWindow LastBubbleWindow { get; private set; }
         public event StatusBarMouseDownEventHandler MouseDown;
-        public void ShowBubbleWindow(TrayItemBubbleWindow window) { LastBubbleWindow = window; }
+        public event Action<TrayItemBubbleWindow> BubbleWindowShown;
+        public void ShowBubbleWindow(TrayItemBubbleWindow window) { BubbleWindowShown?.Invoke(window); }
+        public void OnMouseDown(StatusBarMouseDownEventArgs e) { MouseDown?.Invoke(this, e); }
     }
 
     public class StatusBar
     {
-        public List<TrayItem> TrayItems { get; } = new List<TrayItem>();
+        public System.Collections.ObjectModel.ObservableCollection<TrayItem> TrayItems { get; } = new System.Collections.ObjectModel.ObservableCollection<TrayItem>();
     }
 }

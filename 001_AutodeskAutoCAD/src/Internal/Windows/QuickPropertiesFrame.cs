@@ -20,7 +20,9 @@ namespace Autodesk.AutoCAD.Internal.Windows
     public string Id { get { return mId; } }
   }
 
-  /// <summary> Freezable floating frame for the Quick Properties window.</summary>
+  /// <summary> Freezable floating frame for the Quick Properties window. Its buttons are the
+  /// QuickPropertiesFrameButtons resource; their ids are the host's handler's, and no code of this
+  /// assembly names one, so the resource holds none.</summary>
   public class QuickPropertiesFrame : FloatingFrame
   {
     /// <summary>
