@@ -148,7 +148,6 @@ namespace Autodesk.Windows
 
     public class RibbonToggleButton : RibbonButton
     {
-        public bool IsChecked { get; set; }
     }
 
     public class RibbonMenuButton : RibbonButton
@@ -157,7 +156,7 @@ namespace Autodesk.Windows
         public event EventHandler<EventArgs> DropDownOpened;
     }
 
-    public enum RibbonListButtonSynchronizeOption { None, SynchronizeWithCurrent }
+    public enum RibbonListButtonSynchronizeOption { None }
 
     // What a command of an items control gets: the control and the property holding its current item.
     public class ItemsControlCommandParameter
@@ -169,10 +168,8 @@ namespace Autodesk.Windows
     // A drop-down list of ribbon items; Current is the chosen one.
     public class RibbonCombo : RibbonItem
     {
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public object Current { get; set; }
         public event EventHandler<EventArgs> DropDownClosed;
-        public event EventHandler DropDownOpened;
     }
 
     public class RibbonGallery : RibbonCombo
@@ -181,15 +178,11 @@ namespace Autodesk.Windows
 
     public class RibbonSlider : RibbonItem
     {
-        public double Value { get; set; }
-        public double Minimum { get; set; }
-        public double Maximum { get; set; }
     }
 
     // A spin box; the text it shows and reads goes through ConvertToString/ConvertFromString.
     public class RibbonSpinner : RibbonItem
     {
-        public object Value { get; set; }
         protected virtual string ConvertToString(object value, System.Globalization.CultureInfo culture) => Convert.ToString(value, culture);
         protected virtual object ConvertFromString(string text, System.Globalization.CultureInfo culture) => text;
     }
@@ -235,7 +228,7 @@ namespace Autodesk.Windows
     {
     }
 
-    public enum TaskDialogNotification { Created, ButtonClicked, HyperLinkClicked, Destroyed }
+    public enum TaskDialogNotification { Created, ButtonClicked, HyperLinkClicked }
 
     public class TaskDialogCallbackArgs : EventArgs
     {

@@ -5,24 +5,15 @@ using System.Collections.Generic;
 
 namespace DasClientLibrary
 {
-    public enum WorkItemStatus { Pending, InProgress, Success, Failed }
+    public enum WorkItemStatus { Pending, Success, Failed }
 
-    public enum WorkItemPriority { Low, Standard, High }
+    public enum WorkItemPriority { Low, Standard }
 
     public class ActivityArgument
     {
         public ActivityArgument(string name, string kind, string verb, string value)
         {
-            Name = name;
-            Kind = kind;
-            Verb = verb;
-            Value = value;
         }
-
-        public string Name { get; }
-        public string Kind { get; }
-        public string Verb { get; }
-        public string Value { get; }
     }
 
     public abstract class DasLocalWorkItem

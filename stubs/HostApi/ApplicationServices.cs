@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public delegate void CommandEventHandler(object sender, CommandEventArgs e);
     public delegate void BeginQuitEventHandler(object sender, BeginQuitEventArgs e);
 
-    public enum DocumentLockMode { NotLocked = 0, Write = 1, ProtectedAutoWrite = 2, Read = 4, AutoWrite = 8, ExclusiveWrite = 16 }
+    public enum DocumentLockMode { NotLocked = 0, Write = 1, ProtectedAutoWrite = 2, Read = 4 }
 
     public class DocumentCollectionEventArgs : EventArgs
     {
@@ -45,11 +45,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class BeginQuitEventArgs : EventArgs { }
 
-    public class ProfileEventArgs : EventArgs
-    {
-        public ProfileEventArgs(string profileName) { ProfileName = profileName; }
-        public string ProfileName { get; }
-    }
+    public class ProfileEventArgs : EventArgs { }
 
     public delegate void ProfileEventHandler(object sender, ProfileEventArgs e);
 

@@ -11,19 +11,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum LineWeight
     {
         ByLayer = -1, ByBlock = -2, ByLineWeightDefault = -3,
-        LineWeight000 = 0, LineWeight025 = 25, LineWeight050 = 50, LineWeight100 = 100, LineWeight200 = 200,
     }
 
-    public enum OpenMode { ForRead, ForWrite, ForNotify }
+    public enum OpenMode { ForRead, ForWrite }
 
     public enum UnitType { Unitless, Distance, Angle, Area, Volume }
 
-    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Paper }
+    public enum ReservedStringEnumType { ByLayer, ByBlock, Model }
 
     // A layer; its colour and whether it is frozen or off.
     public class LayerTableRecord : DBObject
     {
-        public string Name { get; set; }
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
         public bool IsFrozen { get; set; }
         public bool IsOff { get; set; }
@@ -90,8 +88,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct DBDictionaryEntry
     {
-        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
-        public string Key { get; }
+        public DBDictionaryEntry(ObjectId value) { Value = value; }
         public ObjectId Value { get; }
     }
 
@@ -163,7 +160,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public IEnumerator<DBDictionaryEntry> GetEnumerator()
         {
-            foreach (KeyValuePair<string, DBObject> entry in entries) yield return new DBDictionaryEntry(entry.Key, entry.Value.ObjectId);
+            foreach (KeyValuePair<string, DBObject> entry in entries) yield return new DBDictionaryEntry(entry.Value.ObjectId);
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -176,8 +173,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct TypedValue
     {
-        public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
-        public short TypeCode { get; }
+        public TypedValue(int typeCode, object value) { Value = value; }
         public object Value { get; }
     }
 
@@ -205,7 +201,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Layouts.SetAt("Model", new Layout { LayoutName = "Model", TabOrder = 0, TabSelected = true });
             Layouts.SetAt("Layout1", new Layout { LayoutName = "Layout1", TabOrder = 1 });
             layers.ObjectId = new ObjectId(layers);
-            Clayer = layers.Records.SetAt("0", new LayerTableRecord { Name = "0" });
+            Clayer = layers.Records.SetAt("0", new LayerTableRecord());
         }
 
         public ObjectId LayerTableId => layers.ObjectId;

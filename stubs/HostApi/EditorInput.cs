@@ -79,15 +79,8 @@ namespace Autodesk.AutoCAD.EditorInput
     // back at the end. The stand-in applies nothing; it only holds the current preview.
     public static class LivePreview
     {
-        public static Internal.ILivePreviewAble Current { get; private set; }
         public static bool IsPreviewRecording() => false;
-
-        public static bool BeginPreview(Internal.ILivePreviewAble previewable)
-        {
-            Current = previewable;
-            return true;
-        }
-
-        public static void EndPreview() { Current = null; }
+        public static bool BeginPreview(Internal.ILivePreviewAble previewable) => true;
+        public static void EndPreview() { }
     }
 }

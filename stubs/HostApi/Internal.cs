@@ -87,8 +87,8 @@ namespace Autodesk.AutoCAD.Internal
     // was last played or gone to is its play status.
     public static class SMManager
     {
-        public enum PlayMode { Once, Loop }
-        public enum PlayAction { Play, Pause, Stop, Continue }
+        public enum PlayMode { Once }
+        public enum PlayAction { Play, Stop, Continue }
 
         private static string sequence, shot;
         private static PlayAction action = PlayAction.Stop;
@@ -135,7 +135,7 @@ namespace Autodesk.AutoCAD.Internal
 
     public interface IPreviewContext { }
 
-    public enum PreviewControlType { RichPreview, SimplePreview, NoPreview }
+    public enum PreviewControlType { RichPreview }
 
     public interface ILivePreviewControl
     {
@@ -167,9 +167,7 @@ namespace Autodesk.AutoCAD.Internal
 
     public class WebServiceRequestParam
     {
-        public WebServiceRequestParam(string name, string value) { Name = name; Value = value; }
-        public string Name { get; }
-        public string Value { get; }
+        public WebServiceRequestParam(string name, string value) { }
     }
 
     public static class DebugUtil

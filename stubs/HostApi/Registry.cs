@@ -61,8 +61,7 @@ namespace Autodesk.AutoCAD.Runtime
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class JavaScriptCallbackAttribute : Attribute
     {
-        public JavaScriptCallbackAttribute(string name) { Name = name; }
-        public string Name { get; }
+        public JavaScriptCallbackAttribute(string name) { }
     }
 
     public static class SystemObjects

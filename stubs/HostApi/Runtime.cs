@@ -27,12 +27,10 @@ namespace Autodesk.AutoCAD.Runtime
     public sealed class CommandMethodAttribute : Attribute
     {
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { Flags = flags; }
-        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags) : this(globalName, flags) { GroupName = groupName; }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { }
+        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags) : this(globalName, flags) { }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, string helpTopic) : this(groupName, globalName, localizedNameId, flags) { }
-        public string GroupName { get; }
         public string GlobalName { get; }
-        public CommandFlags Flags { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -65,22 +63,19 @@ namespace Autodesk.AutoCAD.Runtime
     // Gives generated rule code typed access to a data item's properties.
     public class WrapICustomTypeDescriptor
     {
-        public WrapICustomTypeDescriptor(System.ComponentModel.ICustomTypeDescriptor descriptor) { Descriptor = descriptor; }
-        public System.ComponentModel.ICustomTypeDescriptor Descriptor { get; }
     }
 
-    public enum ErrorStatus { OK = 0, KeyNotFound = 1, WasOpenForWrite = 2 }
+    public enum ErrorStatus { OK = 0, WasOpenForWrite = 2 }
 
     public class Exception : System.Exception
     {
-        public Exception() { }
         public Exception(string message) : base(message) { }
         public ErrorStatus ErrorStatus { get; set; }
     }
 
-    public enum DistanceUnitFormat { Current = 0, Scientific, Decimal, Engineering, Architectural, Fractional }
+    public enum DistanceUnitFormat { Current = 0 }
 
-    public enum AngularUnitFormat { Current = 0, Degrees, DegreesMinutesSeconds, Gradians, Radians, Surveyor }
+    public enum AngularUnitFormat { Current = 0, Degrees }
 
     // The host formats by its unit settings; the stand-in writes plain decimals.
     public static class Converter

@@ -69,7 +69,7 @@ namespace Autodesk.AutoCAD.StatusBar
 
         public override void OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            mHostItem.OnMouseDown(new StatusBarMouseDownEventArgs { Button = e.ChangedButton == System.Windows.Input.MouseButton.Right ? System.Windows.Forms.MouseButtons.Right : System.Windows.Forms.MouseButtons.Left });
+            mHostItem.OnMouseDown(new StatusBarMouseDownEventArgs());
             base.OnMouseDown(sender, e);
         }
     }

@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.Internal
 
     public enum BlockSnapshotSerializeState { Serialized, PlanningToBeDeleted, PlannedNotToSerialize, PlannedRemoval }
 
-    public enum OnBoardingStateContextEnum { kRecentTab, kFavoriteTab, kLibraryTab }
+    public enum OnBoardingStateContextEnum { kRecentTab }
 
     public class BlockDisplayItem
     {

@@ -11,9 +11,9 @@ namespace Autodesk.AutoCAD.Windows
     public enum DockSides { None = 0, Left = 0x1000, Right = 0x2000, Top = 0x4000, Bottom = 0x8000 }
 
     [Flags]
-    public enum PaletteSetStyles { ShowPropertiesMenu = 0x2, ShowAutoHideButton = 0x4, ShowCloseButton = 0x8, NameEditable = 0x10, Snappable = 0x20 }
+    public enum PaletteSetStyles { ShowPropertiesMenu = 0x2, ShowAutoHideButton = 0x4, NameEditable = 0x10, Snappable = 0x20 }
 
-    public enum StateEventIndex { Show, Hide, ThemeChange }
+    public enum StateEventIndex { Show, Hide }
 
     public class PaletteSetStateEventArgs : EventArgs
     {
@@ -25,9 +25,8 @@ namespace Autodesk.AutoCAD.Windows
 
     public class PaletteSetSizeEventArgs : EventArgs
     {
-        public PaletteSetSizeEventArgs(double width, double height) { Width = width; Height = height; }
+        public PaletteSetSizeEventArgs(double width, double height) { Width = width; }
         public double Width { get; }
-        public double Height { get; }
     }
 
     public delegate void PaletteSetSizeEventHandler(object sender, PaletteSetSizeEventArgs e);
@@ -37,11 +36,10 @@ namespace Autodesk.AutoCAD.Windows
         private System.Drawing.Size size;
 
         public PaletteSet(string name) { Name = name; }
-        public PaletteSet(string name, Guid toolId) : this(name) { Id = toolId; }
+        public PaletteSet(string name, Guid toolId) : this(name) { }
         public PaletteSet(string name, string command, Guid toolId) : this(name, toolId) { }
 
         public string Name { get; set; }
-        public Guid Id { get; }
         private bool visible;
 
         // Showing or hiding the set raises StateChanged.
@@ -62,7 +60,6 @@ namespace Autodesk.AutoCAD.Windows
         public DockSides DockEnabled { get; set; }
         public DockSides Dock { get; set; }
         public PaletteSetStyles Style { get; set; }
-        public Dictionary<string, Visual> Visuals { get; } = new Dictionary<string, Visual>();
 
         public System.Drawing.Size Size
         {
@@ -72,7 +69,7 @@ namespace Autodesk.AutoCAD.Windows
 
         public event PaletteSetSizeEventHandler SizeChanged;
 
-        public void AddVisual(string name, Visual control, bool bResizeContentToPaletteSize) { Visuals[name] = control; }
+        public void AddVisual(string name, Visual control, bool bResizeContentToPaletteSize) { }
         public void AddVisual(string name, Visual control) => AddVisual(name, control, true);
     }
 }

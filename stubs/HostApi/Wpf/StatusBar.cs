@@ -7,12 +7,9 @@ using System.Collections.Generic;
 
 namespace Autodesk.AutoCAD.Windows
 {
-    public enum IconType { None, Information, Warning, Error }
+    public enum IconType { None, Warning, Error }
 
-    public class StatusBarMouseDownEventArgs : EventArgs
-    {
-        public System.Windows.Forms.MouseButtons Button { get; set; }
-    }
+    public class StatusBarMouseDownEventArgs : EventArgs { }
 
     public delegate void StatusBarMouseDownEventHandler(object sender, StatusBarMouseDownEventArgs e);
 

@@ -108,9 +108,8 @@ namespace Autodesk.AutoCAD.Windows.Data
     // A transparency value: by layer, by block, or an alpha.
     public class TransparencyItem
     {
-        public TransparencyItem(Colors.TransparencyMethod method, byte alpha) { Method = method; Alpha = alpha; }
+        public TransparencyItem(Colors.TransparencyMethod method, byte alpha) { Method = method; }
         public Colors.TransparencyMethod Method { get; }
-        public byte Alpha { get; }
     }
 
     // Named objects of the drawing, one of them current.
@@ -206,7 +205,6 @@ namespace Autodesk.AutoCAD.Windows.Data
     // A host command as the UI binds to it; running it sends its name to the active drawing.
     public class Command : System.Windows.Input.ICommand
     {
-        public Command() { }
         public Command(string name) { Name = name; }
         public string Name { get; }
         public bool Hidden { get; set; }
@@ -338,7 +336,6 @@ namespace Autodesk.AutoCAD.Windows.Data
     public class SystemVariable : System.ComponentModel.INotifyPropertyChanged
     {
         private object value;
-        public string Name { get; set; }
 
         public object Value
         {
