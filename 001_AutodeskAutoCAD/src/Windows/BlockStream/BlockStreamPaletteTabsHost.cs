@@ -95,7 +95,17 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             var prompt = new TextBlock { TextWrapping = TextWrapping.Wrap, Visibility = Visibility.Collapsed };
             prompt.SetBinding(TextBlock.TextProperty, new Binding(nameof(BlockUIData.EmptyPromptString)));
             if (data.BlockUIType != BlockUITypeEnum.kRecent)
-                data.Source.DataUpdated += source => prompt.Visibility = source.BlockList.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+            {
+                // Checked when the blocks are read again and as blocks arrive later (the library's).
+                System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (sender, e) =>
+                    prompt.Visibility = data.Source.BlockList.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                data.Source.DataUpdated += source =>
+                {
+                    source.BlockList.CollectionChanged -= changed;
+                    source.BlockList.CollectionChanged += changed;
+                    changed(source, null);
+                };
+            }
 
             var blocks = new ListBox { DisplayMemberPath = nameof(BlockDisplayItem.Name) };
             blocks.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(BlockUIData.Source) + "." + nameof(BlockDataSource.BlockList)));
