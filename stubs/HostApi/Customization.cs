@@ -3,8 +3,8 @@
 // "toolbar <name>" for a toolbar of its menu group, and its ribbon: "macro <id> <command>",
 // "tab <id> <text>", "panel <tab id> <id> <text>" (a panel of one row on that tab),
 // "button <panel id> <id> <macro id> <text>" and "workspace <name> <tab id> [active]" (a tab the
-// workspace shows). A file that does not exist holds DefaultRibbon: a small workspace with two
-// tabs. Save writes the entries back.
+// workspace shows). The main file (MENUNAME), while it does not exist, holds DefaultRibbon: a
+// small workspace with two tabs. Save writes the entries back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.Customization
             MenuGroupName = menuGroupName;
         }
 
-        public static readonly string[] DefaultRibbon =
+        private static readonly string[] DefaultRibbon =
         {
             "macro ID_Line ^C^C_line", "macro ID_Circle ^C^C_circle", "macro ID_Insert ^C^C_insert",
             "tab ID_TabHome Home", "panel ID_TabHome ID_PanelDraw Draw",
@@ -92,7 +92,8 @@ namespace Autodesk.AutoCAD.Customization
         {
             this.fileName = fileName;
             MenuGroupName = Path.GetFileNameWithoutExtension(fileName);
-            foreach (string line in File.Exists(fileName) ? File.ReadAllLines(fileName) : DefaultRibbon)
+            bool mainFile = string.Equals(MenuGroupName, ApplicationServices.Core.Application.GetSystemVariable("MENUNAME") as string, StringComparison.OrdinalIgnoreCase);
+            foreach (string line in File.Exists(fileName) ? File.ReadAllLines(fileName) : mainFile ? DefaultRibbon : new string[0])
             {
                 if (line.StartsWith("partial ")) PartialCuiFiles.Files.Add(line.Substring(8).Trim());
                 else if (line.StartsWith("toolbar ")) MenuGroup.Toolbars.Add(new Toolbar(line.Substring(8).Trim()));
