@@ -1,6 +1,7 @@
-// Stand-in for the CAD host's Autodesk.AutoCAD.EditorInput namespace: the command line editor.
-// Its prompts read the next line typed at the host's command line (standard input); the end of
-// the input cancels them. An empty answer takes a prompt's default when it has one.
+// Stand-in for the CAD host's Autodesk.AutoCAD.EditorInput namespace: the command line editor and
+// the live-preview engine. The editor's prompts read the next line typed at the host's command
+// line (standard input); the end of the input cancels them. An empty answer takes a prompt's
+// default when it has one.
 using System;
 
 namespace Autodesk.AutoCAD.EditorInput
@@ -76,7 +77,8 @@ namespace Autodesk.AutoCAD.EditorInput
     }
 
     // The host's live-preview engine: it applies a previewed value to its target and takes it
-    // back at the end. The stand-in applies nothing; it only holds the current preview.
+    // back at the end. The stand-in applies nothing: no preview is ever recording, and a preview
+    // begins and ends with nothing to take back.
     public static class LivePreview
     {
         public static bool IsPreviewRecording() => false;

@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.Runtime namespace: the loader attributes,
-// IExtensionApplication and the host's exception type.
+// IExtensionApplication with the ExtensionLoader the tab rule assemblies name, the host's
+// exception type and the unit Converter.
 using System;
 
 namespace Autodesk.AutoCAD.Runtime
@@ -60,7 +61,7 @@ namespace Autodesk.AutoCAD.Runtime
         public void Terminate() { }
     }
 
-    // Gives generated rule code typed access to a data item's properties.
+    // The tab rule compiler references this type's assembly; no member of it is called.
     public class WrapICustomTypeDescriptor
     {
     }

@@ -25,6 +25,8 @@ namespace Autodesk.AutoCAD.Ribbon
     {
         public static RibbonPaletteSet RibbonPaletteSet { get; private set; }
 
+        static Dictionary<string, CustomizationSection> sSections;
+
         /// <summary>
         /// Makes the ribbon's palette set with its ribbon control, once: docked at the top, the
         /// ribbon the host's components use, with its contextual tabs following the tab rules.
@@ -57,33 +59,68 @@ namespace Autodesk.AutoCAD.Ribbon
             List<MenuGroupData> menuGroups = RibbonData.GetMenuGroups();
             if (menuGroups == null)
                 return;
-            var sections = new Dictionary<string, CustomizationSection>(StringComparer.OrdinalIgnoreCase);
+            sSections = new Dictionary<string, CustomizationSection>(StringComparer.OrdinalIgnoreCase);
             foreach (MenuGroupData menuGroup in menuGroups)
-                sections[menuGroup.Name] = new CustomizationSection(menuGroup.FileName, menuGroup.Name, true, false, null);
-            Workspace workspace = sections[menuGroups[0].Name].getWorkspace(ApplicationServices.Core.Application.GetSystemVariable("WSCURRENT") as string);
+                sSections[menuGroup.Name] = new CustomizationSection(menuGroup.FileName, menuGroup.Name, true, false, null);
+            Workspace workspace = sSections[menuGroups[0].Name].getWorkspace(ApplicationServices.Core.Application.GetSystemVariable("WSCURRENT") as string);
             if (workspace == null)
                 return;
             foreach (WSRibbonTabSourceReference tabReference in workspace.WorkspaceRibbonRoot.WorkspaceTabs)
             {
-                if (!sections.TryGetValue(tabReference.MenuGroup, out CustomizationSection section))
+                Autodesk.Windows.RibbonTab tab = CreateTab(tabReference.MenuGroup, tabReference.TabId);
+                if (tab == null)
                     continue;
-                RibbonTabSource tabSource = section.MenuGroup.RibbonRoot.FindTab(tabReference.TabId);
-                if (tabSource == null)
-                    continue;
-                var tab = new Autodesk.Windows.RibbonTab { Id = RibbonUtil.FormatId(tabReference.MenuGroup, tabReference.TabId), Title = tabSource.Text, IsVisible = tabReference.Show, IsActive = tabReference.IsActive };
-                foreach (string panelId in tabSource.PanelIds)
-                {
-                    RibbonPanelSource panelSource = section.MenuGroup.RibbonRoot.FindPanel(panelId);
-                    if (panelSource == null)
-                        continue;
-                    var source = new Autodesk.Windows.RibbonPanelSource { Id = panelSource.ElementID, Title = panelSource.Text, SourceObject = new CustomizationBridgeData(panelSource.ElementID, tabReference.MenuGroup) };
-                    AddItems(source.Items, panelSource.Items, section, tabReference.MenuGroup);
-                    tab.Panels.Add(new Autodesk.Windows.RibbonPanel { UID = panelSource.ElementID, Source = source });
-                }
+                tab.IsVisible = tabReference.Show;
+                tab.IsActive = tabReference.IsActive;
                 control.Tabs.Add(tab);
                 if (tab.IsActive)
                     control.ActiveTab = tab;
             }
+        }
+
+        /// <summary>
+        /// Adds, hidden, the tabs the tab rules name ("MENUGROUP.TABID") that the customization
+        /// files hold and the ribbon lacks, as contextual tabs for the rules to show.
+        /// </summary>
+        internal static void AddContextualTabs(IEnumerable<string> tabIds)
+        {
+            Autodesk.Windows.RibbonControl control = RibbonPaletteSet?.RibbonControl;
+            if (control == null || sSections == null)
+                return;
+            foreach (string tabId in tabIds.Distinct().Where(id => !control.Tabs.Any(tab => tab.Id == id)))
+            {
+                RibbonUtil.SplitId(tabId, out string menuGroup, out string id);
+                Autodesk.Windows.RibbonTab tab = CreateTab(menuGroup, id);
+                if (tab == null)
+                    continue;
+                tab.IsContextualTab = true;
+                tab.IsVisible = false;
+                control.Tabs.Add(tab);
+            }
+        }
+
+        /// <summary>
+        /// The ribbon tab of a tab source of the customization files, with its panels; null when
+        /// no file holds it.
+        /// </summary>
+        static Autodesk.Windows.RibbonTab CreateTab(string menuGroup, string tabId)
+        {
+            if (!sSections.TryGetValue(menuGroup, out CustomizationSection section))
+                return null;
+            RibbonTabSource tabSource = section.MenuGroup.RibbonRoot.FindTab(tabId);
+            if (tabSource == null)
+                return null;
+            var tab = new Autodesk.Windows.RibbonTab { Id = RibbonUtil.FormatId(menuGroup, tabId), Title = tabSource.Text };
+            foreach (string panelId in tabSource.PanelIds)
+            {
+                RibbonPanelSource panelSource = section.MenuGroup.RibbonRoot.FindPanel(panelId);
+                if (panelSource == null)
+                    continue;
+                var source = new Autodesk.Windows.RibbonPanelSource { Id = panelSource.ElementID, Title = panelSource.Text, SourceObject = new CustomizationBridgeData(panelSource.ElementID, menuGroup) };
+                AddItems(source.Items, panelSource.Items, section, menuGroup);
+                tab.Panels.Add(new Autodesk.Windows.RibbonPanel { UID = panelSource.ElementID, Source = source });
+            }
+            return tab;
         }
 
         /// <summary>
@@ -120,7 +157,7 @@ namespace Autodesk.AutoCAD.Ribbon
                             Size = button.ButtonStyle <= RibbonButtonStyle.LargeWithoutText ? Autodesk.Windows.RibbonItemSize.Large : Autodesk.Windows.RibbonItemSize.Standard,
                             ShowText = button.ButtonStyle != RibbonButtonStyle.LargeWithoutText && button.ButtonStyle != RibbonButtonStyle.SmallWithoutText,
                             Orientation = button.ButtonStyle == RibbonButtonStyle.LargeWithText ? System.Windows.Controls.Orientation.Vertical : System.Windows.Controls.Orientation.Horizontal,
-                            CommandHandler = Util.CreateDelegateCommand(() => Util.SendStringToExecute(null, macro, true, false, false, false)),
+                            CommandHandler = Util.CreateDelegateCommand(() => RibbonUtil.SendStringToExecute(macro, true, false, false, true, null, Autodesk.Internal.Windows.RibbonItemHost.Ribbon, true, true)),
                         };
                         break;
                     case RibbonSeparator:

@@ -105,6 +105,7 @@ namespace Autodesk.AutoCAD.Ribbon
             sEvaluator = TabEvaluatorFactory.Load();
             if (sEvaluator == null)
                 return;
+            RibbonServices.AddContextualTabs(sEvaluator.Rules.SelectMany(rule => rule.Tabs));
             Autodesk.AutoCAD.ApplicationServices.Application.UIBindings.Collections.Selection.CollectionChanged += (sender, e) => Evaluate(Rule.TriggerCondition.Selection);
             Autodesk.AutoCAD.ApplicationServices.Core.Application.SystemVariableChanged += (sender, e) => Evaluate(Rule.TriggerCondition.SystemVariable);
         }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace Autodesk.AutoCAD.StatusBar
@@ -85,17 +86,22 @@ namespace Autodesk.AutoCAD.StatusBar
                     mStatusBar.OverflowPanes.RemoveAt(i);
                     mStatusBar.Panes.Insert(0, pane);
                 }
+                // The overflow button is shown for the count, and stays only when panes move out.
+                ToggleButton button = mControl.mOverflowButton;
+                button.Visibility = Visibility.Visible;
                 UpdateLayout();
 
                 double excess = mControl.GetStatusbarItemsWidth() + mMessage.ActualWidth + mProgress.ActualWidth - ActualWidth;
+                if (excess <= button.ActualWidth + button.Margin.Left + button.Margin.Right)
+                    excess = 0;
                 foreach (Pane pane in mControl.RemoveControlsForTargetWidth(excess))
                 {
                     mStatusBar.Panes.Remove(pane);
                     mStatusBar.OverflowPanes.Add(pane);
                 }
-                // The shrink is laid out under the guard, so it starts no second run.
+                button.Visibility = mStatusBar.OverflowPanes.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+                // The shrink and the button are laid out under the guard, so they start no second run.
                 UpdateLayout();
-                mControl.mOverflowButton.Visibility = mStatusBar.OverflowPanes.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
             }
             finally
             {

@@ -121,11 +121,6 @@ namespace Autodesk.AutoCAD.StatusBar
         }
 
         /// <summary>
-        /// Leaving the loop right after the first match is required, because changing the
-        /// collection while enumerating it would throw. Only the first pane with that key is
-        /// removed.
-        /// </summary>
-        /// <summary>
         /// The host's tray items (Application.StatusBar) show in the bar's tray, and while a
         /// drawing plots or publishes the plot tray item shows its progress.
         /// </summary>
@@ -194,7 +189,7 @@ namespace Autodesk.AutoCAD.StatusBar
                 {
                     reason = BubbleWindowClosedReason.HyperlinkClicked;
                     popup.IsOpen = false;
-                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(bubble.Hyperlink) { UseShellExecute = true });
+                    Windows.Sync.SimpleShareWorker.OpenWebUrl(bubble.Hyperlink);
                 };
                 text.Inlines.AddRange(new System.Windows.Documents.Inline[] { new System.Windows.Documents.LineBreak(), link });
             }
@@ -202,6 +197,11 @@ namespace Autodesk.AutoCAD.StatusBar
             popup.IsOpen = true;
         }
 
+        /// <summary>
+        /// Leaving the loop right after the first match is required, because changing the
+        /// collection while enumerating it would throw. Only the first pane with that key is
+        /// removed.
+        /// </summary>
         public static void RemoveAdditionalItem(string RegKey)
         {
             foreach(var item in mApplicationStatusBar.AdditionalItems)

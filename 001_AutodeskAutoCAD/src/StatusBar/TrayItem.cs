@@ -63,7 +63,6 @@ namespace Autodesk.AutoCAD.StatusBar
                 Description = window.Text2,
                 Hyperlink = window.HyperLink,
                 Hypertext = window.HyperText,
-                IconType = window.IconType == IconType.Error ? BubbleWindowIconType.Error : window.IconType == IconType.Warning ? BubbleWindowIconType.Warning : BubbleWindowIconType.Message,
             }, this);
         }
 

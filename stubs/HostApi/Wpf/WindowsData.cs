@@ -1,6 +1,7 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.Windows.Data namespace: the UI bindings data model
 // (selection, named objects, running commands, system variables, hatch patterns, the command
-// line's auto-complete list, the named-object lists, the 2D view and hatch commands, the effective
+// line's auto-complete list and its editor's input buffer, the in-place text editor's settings,
+// the named-object lists, the current viewport, the 2D view and hatch commands, the effective
 // properties and extended-property registration, the data item and image contracts) that XAML
 // binds to. Plain: collections hold what is added; the selection answers from its objects' types
 // and layers.

@@ -474,7 +474,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
         }
 
         // Opens only absolute web addresses so a returned value cannot launch a local program.
-        private static void OpenWebUrl(string url)
+        internal static void OpenWebUrl(string url)
         {
             if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
