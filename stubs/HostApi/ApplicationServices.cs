@@ -285,6 +285,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["QVDRAWINGPIN"] = (short)0,
             ["QVLAYOUTPIN"] = (short)0,
             ["BACKGROUNDPLOT"] = (short)2,
+            ["BLOCKEDITOR"] = (short)0,
+            ["CLAYER"] = "0",
+            ["COLORTHEME"] = (short)0,
         };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();

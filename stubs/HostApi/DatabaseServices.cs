@@ -101,7 +101,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public System.Drawing.Bitmap Thumbnail { get; set; }
     }
 
-    // The layouts of the active drawing, by name.
+    // The layouts of the active drawing, by name; a layout is not renamed to a name another has.
     public class LayoutManager
     {
         public static LayoutManager Current { get; } = new LayoutManager();
@@ -116,6 +116,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             Database db = ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
             if (db == null || !db.Layouts.Contains(oldName)) throw new Runtime.Exception("eKeyNotFound");
+            if (db.Layouts.Contains(newName) && !string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase)) throw new Runtime.Exception("eDuplicateKey");
             var layout = (Layout)db.Layouts.GetAt(oldName).Target;
             db.Layouts.Remove(oldName);
             layout.LayoutName = newName;

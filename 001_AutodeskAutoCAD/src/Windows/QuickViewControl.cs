@@ -246,13 +246,15 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         /// <summary>
-        /// A layout's new name renames it in its drawing; a name the host refuses is put back.
+        /// A layout's new name renames it in its drawing, made active first as a click does (the
+        /// layout manager works on the active drawing); a name the host refuses is put back.
         /// </summary>
         void NameTextBox_Renamed(object sender, RenamedEventArgs e)
         {
             var box = (NameTextBox)sender;
             if (!(box.DataContext is QuickViewData data) || !(data.CustomData is Document doc))
                 return;
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument = doc;
             try
             {
                 using (doc.LockDocument())

@@ -4,7 +4,7 @@
 // the named-object lists, the current viewport, the 2D view and hatch commands, the effective
 // properties and extended-property registration, the data item and image contracts) that XAML
 // binds to. Plain: collections hold what is added; the selection answers from its objects' types
-// and layers.
+// and layers; the system variables are the application's table.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.Windows.Data
     {
         public DataItemCollections Collections { get; } = new DataItemCollections();
         public CommandStack ActiveCommands { get; } = new CommandStack();
-        public ILookup<SystemVariable> SystemVariables { get; } = new Lookup<SystemVariable>();
+        public ILookup<SystemVariable> SystemVariables { get; } = new SystemVariableLookup();
         public InplaceTextEditorBindings InplaceTextEditor { get; } = new InplaceTextEditorBindings();
         public CommandEditorManager CommandEditorManager { get; } = new CommandEditorManager();
         public EffectivePropertySource EffectivePropertySource { get; } = new EffectivePropertySource();
@@ -334,15 +334,21 @@ namespace Autodesk.AutoCAD.Windows.Data
 
     public class CommandStack : List<string> { }
 
+    // A variable of the application's system variable table: its value is the table's, and it
+    // tells when the table's value changes.
     public class SystemVariable : System.ComponentModel.INotifyPropertyChanged
     {
-        private object value;
+        private readonly string name;
+
+        internal SystemVariable(string name) { this.name = name; }
 
         public object Value
         {
-            get { return value; }
-            set { this.value = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Value))); }
+            get { return ApplicationServices.Core.Application.GetSystemVariable(name); }
+            set { ApplicationServices.Core.Application.SetSystemVariable(name, value); }
         }
+
+        internal void OnChanged() => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Value)));
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     }
@@ -352,9 +358,24 @@ namespace Autodesk.AutoCAD.Windows.Data
         T this[string name] { get; }
     }
 
-    // A name nothing was set for is looked up as null.
-    internal class Lookup<T> : Dictionary<string, T>, ILookup<T>
+    // The system variables by name, one object a name; null for a name the table does not hold.
+    internal class SystemVariableLookup : ILookup<SystemVariable>
     {
-        T ILookup<T>.this[string name] => TryGetValue(name, out T value) ? value : default;
+        private readonly Dictionary<string, SystemVariable> variables = new Dictionary<string, SystemVariable>(StringComparer.OrdinalIgnoreCase);
+
+        public SystemVariableLookup()
+        {
+            ApplicationServices.Core.Application.SystemVariableChanged += (sender, e) => { if (e.Changed && variables.TryGetValue(e.Name, out SystemVariable variable)) variable.OnChanged(); };
+        }
+
+        public SystemVariable this[string name]
+        {
+            get
+            {
+                if (ApplicationServices.Core.Application.GetSystemVariable(name) == null) return null;
+                if (!variables.TryGetValue(name, out SystemVariable variable)) variables[name] = variable = new SystemVariable(name);
+                return variable;
+            }
+        }
     }
 }

@@ -49,12 +49,14 @@ namespace Autodesk.AutoCAD.Windows.QuickView
         public int NodeIndexArray { get; set; }
 
         /// <summary>
-        /// The mark drawn over the shot that plays.
+        /// The mark drawn over the shot that plays: a copy of the resource image, which needs no
+        /// stream once the resource's is closed.
         /// </summary>
         public System.Drawing.Image GetPlayMaskImage()
         {
             using (System.IO.Stream stream = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/AcWindows;component/Resources/Images/sm_play_mask.tif")).Stream)
-                return new System.Drawing.Bitmap(stream);
+            using (var image = new System.Drawing.Bitmap(stream))
+                return new System.Drawing.Bitmap(image);
         }
 
         /// <summary>
