@@ -18,11 +18,26 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         {
             foreach (PropertyInfo option in Options)
                 option.SetValue(this, Convert.ChangeType(RibbonUtil.ReadProperty(Registry.CurrentUser, SubKey, option.Name, Convert.ToString(option.GetValue(this))), option.PropertyType));
-            // The order is kept as "key=enabled" entries; a kind not kept stays at the end.
-            var order = ((string)RibbonUtil.ReadProperty(Registry.CurrentUser, SubKey, "ContentOrder", "")).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Split('=')).ToList();
-            ContentOrderList = ContentOrderList.OrderBy(item => order.FindIndex(entry => entry[0] == item.StringKey) is int index && index >= 0 ? index : int.MaxValue).ToList();
-            foreach (ContentItem item in ContentOrderList)
-                item.Enabled = order.Find(entry => entry[0] == item.StringKey)?[1] != bool.FalseString;
+            // The order is kept as "key=enabled" entries.
+            mKeptOrder = ((string)RibbonUtil.ReadProperty(Registry.CurrentUser, SubKey, "ContentOrder", "")).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Split('=')).ToList();
+            List<ContentItem> items = ContentOrderList;
+            ContentOrderList = new List<ContentItem>();
+            items.ForEach(Place);
+        }
+
+        readonly List<string[]> mKeptOrder;
+
+        int KeptIndex(ContentItem item) => mKeptOrder.FindIndex(entry => entry[0] == item.StringKey) is int index && index >= 0 ? index : int.MaxValue;
+
+        /// <summary>
+        /// Puts a kind of content at its kept place in the search order, searched as kept; a kind
+        /// not kept joins the end, searched.
+        /// </summary>
+        void Place(ContentItem item)
+        {
+            item.Enabled = mKeptOrder.Find(entry => entry[0] == item.StringKey)?[1] != bool.FalseString;
+            int at = ContentOrderList.FindIndex(other => KeptIndex(other) > KeptIndex(item));
+            ContentOrderList.Insert(at < 0 ? ContentOrderList.Count : at, item);
         }
 
         static string SubKey => HostApplicationServices.Current.UserRegistryProductRootKey + "\\InputSearchOptions";
@@ -83,11 +98,12 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
             }
 
             /// <summary>
-            /// An add-in's kind of content joins the end of the search order, searched.
+            /// An add-in's kind of content takes its kept place and state in the search order, or
+            /// joins the end, searched.
             /// </summary>
             public static void AddExtendedItem(string stringKey, string name)
             {
-                Instance.ContentOrderList.Add(new ContentItem(stringKey, name, true));
+                Instance.Place(new ContentItem(stringKey, name, true));
             }
 
             public static void RemoveExtendedItem(string stringKey)

@@ -26,8 +26,9 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
     /// <summary>
     /// The blocks one tab of the block palette shows (BlockList), read from DataSourceUrl in the
     /// tab's view mode, which each source keeps in its settings. syncBlockList reads them again
-    /// and tells the tab (DataUpdated), sorted by the source's BlockComparer; a source that cannot
-    /// read reports it (errorNotifier). A new BlockList is told to the tab's bindings.
+    /// and tells the tab (DataUpdated), which shows them sorted by the source's BlockComparer; a
+    /// source that cannot read reports it (errorNotifier). A new BlockList is told to the tab's
+    /// bindings.
     /// </summary>
     public abstract class BlockDataSource : System.ComponentModel.INotifyPropertyChanged
     {
@@ -66,12 +67,6 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
 
         protected virtual void dataWasUpdated()
         {
-            if (BlockComparer != null && BlockList.Count > 1)
-            {
-                List<BlockDisplayItem> sorted = BlockList.ToList();
-                sorted.Sort((x, y) => BlockComparer.Compare(x, y));
-                BlockList = new ObservableCollection<BlockDisplayItem>(sorted);
-            }
             DataUpdated?.Invoke(this);
         }
 

@@ -92,7 +92,8 @@ namespace Autodesk.AutoCAD.Windows.BlockStream.BlockLibraries
     /// A library drawing's block metadata, extracted beside it (BlockWebSocketUtils'
     /// MetaDataFolderName) by metadata work: blocks.json lists the blocks with their preview
     /// images. GetBlockList reports metadata already there, or sends the work and reports when
-    /// its answer comes; a drawing whose work failed is read in the host instead.
+    /// its answer comes; a drawing whose work failed is read in the host instead. A folder
+    /// library needs no metadata: GetBlockList reports its drawings, each a block.
     /// </summary>
     internal class BlockLibraryMetadata : IDisposable
     {
@@ -120,6 +121,11 @@ namespace Autodesk.AutoCAD.Windows.BlockStream.BlockLibraries
         public void GetBlockList(BlockViewMode viewMode, bool isDark)
         {
             mConversationId = BlockWebSocketUtils.GetConverstionId(mPath, viewMode, false);
+            if (Directory.Exists(mPath))
+            {
+                OnBlockListHandler?.Invoke(mConversationId, LocalServer.getBlockList(mPath, new ObservableCollection<BlockDisplayItem>(), viewMode).ToList());
+                return;
+            }
             bool valid = File.Exists(BlocksFile) && File.GetLastWriteTimeUtc(BlocksFile) >= File.GetLastWriteTimeUtc(mPath);
             MetadataValidationResultEventHandler?.Invoke(this, new MetadataValidationResultEventArgs(mPath, valid && !FailedWorkItemDrawingCache.Instance.HasFailed(mPath, MetadataFailFlag.kBlockStream)));
             if (valid)

@@ -10,8 +10,10 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
     /// The block palette (BLOCKSPALETTE): a palette set with a tab for each source of blocks, in
     /// order the current drawing, recent blocks, favourites, libraries and another drawing. Each
     /// tab shows its title, its blocks, and its prompt while it has none; the recent tab's prompt
-    /// is its onboarding page. The tabs are read again each time the palette opens, and the
-    /// current drawing's tab whenever another drawing becomes active.
+    /// is its onboarding page. The tabs are read again each time the palette opens, the library
+    /// tab from the crawler's first folder as CONFIGBLOCKINDEX last set it, and the current
+    /// drawing's tab whenever another drawing becomes active. Each tab shows its blocks sorted by
+    /// its source's BlockComparer.
     /// </summary>
     internal class BlockStreamPaletteTabsHost
     {
@@ -29,6 +31,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
         {
             if (mPaletteSet == null)
                 Create();
+            BlockDataSourceManager.Instance.GetDataSource(BlockDataSourceType.kLibrary).DataSourceUrl = Crawler.CrawlerConfig.Folders.FirstOrDefault() ?? "";
             foreach (BlockDataSource source in mSources)
                 source.syncBlockList(null);
             mTabs.SelectedIndex = Math.Max(0, mSources.FindIndex(source => (int)source.dataSourceType() == dataSourceType));
@@ -52,7 +55,6 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             BlockDataSource favorite = manager.GetDataSource(BlockDataSourceType.kFavorite);
             BlockDataSource library = manager.GetDataSource(BlockDataSourceType.kLibrary);
             BlockDataSource other = manager.GetDataSource(BlockDataSourceType.kOther);
-            library.DataSourceUrl = Crawler.CrawlerConfig.Folders.FirstOrDefault() ?? "";
             other.DataSourceUrl = BlockStreamUtils.getBlockNavigateFile();
             mSources.AddRange(new[] { current, recent, favorite, library, other });
 
@@ -108,7 +110,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             }
 
             var blocks = new ListBox { DisplayMemberPath = nameof(BlockDisplayItem.Name) };
-            blocks.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(BlockUIData.Source) + "." + nameof(BlockDataSource.BlockList)));
+            blocks.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(BlockUIData.Source) + "." + nameof(BlockDataSource.BlockList)) { Converter = new SortedBlockListConverter(data.Source) });
 
             var panel = new DockPanel { DataContext = data };
             DockPanel.SetDock(title, Dock.Top);
@@ -117,6 +119,27 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             panel.Children.Add(prompt);
             panel.Children.Add(blocks);
             return new TabItem { Header = data.Title, Content = panel };
+        }
+
+        /// <summary>
+        /// A source's block list as its tab shows it: a view sorted by the source's BlockComparer,
+        /// which also places the blocks that arrive later. Every list the source gets passes it.
+        /// </summary>
+        sealed class SortedBlockListConverter : IValueConverter
+        {
+            readonly BlockDataSource mSource;
+
+            public SortedBlockListConverter(BlockDataSource source)
+            {
+                mSource = source;
+            }
+
+            public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+            {
+                return value is System.Collections.IList list ? new ListCollectionView(list) { CustomSort = mSource.BlockComparer } : value;
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
         }
     }
 }

@@ -36,12 +36,18 @@ namespace Autodesk.AutoCAD.Windows.BlockStream.DasService
                 return;
             }
             var item = new BlockStreamMetadataWorkItem(dwg, Path.GetDirectoryName(dwg), BlockViewMode.kSingle);
-            // The answers to this work item are written to the command line.
-            BlockWebSocketClient.Instance.MessageReceived += response =>
+            // The answers to this work item are written to the command line, until its "Status"
+            // answer ends it.
+            Action<ActivityResponse> written = null;
+            written = response =>
             {
-                if (response.conversationId == item.ConversationId)
-                    doc.Editor.WriteMessage("\n" + response.action + ": " + string.Join(", ", (response.data as Dictionary<string, object>)?.Select(pair => pair.Key + "=" + pair.Value) ?? Enumerable.Empty<string>()));
+                if (response.conversationId != item.ConversationId)
+                    return;
+                doc.Editor.WriteMessage("\n" + response.action + ": " + string.Join(", ", (response.data as Dictionary<string, object>)?.Select(pair => pair.Key + "=" + pair.Value) ?? Enumerable.Empty<string>()));
+                if (string.Compare(response.action, "Status", StringComparison.OrdinalIgnoreCase) == 0)
+                    BlockWebSocketClient.Instance.MessageReceived -= written;
             };
+            BlockWebSocketClient.Instance.MessageReceived += written;
             Submit(item);
         }
 

@@ -231,17 +231,14 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
             }
             BlockList.Clear();
             if (string.IsNullOrWhiteSpace(DataSourceUrl)) return;
+            // The library's blocks are asked for once the list is cleared, so they stay in it.
+            mLibrary?.GetBlockList(mViewMode, ThemeManager.Instance.CurrentPaletteTheme.IsDark);
             // Blocks are read straight from the drawing file only when the local server usage
             // setting is 0, and only for drawing-file libraries.
             if (BlockStreamUtils.GetLocalServerUage() == 0)
             {
                 if (DataSourceUrlTypeCache.Instance.getDataSourceUrlType(DataSourceUrl) != DataSourceUrlTypeEnum.kFile) return;
                 BlockList = BlockStreamUtils.getBlocksFromExternalFile(DataSourceUrl, true, mViewMode);
-            }
-            // The library's blocks are asked for once the list is cleared, so they stay in it.
-            else
-            {
-                mLibrary?.GetBlockList(mViewMode, ThemeManager.Instance.CurrentPaletteTheme.IsDark);
             }
         }
 
