@@ -342,11 +342,7 @@ namespace Autodesk.AutoCAD.Windows.Data
 
         internal SystemVariable(string name) { this.name = name; }
 
-        public object Value
-        {
-            get { return ApplicationServices.Core.Application.GetSystemVariable(name); }
-            set { ApplicationServices.Core.Application.SetSystemVariable(name, value); }
-        }
+        public object Value => ApplicationServices.Core.Application.GetSystemVariable(name);
 
         internal void OnChanged() => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Value)));
 
