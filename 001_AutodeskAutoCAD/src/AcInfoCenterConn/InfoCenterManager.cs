@@ -471,7 +471,7 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
 				// help, so "a.htm" becomes "a".
 				if (fileInfo.Extension.Equals(HtmExt, StringComparison.InvariantCultureIgnoreCase))
 				{
-					int pos = topicFile.LastIndexOf(HtmExt, StringComparison.Ordinal);
+					int pos = topicFile.LastIndexOf(HtmExt, StringComparison.InvariantCultureIgnoreCase);
 					topicFile = topicFile.Remove(pos, HtmExt.Length);
 				}
 
