@@ -35,8 +35,7 @@ namespace Autodesk.AutoCAD.ExchangeServices
                 // Parse the UPI xml
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.LoadXml(upiXml);
-                // Each entry is read as the first child of the previous one, so entries are
-                // expected nested rather than as siblings.
+                // Each entry is read as the next sibling of the previous one under the root.
                 XmlElement product = (XmlElement)(xmldoc.SelectSingleNode("upivalue").FirstChild);
                 while (product != null)
                 {
@@ -50,7 +49,7 @@ namespace Autodesk.AutoCAD.ExchangeServices
                         data.Master = product.GetAttribute("id");
                     else if (type == "build")
                         data.Build = product.GetAttribute("id");
-                    product = (XmlElement)(product.FirstChild);
+                    product = (XmlElement)(product.NextSibling);
                 }
             }
             catch (XmlException)
