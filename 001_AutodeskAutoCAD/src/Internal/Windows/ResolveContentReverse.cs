@@ -153,8 +153,8 @@ namespace Autodesk.AutoCAD.Internal.Windows
             string menuGroupName = CustomizationBridgeData.GetMenuGroupName(rbnPanelSource);
             if (!string.IsNullOrEmpty(menuGroupName))
             {
-              CustomizationSection section = MergedCuiDictionary[menuGroupName];
-              if (section != null)
+              CustomizationSection section;
+              if (MergedCuiDictionary.TryGetValue(menuGroupName, out section) && section != null)
               {
                 RibbonPanelSource cuiPanelSource = section.LookupElement(rbnPanelSource.Id) as RibbonPanelSource;
                 if (cuiPanelSource != null)
@@ -573,9 +573,8 @@ namespace Autodesk.AutoCAD.Internal.Windows
       // Assemble the row
       int rbn = 0;
       int cui = 0;
-      // The two indexes move together, and cui is advanced once more after an insert, so rbn
-      // always reads the next live item and cui points past what this pass has already matched or
-      // placed.
+      // The two indexes move together, so rbn always reads the next live item and cui points past
+      // what this pass has already matched or placed.
       for (; rbn < rbnItems.Count; rbn++, cui++)
       {
         CustomizationBridgeData rbnBridgeData = rbnItems[rbn].SourceObject as CustomizationBridgeData;
@@ -685,9 +684,8 @@ namespace Autodesk.AutoCAD.Internal.Windows
 
         if (cuiItem != null)
         {
-          // cui was already pointing at the item this one should precede, so the insert goes one
-          // position further; at or past the end the item is appended instead.
-          cui++;
+          // cui is pointing at the item this one should precede, so the insert goes at that
+          // position; at or past the end the item is appended instead.
           if (cui < cuiItems.Count)
           {
             cuiItems.Insert(cui, cuiItem);
