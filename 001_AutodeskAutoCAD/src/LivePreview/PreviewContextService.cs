@@ -353,10 +353,12 @@ namespace Autodesk.AutoCAD.LivePreview
             // io exception.
             try
             {
-                // Emit writes straight to the cache path. An IOException, such as the file being
-                // in use, is swallowed, and the existing library is used.
+                // Emit writes to memory and the cache path is written only on success. An
+                // IOException, such as the file being in use, is swallowed, and the existing
+                // library is used.
+                MemoryStream emitted = new MemoryStream();
                 Microsoft.CodeAnalysis.Emit.EmitResult result = 
-                                    compilation.Emit(assemblyPath);
+                                    compilation.Emit(emitted);
                 if (!result.Success)
                 {
                     StringBuilder errors = new StringBuilder();
@@ -370,6 +372,7 @@ namespace Autodesk.AutoCAD.LivePreview
                     // propagates out of LoadContext and the ContextProvider getter.
                     throw new System.Exception("Error Compiling Expression: " + errors.ToString());
                 }
+                File.WriteAllBytes(assemblyPath, emitted.ToArray());
             }
             catch (IOException)
             {
