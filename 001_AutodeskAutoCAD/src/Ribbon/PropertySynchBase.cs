@@ -36,23 +36,22 @@ namespace Autodesk.AutoCAD.Ribbon
         }
         /// <summary>
         /// Walks from newest to oldest, so RemoveAt(i) does not shift entries still to be visited.
-        /// Dead references and repeats of an already visited hash code are dropped from the list,
+        /// Dead references and repeats of an already visited target are dropped from the list,
         /// so each live target gets the callback once.
         /// </summary>
         protected void TraverseHookedObjects<TArgs>(
             OnTraversingActive<TArgs> onTraversingCallBack, TArgs args)
         {
-            HashSet<int> hashTmp = new HashSet<int>();
+            HashSet<object?> visited = new HashSet<object?>(ReferenceEqualityComparer.Instance);
             for (int i = mHookedObjects.Count - 1; i >= 0; i--)
             {
                 WeakReference wr = mHookedObjects[i];
                 if (wr.IsAlive)
                 {
-                    int hash = wr.Target.GetHashCode();
-                    if (!hashTmp.Contains(hash))
+                    object? target = wr.Target;
+                    if (visited.Add(target))
                     {
-                        _ = hashTmp.Add(hash);
-                        onTraversingCallBack(wr.Target, args);
+                        onTraversingCallBack(target, args);
                         continue;
                     }
                 }
