@@ -105,6 +105,8 @@ namespace Autodesk.AutoCAD.Ribbon
                             if (e.ErrorStatus == ErrorStatus.WasOpenForWrite) // Fix issue when erasing a shot
                             {
                                 SMManager.UpdateCachedData();
+                                data.Clear();
+                                categoryList.Clear();
                                 done = true;
                                 // Break ends only the foreach. The outer while runs again because
                                 // the flag is now set.
@@ -247,6 +249,8 @@ namespace Autodesk.AutoCAD.Ribbon
                             if (e.ErrorStatus == ErrorStatus.WasOpenForWrite) // Fix issue when erasing a shot
                             {
                                 SMManager.UpdateCachedData();
+                                shots = SMManager.GetShotIds(svdlg.ActiveCategoryName);
+                                data.Clear();
                                 done = true;
                                 break;
                             }
