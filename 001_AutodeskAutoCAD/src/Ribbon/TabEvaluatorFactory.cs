@@ -102,6 +102,9 @@ namespace Autodesk.AutoCAD.Ribbon
 
                     // if the registry value is 0 then that means the user just registered it
                     files.Add(file);
+                    DateTime fileWriteTime = File.GetLastWriteTimeUtc(file);
+                    if (assemblyWriteTime < fileWriteTime)
+                        assemblyWriteTime = fileWriteTime;
                     value = (int)xamlKey.GetValue(file,0);
                     // 0 means newly registered; marking it 1 and forcing a rebuild makes the next
                     // start reuse the DLL.
@@ -360,9 +363,10 @@ namespace Autodesk.AutoCAD.Ribbon
                 }
             }
 
-            // Emits straight over the cached DLL; on failure all diagnostics are gathered into one
-            // exception and Load stops.
-            var emitResult = compilation.Emit(assemblyPath);
+            // Emits into memory and writes the cached DLL only on success; on failure all
+            // diagnostics are gathered into one exception and Load stops.
+            var peStream = new MemoryStream();
+            var emitResult = compilation.Emit(peStream);
             if (!emitResult.Success)
             {
                 StringBuilder errors = new StringBuilder();
@@ -371,6 +375,7 @@ namespace Autodesk.AutoCAD.Ribbon
                     errors.AppendFormat("{0}\n", err.ToString());
                 throw new System.Exception("Error Compiling Expression: " + errors.ToString());
             }
+            File.WriteAllBytes(assemblyPath, peStream.ToArray());
         }
     }
 }
