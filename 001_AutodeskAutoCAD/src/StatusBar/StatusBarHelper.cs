@@ -244,9 +244,9 @@ namespace Autodesk.AutoCAD.StatusBar
 
 			frameworkElement.ToolTip = toolTip;
 			mTooltipOwnerControl = item;
-			// This subscribes again on every opening. Help still runs at most once per F1 press,
-			// because the handler clears mTooltipOwnerControl before any later invocation checks
-			// it.
+			// The handler is removed before it is added, so it stays subscribed once. Help runs at
+			// most once per F1 press, because the handler clears mTooltipOwnerControl.
+			Autodesk.AutoCAD.ApplicationServices.Core.Application.PreTranslateMessage -= MonitorHelpOnStatusbarItem;
 			Autodesk.AutoCAD.ApplicationServices.Core.Application.PreTranslateMessage += MonitorHelpOnStatusbarItem;
 		}
 		static object GetStatusBarToolTipFromSting(string s, bool? isChecked, StatusBarToolTip oldToolTip)
