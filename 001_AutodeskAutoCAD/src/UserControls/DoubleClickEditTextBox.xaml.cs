@@ -62,6 +62,19 @@ namespace Autodesk.AutoCAD.UserControls
                 {
                     source.AddHook(WantAllKeysHook);
                 }
+                if (IsInEditMode && hookID == IntPtr.Zero)
+                {
+                    winProc = new Win32.HookProc(this.MouseHookCallback);
+                    hookID = SetMouseHook(winProc);
+                }
+            };
+            this.Unloaded += (sender, args) =>
+            {
+                if (IsInEditMode && hookID != IntPtr.Zero)
+                {
+                    Win32.UnhookWindowsHookEx(hookID);
+                    hookID = IntPtr.Zero;
+                }
             };
         }
 
@@ -536,6 +549,7 @@ namespace Autodesk.AutoCAD.UserControls
                 winProc = new Win32.HookProc(this.MouseHookCallback);
                 hookID = SetMouseHook(winProc);
             }
+            IsInEditMode = true;
         }
         /// <summary>
         /// Exit edit mode - save or discard any changes made after entering edit mode.
