@@ -143,13 +143,13 @@ internal sealed class BoolConverter : MarkupExtension, IValueConverter, IMultiVa
     #endregion
     #region Private fields
     /// <summary>
-    /// Only this field has a non-default start value, so unset inputs give false unless UnsetValue
+    /// This field has a non-default start value, so unset inputs give false unless UnsetValue
     /// is changed; null passes the unset marker through unchanged.
     /// </summary>
     private bool? _unsetValue = false;
     private TargetType _target;
     private CombineMode _combine;
-    private StringMode _string;
+    private StringMode _string = StringMode.NullOrEmpty;
     private bool _invert;
 
     /// <summary>
