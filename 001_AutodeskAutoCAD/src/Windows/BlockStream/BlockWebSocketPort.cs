@@ -9,6 +9,7 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
   {
     private static System.Collections.Concurrent.ConcurrentDictionary<string, PortProcessInfo>
     requestPortDict = new System.Collections.Concurrent.ConcurrentDictionary<string, PortProcessInfo>();
+    private static readonly object acquirePortLock = new object();
 
     class PortProcessInfo
     {
@@ -80,20 +81,32 @@ namespace Autodesk.AutoCAD.Windows.BlockStream
     }
 
     /// <summary>
-    /// Repeated calls for one conversation return the same port. The check and the add are separate
-    /// steps, so two concurrent first calls can pick different ports and only one is stored.
+    /// Repeated calls for one conversation return the same port. The check and the add run under
+    /// one lock, and ports already assigned to other conversations are skipped.
     /// </summary>
     public static int AcquireWebSocketPort(string converstionId)
     {
-      if (requestPortDict.TryGetValue(converstionId, out var existingeProcessInfo))
+      lock (acquirePortLock)
       {
-        return existingeProcessInfo.Port;
-      }
+        if (requestPortDict.TryGetValue(converstionId, out var existingeProcessInfo))
+        {
+          return existingeProcessInfo.Port;
+        }
 
-      int port = getAvailablePort();
-      // ProcessId stays -1 until UpdateWebSocketPort records the server process.
-      requestPortDict.TryAdd(converstionId, new PortProcessInfo(port, -1));
-      return port;
+        var assignedPorts = new HashSet<int>();
+        foreach (var info in requestPortDict.Values)
+        {
+          assignedPorts.Add(info.Port);
+        }
+        int port = getAvailablePort();
+        while (assignedPorts.Contains(port) && port < 65534)
+        {
+          port = getAvailablePort(port + 1);
+        }
+        // ProcessId stays -1 until UpdateWebSocketPort records the server process.
+        requestPortDict.TryAdd(converstionId, new PortProcessInfo(port, -1));
+        return port;
+      }
     }
 
     public static int ReleaseWebSocketPort(string converstionId)
