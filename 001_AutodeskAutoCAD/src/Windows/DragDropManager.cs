@@ -515,7 +515,7 @@ namespace Autodesk.AutoCAD.Windows
 
         private static void DropTab()
         {
-            if (ParentTabControl == null)
+            if (ParentTabControl == null || mDraggedElements == null)
             {
                 return;
             }
