@@ -154,10 +154,10 @@ namespace Autodesk.AutoCAD.Windows.Features
             System.Windows.Media.Color bottomColor = System.Windows.Media.Color.FromRgb(r, g, b);
 
             GradientStopCollection Gcollection = new GradientStopCollection();
-            // The bottom colour sits at offset 0 and the top colour at offset 1, so with the
-            // default points the bottom colour is drawn at the top edge.
-            GradientStop Gstop1 = new GradientStop(bottomColor, 0.0);
-            GradientStop Gstop2 = new GradientStop(topColor, 1.0);
+            // The top colour sits at offset 0 and the bottom colour at offset 1, so with the
+            // default points the top colour is drawn at the top edge.
+            GradientStop Gstop1 = new GradientStop(topColor, 0.0);
+            GradientStop Gstop2 = new GradientStop(bottomColor, 1.0);
             Gcollection.Add(Gstop1);
             Gcollection.Add(Gstop2);
             // bInverse swaps start and end, which flips the gradient vertically without changing
