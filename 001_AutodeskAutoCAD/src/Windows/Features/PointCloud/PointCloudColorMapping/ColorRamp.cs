@@ -159,7 +159,7 @@ namespace Autodesk.AutoCAD.Windows.Features.PointCloud.PointCloudColorMapping
                 Rectangle r = new Rectangle();
 
                 r.Width = Width;
-                r.Height = Height / NumColors;
+                r.Height = Height / RangeList.Count;
 
                 r.AddHandler(MouseEnterEvent, new RoutedEventHandler(OnRectangleMouseEnter), true);
                 r.AddHandler(MouseLeaveEvent, new RoutedEventHandler(OnRectangleMouseLeave), true);
@@ -302,7 +302,7 @@ namespace Autodesk.AutoCAD.Windows.Features.PointCloud.PointCloudColorMapping
                 Rectangle r = new Rectangle();
 
                 r.Width = Width;
-                r.Height = Height / NumColors;
+                r.Height = Height / RangeList.Count;
 
                 r.AddHandler(MouseEnterEvent, new RoutedEventHandler(OnRectangleMouseEnter), true);
                 r.AddHandler(MouseLeaveEvent, new RoutedEventHandler(OnRectangleMouseLeave), true);
