@@ -424,14 +424,14 @@ namespace Autodesk.AutoCAD.Windows.Features
         /// <param name="spaceRequired"></param>
         protected void AdjustsTabWidth(TabLocation RemoveFilesFromLocation, bool CurrentTabVisible, double spaceRequired)
         {
-            int idxRemove = 0;
+            int idxRemove = RemoveFilesFromLocation == TabLocation.Last ? this.mNewTabCollection.Count - 1 : 0;
             int step = RemoveFilesFromLocation == TabLocation.First ? 1 : -1;
             while (true)
             {
                 if (RemoveFilesFromLocation == TabLocation.Last)
                 {
-                    // From the end the index is reread each pass, since removal shortens the list.
-                    idxRemove = this.mNewTabCollection.Count - 1;
+                    // From the end the index is kept within the list each pass, since removal shortens it.
+                    idxRemove = Math.Min(idxRemove, this.mNewTabCollection.Count - 1);
                 }
 
                 if (this.mCurrentTabItemsWidth + spaceRequired <= this.mTabItemsTotalAvailableWidth)
