@@ -124,7 +124,9 @@ namespace Autodesk.AutoCAD.Windows.Features
             {
                 // The layer is looked up again at removal time rather than stored with the
                 // adorner.
-                AdornerLayer.GetAdornerLayer(elem).Remove(highlightedControls[elem]);
+                var removalLayer = AdornerLayer.GetAdornerLayer(elem);
+                if (removalLayer != null)
+                    removalLayer.Remove(highlightedControls[elem]);
                 highlightedControls.Remove(elem);
             }
         }
