@@ -33,7 +33,7 @@ namespace Autodesk.AutoCAD.Windows.Sync
 
             // Appended after any other entries and shown only when signed out, preceded by a
             // separator.
-            if (!loginButton.IsLoggedIn)
+            if (!loginButton.IsLoggedIn && !loginButton.Items.Contains(menuItemAboutAutodeskCloud))
             {
                 loginButton.Items.Add(new RibbonSeparator());
                 loginButton.Items.Add(menuItemAboutAutodeskCloud);
