@@ -45,6 +45,15 @@ namespace Tests
         }
 
         [Fact]
+        public async Task GetFilename_of_an_unknown_command_ends_with_an_empty_name()
+        {
+            var polling = Task.Run(() => client.GetFilename("99"));
+
+            Assert.Same(polling, await Task.WhenAny(polling, Task.Delay(10000)));
+            Assert.Equal("", await polling);
+        }
+
+        [Fact]
         public async Task GetPicture_returns_the_picture_bytes()
         {
             string url = await client.TakePicture();

@@ -89,7 +89,7 @@ namespace TordaNo
             if ((decoded != null) && response.StatusCode == HttpStatusCode.OK)
             {
                 // The command id is taken only when the body parses and the status is 200;
-                // otherwise it stays empty and GetFilename still polls with it.
+                // otherwise it stays empty and GetFilename returns an empty name.
                 _takingPictureid = decoded["id"].ToString();
             }
             else
@@ -161,15 +161,15 @@ namespace TordaNo
         {
             string rtn = "";
 
-            bool cont = true;
+            bool cont = !string.IsNullOrEmpty(commandID);
             HttpClient client = GetClient();
             // Single quotes are accepted because Newtonsoft parses this leniently on our side; the
             // camera receives the text exactly as written.
             string checkStatusBody = "{'id':'" + commandID + "'}";
 
-            // Polls with no delay, no attempt limit and no timeout; the loop ends only when the
-            // status response contains results.fileUrl, so a failed or unknown command id keeps it
-            // running.
+            // Polls with no delay, no attempt limit and no timeout; the loop ends when the status
+            // response contains results.fileUrl, the status call fails, or the command reports
+            // the error state. An empty command id skips polling.
             while (cont)
             {
                 var response = client.PostAsync(GetThetaURL() + "commands/status",
@@ -184,6 +184,12 @@ namespace TordaNo
                 if (decoded != null && decoded["results"] != null && decoded["results"]["fileUrl"] != null)
                 {
                     rtn = decoded["results"]["fileUrl"].ToString();
+                    cont = false;
+                }
+                else if (!response.Result.IsSuccessStatusCode
+                    || (decoded != null && decoded["state"] != null && decoded["state"].ToString() == "error"))
+                {
+                    Debug.Print(result);
                     cont = false;
                 }
             }
