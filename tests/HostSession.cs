@@ -39,7 +39,7 @@ namespace Tests
         public HostSession Run(params string[] lines) { foreach (string line in lines) inside.Run(line); return this; }
         public object Get(string name) => inside.Get(name);
         public void Set(string name, object value) => inside.Set(name, value);
-        public string SupportPath => inside.SupportPath;
+        public string SupportPath { get => inside.SupportPath; set => inside.SupportPath = value; }
 
         public void Dispose()
         {
@@ -57,7 +57,11 @@ namespace Tests
 
             public string Output => output.ToString();
             public string[] Dialogs => dialogs.ToArray();
-            public string SupportPath => ((dynamic)Autodesk.AutoCAD.ApplicationServices.Application.Preferences).Files.SupportPath;
+            public string SupportPath
+            {
+                get => ((dynamic)Autodesk.AutoCAD.ApplicationServices.Application.Preferences).Files.SupportPath;
+                set => ((dynamic)Autodesk.AutoCAD.ApplicationServices.Application.Preferences).Files.SupportPath = value;
+            }
 
             public void Answer(DialogResult[] results) { foreach (var r in results) answers.Enqueue(r); }
             public object Get(string name) => CoreApp.GetSystemVariable(name);

@@ -99,6 +99,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Menuunload_removes_the_plugin_folder_as_the_first_support_path_entry()
+        {
+            using (var host = new HostSession().Start())
+            {
+                host.SupportPath = host.Folder + ";support";
+                host.Run("CADSTADOCINIT", "CUILOAD", "MENUUNLOAD");
+
+                Assert.Equal("support", host.SupportPath);
+            }
+        }
+
+        [Fact]
         public void Cancelled_cadsta_init_saves_a_new_drawing_as_and_an_opened_one_with_qsave()
         {
             using (var host = new HostSession().Start())

@@ -742,10 +742,15 @@ public class LandClass : IExtensionApplication
                 if (supPath.Contains(currentPath))
                 {
                     // The path is removed together with its leading semicolon. For example,
-                    // "a;b;C:\X" becomes "a;b". If currentPath is the first entry, IndexOf returns
-                    // -1 and Remove throws an ArgumentOutOfRangeException, which the catch block
-                    // does not handle.
-                    supPath = supPath.Remove(supPath.IndexOf(";" + currentPath), currentPath.Length + 1);
+                    // "a;b;C:\X" becomes "a;b". As the first entry it goes with the semicolon after
+                    // it, so "C:\X;a" becomes "a".
+                    int idx = supPath.IndexOf(";" + currentPath);
+                    if (idx >= 0) supPath = supPath.Remove(idx, currentPath.Length + 1);
+                    else
+                    {
+                        idx = supPath.IndexOf(currentPath);
+                        supPath = supPath.Remove(idx, Math.Min(currentPath.Length + 1, supPath.Length - idx));
+                    }
 
                     // Set the Support path if different
                     oPreferences.Files.SupportPath = supPath;
@@ -786,7 +791,13 @@ public class LandClass : IExtensionApplication
                 }
                 if (supPath.Contains(oldPath) && !oldPath.ToUpper().Equals(currentPath.ToUpper()))
                 {
-                    supPath = supPath.Remove(supPath.IndexOf(";" + oldPath), oldPath.Length + 1);
+                    int idx = supPath.IndexOf(";" + oldPath);
+                    if (idx >= 0) supPath = supPath.Remove(idx, oldPath.Length + 1);
+                    else
+                    {
+                        idx = supPath.IndexOf(oldPath);
+                        supPath = supPath.Remove(idx, Math.Min(oldPath.Length + 1, supPath.Length - idx));
+                    }
 
                     // Set the Support path if different
                     oPreferences.Files.SupportPath = supPath;
