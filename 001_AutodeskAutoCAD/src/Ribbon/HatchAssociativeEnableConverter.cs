@@ -19,10 +19,10 @@ namespace Autodesk.AutoCAD.Ribbon
                 return false;
 
             bool returnValue = false;
-            bool isBoundddj = System.Convert.ToBoolean(values[2]);
+            bool isBound = System.Convert.ToBoolean(values[2]);
             if (values[0] == null)
             {
-                if (isBoundddj)
+                if (isBound)
                     return false;
                 else
                     returnValue = true;
@@ -30,7 +30,7 @@ namespace Autodesk.AutoCAD.Ribbon
 
             // A bound value of true overrides enabled, so a null enabled only yields true when
             // bound is false.
-            if (isBoundddj)
+            if (isBound)
                 returnValue = true;
             else if (values[0] != null)
                 returnValue = System.Convert.ToBoolean(values[0]);
@@ -40,7 +40,7 @@ namespace Autodesk.AutoCAD.Ribbon
             // the button is disabled.
             if (values[1] == null)
             {
-                if (isBoundddj)
+                if (isBound)
                     return returnValue;
                 else
                     return false;
