@@ -744,13 +744,7 @@ public class LandClass : IExtensionApplication
                     // The path is removed together with its leading semicolon. For example,
                     // "a;b;C:\X" becomes "a;b". As the first entry it goes with the semicolon after
                     // it, so "C:\X;a" becomes "a".
-                    int idx = supPath.IndexOf(";" + currentPath);
-                    if (idx >= 0) supPath = supPath.Remove(idx, currentPath.Length + 1);
-                    else
-                    {
-                        idx = supPath.IndexOf(currentPath);
-                        supPath = supPath.Remove(idx, Math.Min(currentPath.Length + 1, supPath.Length - idx));
-                    }
+                    supPath = RemovePathEntry(supPath, currentPath);
 
                     // Set the Support path if different
                     oPreferences.Files.SupportPath = supPath;
@@ -760,6 +754,17 @@ public class LandClass : IExtensionApplication
             {
                 Log(string.Format("Error in RemoveSupportPath(): " + ex.Message), true);
             }
+        }
+        /// <summary>
+        /// Removes entry from a ";"-separated path with its leading semicolon or, as the first
+        /// entry, with the semicolon after it.
+        /// </summary>
+        private static string RemovePathEntry(string supPath, string entry)
+        {
+            int idx = supPath.IndexOf(";" + entry);
+            if (idx >= 0) return supPath.Remove(idx, entry.Length + 1);
+            idx = supPath.IndexOf(entry);
+            return supPath.Remove(idx, Math.Min(entry.Length + 1, supPath.Length - idx));
         }
         /// <summary>
         /// Finds the support path entry that contains oldPath, ignoring case, and removes it unless
@@ -791,13 +796,7 @@ public class LandClass : IExtensionApplication
                 }
                 if (supPath.Contains(oldPath) && !oldPath.ToUpper().Equals(currentPath.ToUpper()))
                 {
-                    int idx = supPath.IndexOf(";" + oldPath);
-                    if (idx >= 0) supPath = supPath.Remove(idx, oldPath.Length + 1);
-                    else
-                    {
-                        idx = supPath.IndexOf(oldPath);
-                        supPath = supPath.Remove(idx, Math.Min(oldPath.Length + 1, supPath.Length - idx));
-                    }
+                    supPath = RemovePathEntry(supPath, oldPath);
 
                     // Set the Support path if different
                     oPreferences.Files.SupportPath = supPath;
