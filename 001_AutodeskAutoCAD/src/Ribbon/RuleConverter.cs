@@ -128,10 +128,8 @@ namespace Autodesk.AutoCAD.Ribbon
         protected override double ConvertFromText(string sText)
         {
             double value;
-            // The TryParse result is ignored, so rejected text still returns its parsed or zero
-            // value.
-            TryParse(sText, out value);
-            return value;
+            // Rejected text returns NaN, so ConvertBack writes nothing back.
+            return TryParse(sText, out value) ? value : double.NaN;
         }
         protected override double ConvertToSliderValue(double fVal)
         {
@@ -248,8 +246,7 @@ namespace Autodesk.AutoCAD.Ribbon
         protected override double ConvertFromText(string sText)
         {
             double value;
-            TryParse(sText, out value);
-            return value;
+            return TryParse(sText, out value) ? value : double.NaN;
         }
     }
 
@@ -272,8 +269,7 @@ namespace Autodesk.AutoCAD.Ribbon
         protected override double ConvertFromText(string sText)
         {
             double value;
-            TryParse(sText, out value);
-            return value;
+            return TryParse(sText, out value) ? value : double.NaN;
         }
         protected override double ConvertToSliderValue(double fVal)
         {

@@ -7,8 +7,8 @@ using Autodesk.AutoCAD.Internal;
 namespace Autodesk.AutoCAD.Ribbon
 {
     /// <summary>
-    /// Checked when COMPAREFRONT is 0. Unchecking never writes the bound value; it sends a command
-    /// instead.
+    /// Checked when COMPAREFRONT is 0. Ticking or unticking never writes the bound value; it sends
+    /// a command instead.
     /// </summary>
     public class SystemVariableToIsCheckedConverter : IValueConverter
     {
@@ -25,8 +25,9 @@ namespace Autodesk.AutoCAD.Ribbon
         {
             var comparefront = (short)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("COMPAREFRONT");
 
-            // Toggle between 1 and 2. Any value other than 1, including 0, becomes 1.
-            var newValue = comparefront == 1 ? 2 : 1;
+            // Ticking writes 0. Unticking toggles between 1 and 2: any value other than 1,
+            // including 0, becomes 1.
+            var newValue = (bool)value ? 0 : comparefront == 1 ? 2 : 1;
 
             var command = string.Format("_COMPAREFRONT {0} ", newValue);
 

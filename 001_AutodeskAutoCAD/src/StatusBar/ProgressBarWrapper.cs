@@ -219,6 +219,7 @@ namespace Autodesk.AutoCAD.StatusBar
                 return;
             }
 
+            mTimer?.Stop();
             mProgressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                 mProgressBar.IsSleeping = false             
             ));   
@@ -226,7 +227,7 @@ namespace Autodesk.AutoCAD.StatusBar
 
         /// <summary>
         /// Sleep takes effect only after 500 ms. Calling it again restarts the wait, and WakeUp
-        /// cancels the effect by clearing IsSleeping.
+        /// stops the wait and clears IsSleeping.
         /// </summary>
         internal void Sleep()
         {

@@ -84,10 +84,9 @@ namespace Autodesk.AutoCAD.UserControls
                         mStoryboard.Begin(target, HandoffBehavior.SnapshotAndReplace, true);
                     }
                 }
-                else
+                else if (mStoryTarget != null)
                 {
-                    // Stop with a null target is possible here when the popup has not been found
-                    // yet.
+                    // Before the popup has been found there is no storyboard to stop.
                     mStoryboard.Stop(mStoryTarget);
                 }
             }
